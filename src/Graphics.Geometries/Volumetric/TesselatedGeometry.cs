@@ -1,0 +1,22 @@
+using QUADATO.Harness.Graphics.Geometrics.Drawing;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.Geometrics.Tesselator;
+using QUADATO.Harness.Input.Structures;
+using QUADATO.Harness.Common.Persistence;
+using QUADATO.Harness.MathLib;
+
+namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
+{
+    public class TesselatedGeometry : Geometry1
+    {
+        public TesselatedGeometry() : base()
+        {
+
+        }
+
+        public TesselatedGeometry(long internalID) : base(true)
+        {
+            _internalId = internalID;
+        }
+    }
+}

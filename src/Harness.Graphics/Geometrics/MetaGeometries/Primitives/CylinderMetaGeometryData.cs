@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using QUADATO.Harness.MathLib;
+
+namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries.Primitives
+{
+    public class CylinderMetaGeometryData : IMetaGeometryData
+    {
+        private readonly Dictionary<Plane, List<IMetaGeometry>> _data;
+
+        public CylinderMetaGeometryData()
+        {
+            _data = new Dictionary<Plane, List<IMetaGeometry>>(1)
+            {
+                {new Plane(Point3.Zero, -Vector3.UnitZ), new List<IMetaGeometry>
+                {
+                    new MetaCircle(Point3.Zero, -Vector3.UnitZ, 1),
+                }},
+                {new Plane(new Point3(0, 0, 1), Vector3.UnitZ), new List<IMetaGeometry>
+                {
+                    new MetaCircle(new Point3(0, 0, 1), Vector3.UnitZ, 1),
+                }},
+            };
+        }
+
+        public Dictionary<Plane, List<IMetaGeometry>> Geometries => _data;
+    }
+}

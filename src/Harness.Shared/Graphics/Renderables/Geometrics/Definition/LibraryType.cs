@@ -1,0 +1,9 @@
+namespace QUADATO.Harness.Graphics
+{
+	public enum LibraryType
+	{
+		Null, 
+		Hoops, 
+		Dxf
+	}
+}

@@ -1,0 +1,7 @@
+namespace QUADATO.Harness.Graphics.Geometrics.Geometries
+{
+	public interface IAlignedTextGeometry : ITextGeometry
+	{
+		float TextDirection { get; }
+	}
+}

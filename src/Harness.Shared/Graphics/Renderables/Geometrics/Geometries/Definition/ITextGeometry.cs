@@ -1,0 +1,7 @@
+namespace QUADATO.Harness.Graphics.Geometrics.Geometries
+{
+	public interface ITextGeometry
+	{
+		string Text { get; set; }
+	}
+}

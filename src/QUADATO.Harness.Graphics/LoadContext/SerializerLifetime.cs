@@ -1,0 +1,10 @@
+namespace QUADATO.Harness.Graphics.LoadContext
+{
+    public enum SerializerLifetime
+    {
+        None,
+        NextUpdate,
+        Control,
+        Custom
+    }
+}

@@ -1,0 +1,4 @@
+namespace QUADATO.Harness.Graphics.NonInclude
+{
+    public delegate void CameraUpdatedHandler();
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace QUADATO.Harness.Graphics.Operators
+{
+    public delegate void OpStageFinishedEventHandler(Object sender, OpStageEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace QUADATO.Harness.Graphics.Renderables.CableDrawing.UtilityClasses
+{
+    public enum Side { Side1, Side2 }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace QUADATO.Harness.Graphics.Renderables.Common
+{
+    public interface IAssemblyMember
+    {
+        Boolean CompositionVisible { get; set; }
+        event EventHandler CompositionVisibleChanged;
+    }
+}

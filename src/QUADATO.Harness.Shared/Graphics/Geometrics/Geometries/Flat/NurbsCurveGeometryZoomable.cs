@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.Common.Persistence;
+
+namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
+{
+	[SerializedClass("g_nCruveZoom")]
+	public class NurbsCurveGeometryZoomable : NurbsCurveGeometryBase, IZoomableLineGeometry
+	{
+		public NurbsCurveGeometryZoomable() { }
+
+		public NurbsCurveGeometryZoomable(int degree, IEnumerable<Point3> ctrlPoints, IEnumerable<float> weights, IEnumerable<float> knots, float startAngle, float endAngle, float lineWeight)
+			: base(degree, ctrlPoints, weights, knots, startAngle, endAngle, lineWeight) { }
+	}
+}

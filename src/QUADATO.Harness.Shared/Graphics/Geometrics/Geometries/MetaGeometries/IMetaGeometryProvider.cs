@@ -1,0 +1,7 @@
+namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
+{
+    public interface IMetaGeometryProvider
+    {
+        IMetaGeometryData MetaGeometry { get; }
+    }
+}

@@ -1,0 +1,37 @@
+using QUADATO.Harness.Core;
+using QUADATO.Harness.Graphics.Manipulators;
+using QUADATO.Harness.Graphics.Renderables.Common;
+using QUADATO.Harness.Graphics.Renderables.Interaction;
+using QUADATO.Harness.Graphics.Renderables.Nailboard;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Lists;
+using QUADATO.Harness.MathLib.Styling;
+using System;
+using QUADATO.Harness.Core.Settings;
+using QUADATO.Harness.Common.Persistence;
+using QUADATO.Harness.MathLib.Figures;
+
+namespace QUADATO.Harness.Graphics.Renderables.Lib2D
+{
+    [Serializable]
+    public abstract class BaseWorkStatic2DRenderable : BaseTransform2DVHSyncRenderable
+    {
+        public BaseWorkStatic2DRenderable() : base()
+        {
+        }
+
+        /// <summary>
+        /// this type can be used in CWS only
+        /// </summary>
+        protected override void SetDisabledActions()
+        {
+            _disabledActions = RenderableActionType.Translate |
+                RenderableActionType.Rotate |
+                RenderableActionType.Scale |
+                RenderableActionType.Delete |
+                RenderableActionType.Group |
+                RenderableActionType.FlipVertical |
+                RenderableActionType.FlipHorizontal;
+        }
+    }
+}
