@@ -4,7 +4,6 @@ using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
-using QUADATO.Harness.Graphics.Geometrics.Materials;
 using System.Drawing;
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
 {

@@ -1,11 +1,7 @@
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.DataStructures;
 using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Utils;
-using QUADATO.Harness.Graphics.Controls;
-using QUADATO.Harness.Graphics.Renderables.Camera;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Rendering2;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using System;

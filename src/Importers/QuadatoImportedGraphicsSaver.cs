@@ -11,7 +11,6 @@ using QUADATO.Harness.Core.Library.Managers;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Managers;
 using QUADATO.Harness.Core.Extensions;
-using QUADATO.Harness.Graphics.Managers;
 using System.Runtime.CompilerServices;
 
 

@@ -1,7 +1,6 @@
 using System;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Serialization;
 using QUADATO.Harness.Common.Uvp;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Props;

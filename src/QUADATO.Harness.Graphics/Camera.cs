@@ -1,5 +1,4 @@
 using System;
-using QUADATO.Harness.Common.IO.StreamWriter;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Core;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Selection;
 using QUADATO.Harness.Graphics.Operators;
-using QUADATO.Harness.Graphics.Constructional;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries;
 using QUADATO.Harness.Graphics.Renderables.Common;
@@ -21,7 +20,6 @@ using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Nailboard;
 using QUADATO.Harness.Core.UIFactory;
-using QUADATO.Harness.Core.DataStructures;
 using QUADATO.Harness.Graphics.Renderables.Workdesk;
 using QUADATO.Harness.Core.Serialization;
 using QUADATO.Harness.Graphics.Renderables;
@@ -204,7 +202,7 @@ namespace QUADATO.Harness.Graphics.GraphicsControls
         #endregion
 
         #region Preview
-        Image GetPreviewImage(Size size, CameraBase cam, IRenderable rnd);
+        System.Drawing.Image GetPreviewImage(Size size, CameraBase cam, IRenderable rnd);
         #endregion
         #region Property
         /// <summary>

@@ -4,7 +4,6 @@ using QUADATO.Harness.Common.Interfaces;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Core.DataStructures;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library.Interfaces;
 using QUADATO.Harness.Core.Props;
@@ -203,6 +202,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         RotationAroundCenter RotationAroundCenter { set; }
         ScaleAroundCenter ScaleAroundCenter { set; }
         Vector3 _rotation { get; set; }
+        Point3 Origin { get; }
     }
 
     public interface IRenumerable
@@ -344,6 +344,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
 
         bool UseForBoundingBox { get; }
 
+        MathLib.Geometries.Box BoundingBoxLocal { get; }
+
         bool RaiseEventOnDataModified { get; set; }
     }
 
@@ -384,6 +386,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
 
         ///<summary> Set by <see cref="IRenderable.RotateEnabled"/>. </summary>
         Rotate = 0x000000002,
+
+        ///<summary> Older name of <see cref="Rotate"/>. </summary>
+        ROTATION = Rotate,
 
         ///<summary> Set by <see cref="IRenderable.ScaleEnabled"/>. </summary>
         Scale = 0x00000004,

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using QUADATO.Harness.Graphics.Common;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Common.Persistence;

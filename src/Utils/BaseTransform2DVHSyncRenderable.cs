@@ -9,22 +9,16 @@ using QUADATO.Harness.Common.Uvp;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Core.Data;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Core.Utils;
 
-using QUADATO.Harness.Graphics.Default;
-using QUADATO.Harness.Graphics.DxfDwg.Types;
-using QUADATO.Harness.Graphics.DxfDwg.Types.Dxf;
-using QUADATO.Harness.Graphics.Manip;
 using QUADATO.Harness.Graphics.NonInclude;
 using QUADATO.Harness.Graphics.Renderables.Common;
 
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Attributes;
 using QUADATO.Harness.MathLib.Extensions;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Lists;

@@ -7,7 +7,6 @@ using QUADATO.Harness.Common.Interfaces;
 using QUADATO.Harness.Common.IoC;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Graphics.Geometrics;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Annotations;
 using QUADATO.Harness.Graphics.Interfaces;
 using QUADATO.Harness.Graphics.Serializers;
 using QUADATO.Harness.Graphics.Textures;

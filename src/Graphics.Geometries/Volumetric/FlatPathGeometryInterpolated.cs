@@ -10,7 +10,6 @@ using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
 using Vector3 = QUADATO.Harness.MathLib.Vector3;
 using Vector3Pair = QUADATO.Harness.MathLib.Vector3Pair;
-using QUADATO.Harness.MathLib.Filters;
 using QUADATO.Harness.MathLib.Interpolation;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric

@@ -65,7 +65,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
         public RectangularGridGeometry(float width, float height, int horizontalCount, int verticalCount, int lineWeight)
             : base(lineWeight)
         {
-            var unit = Settings.Settings.GetUnits().Length;
+            var unit = Core.Settings.Settings.GetUnits().Length;
             _sizeW = new ValueHolderLight(width, unit);
             _sizeH = new ValueHolderLight(height, unit);
             _countVert = verticalCount;
@@ -176,7 +176,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 
         public RadialGridGeometry(float circleDistance, int wedgeCount, int circleCount, int lineWeight) : base(lineWeight)
         {
-            var unit = Settings.Settings.GetUnits().Length;
+            var unit = Core.Settings.Settings.GetUnits().Length;
             _circDist = new ValueHolderLight(circleDistance, unit);
             _wedgeCount = wedgeCount;
             _circleCount = circleCount;

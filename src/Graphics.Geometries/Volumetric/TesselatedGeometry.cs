@@ -1,7 +1,4 @@
-using QUADATO.Harness.Graphics.Geometrics.Drawing;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
-using QUADATO.Harness.Graphics.Geometrics.Tesselator;
-using QUADATO.Harness.Input.Structures;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.MathLib;
 

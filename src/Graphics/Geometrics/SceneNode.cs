@@ -20,8 +20,8 @@ using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.MetaGeometries;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Lib3D.R3DNonOrientedControlPointLib;
-using QUADATO.Harness.Graphics.Renderables.Lib3D.R3DPolycylinderBendChecking;
+using static QUADATO.Harness.Graphics.Renderables.Lib3D.R3DNonOrientedControlPointLib;
+using static QUADATO.Harness.Graphics.Renderables.Lib3D.R3DPolycylinderBendChecking;
 using QUADATO.Harness.Graphics.Serializers;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.Core.Interfaces;
@@ -30,7 +30,6 @@ using QUADATO.Harness.Core.Utils;
 using QUADATO.Harness.Graphics.Interfaces;
 using QUADATO.Harness.Input;
 using QUADATO.Harness.Core.Serialization.Interfaces;
-using QUADATO.Harness.Graphics.Wires;
 
 
 
@@ -511,7 +510,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 
 		public bool HasFlag(SceneNodeFlags f)
 		{
-			return Utils.Utils.TestFlag((int)_flags, (int)f);
+			return Core.Utils.Utils.TestFlag((int)_flags, (int)f);
 		}
 
 		public bool IsBreakingSerialization
@@ -1292,7 +1291,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 		{
 			var contextSN = LoadingContext.NodeCache;
 			var contextGeom = LoadingContext.GeometryCache;
-			var cc = Utils.Utils.MemoryClone(this, SerializeFormat.FlexMemory);
+			var cc = Core.Utils.Utils.MemoryClone(this, SerializeFormat.FlexMemory);
 			cc._loader = _loader;
 			foreach (var source in cc.AllSubNodesWithThis())
 			{

@@ -2,7 +2,6 @@ using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Events;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.DataStructures;
 using QUADATO.Harness.Core.Events;
 using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Interfaces;

@@ -1,6 +1,6 @@
 using System;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.MathLib.Plugins;
+using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
 using QUADATO.Harness.MathLib.DataHolders;
 using QUADATO.Harness.MathLib.Utils;

@@ -1,7 +1,6 @@
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Settings;
-using QUADATO.Harness.Graphics.Manipulators;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;
@@ -65,7 +64,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
             base.Create();
 
             GraphicsLibrary.Instance.SetLineWidth(_Width);
-            GraphicsLibrary.Instance.SetLinePattern(_Pattern, QUADATO.Harness.Core.LCap.Flat, QUADATO.Harness.Core.LCap.Flat);
+            GraphicsLibrary.Instance.SetLinePattern(_Pattern, LCap.Flat, LCap.Flat);
 
             CreateGraphics();
             Construction.Init(Matrix4.FromTranslation(_center));

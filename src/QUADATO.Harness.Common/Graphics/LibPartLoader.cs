@@ -1,7 +1,6 @@
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Core.Diag;
 using QUADATO.Harness.Core.Enums;
 using QUADATO.Harness.Core.Extensions;
 using QUADATO.Harness.Core.Interfaces;

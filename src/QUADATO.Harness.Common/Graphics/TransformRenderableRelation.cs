@@ -1,6 +1,5 @@
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Diag;
 using QUADATO.Harness.Core.Relations;
 using QUADATO.Harness.Graphics.Renderables.Common;
 

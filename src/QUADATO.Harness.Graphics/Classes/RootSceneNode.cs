@@ -1,8 +1,6 @@
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Interfaces;
-using QUADATO.Harness.Common.Utility;
 using QUADATO.Harness.Core.Collections;
-using QUADATO.Harness.Core.Graphics;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Graphics.LoadContext;
 

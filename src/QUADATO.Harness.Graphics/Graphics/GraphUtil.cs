@@ -1,6 +1,4 @@
-using QUADATO.Harness.Input.Interfaces;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.MathCore;
 using QUADATO.Harness.MathLib.Styling;
 using System;
 using System.Collections.Generic;

@@ -8,8 +8,6 @@ using QUADATO.Harness.Common;
 using QUADATO.Harness.IO;
 using QUADATO.Harness.Graphics.Selection;
 using QUADATO.Harness.Core.Graphicals;
-using QUADATO.Harness.Core.EventArguments;
-using QUADATO.Harness.Graphics.Constructional;
 using QUADATO.Harness.MathLib.Lists;
 
 namespace QUADATO.Harness.Graphics.GraphicsControls

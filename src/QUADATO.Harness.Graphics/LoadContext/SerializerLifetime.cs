@@ -5,6 +5,7 @@ namespace QUADATO.Harness.Graphics.LoadContext
         None,
         NextUpdate,
         Control,
-        Custom
+        Custom,
+        OnRequest
     }
 }

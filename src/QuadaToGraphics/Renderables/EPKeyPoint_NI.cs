@@ -58,9 +58,9 @@ namespace QUADATO.Harness.Graphics.NonInclude
         protected override void Create()
         {
             base.Create();
-            GraphicsControls.GraphicsLibrary.Instance.InsertMarker(this._Center);
-            GraphicsControls.GraphicsLibrary.Instance.SetMarkerSize(this.ToManScaleRatio(Settings.Common.KeyPointRadius));
-            GraphicsControls.GraphicsLibrary.Instance.SetMarkerSymbol(MSymbol.block);
+            GraphicsLibrary.Instance.InsertMarker(this._Center);
+            GraphicsLibrary.Instance.SetMarkerSize(this.ToManScaleRatio(Settings.Common.KeyPointRadius));
+            GraphicsLibrary.Instance.SetMarkerSymbol(MSymbol.block);
         }
 
         protected override float ToManScaleRatio(CommonSettings.ManipSize manSize) => 

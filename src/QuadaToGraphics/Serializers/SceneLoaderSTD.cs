@@ -7,7 +7,7 @@ namespace QUADATO.Harness.Graphics.Serializers
     using QUADATO.Harness.Graphics.GraphicsControls;
     using QUADATO.Harness.Graphics.LoadContext;
     using QUADATO.Harness.Graphics.Renderables.Common;
-    using QUADATO.Harness.Graphics.Serializers.STD;
+    using QUADATO.Harness.Graphics.Geometrics;
     using System.Collections.Generic;
     using System.Linq;
 

@@ -7,17 +7,13 @@ using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Appearance;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Graphics.Common;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Props;
-using QUADATO.Harness.Core.Entity;
-using QUADATO.Harness.Core.Extension.Interfaces;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Entity;
 using QUADATO.Harness.Graphics.Renderables.Nailboard.Pattern;
 using AppearancePattern = QUADATO.Harness.Core.Appearance.Pattern;
 

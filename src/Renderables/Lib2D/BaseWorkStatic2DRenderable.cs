@@ -1,7 +1,5 @@
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Graphics.Manipulators;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Interaction;
 using QUADATO.Harness.Graphics.Renderables.Nailboard;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Lists;
@@ -9,7 +7,6 @@ using QUADATO.Harness.MathLib.Styling;
 using System;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.MathLib.Figures;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 {

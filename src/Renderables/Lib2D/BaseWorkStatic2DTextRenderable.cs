@@ -8,7 +8,6 @@ using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;
 using System;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.MathLib.Figures;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using QUADATO.Harness.Common;
-using QUADATO.Harness.Common.Factories;
 using QUADATO.Harness.Common.LrsSystem;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
@@ -10,7 +9,6 @@ using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Factories;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;

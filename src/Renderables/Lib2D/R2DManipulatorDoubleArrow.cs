@@ -3,7 +3,6 @@ using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Interfaces;
 using QUADATO.Harness.Graphics.NonInclude;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D

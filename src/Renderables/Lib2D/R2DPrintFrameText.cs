@@ -1,7 +1,6 @@
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Factories;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;
 
@@ -10,7 +9,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
     [SerializedClass("r2dpagenumber")]
     public class R2DPrintFrameText : R2DText
     {
-        protected Point2 _lastPos = Point2.Invalid;
+        protected Point2 _lastPos = MathLib.Point2.Invalid;
         public R2DPrintFrameText()
         {
 
@@ -52,7 +51,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
         public void ResetLastPosition()
         {
-            _lastPos = Point2.Invalid;
+            _lastPos = MathLib.Point2.Invalid;
         }
 
         public void UpdateLastPosition(Point2 position)

@@ -5,7 +5,6 @@ using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib.Lists;
-using QUADATO.Harness.MathLib.Transforming;
 
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 {

@@ -630,6 +630,17 @@ namespace QUADATO.Harness.Graphics
         }
 
         /// <summary>
+        /// Inserts a whole ellipse (start 0, end 1), see <see cref="InsertEllipticalArc(Point3, Point3, Point3, float, float)"/>.
+        /// </summary>
+        /// <param name="c">The center point of ellipse.</param>
+        /// <param name="major">A point which lies on the major axis.</param>
+        /// <param name="minor">A point which lies on the minor axis.</param>
+        public void InsertEllipticalArc(Point3 c, Point3 major, Point3 minor)
+        {
+            this.InsertEllipticalArc(c, major, minor, 0f, 1f);
+        }
+
+        /// <summary>
         /// Inserts an elliptical arc from already validated parameters.
         /// </summary>
         /// <param name="c">The center point of ellipse.</param>
@@ -1091,6 +1102,16 @@ namespace QUADATO.Harness.Graphics
         }
 
         /// <summary>
+        /// Sets a zoomable and transformable font for subsequent text drawings.
+        /// </summary>
+        /// <param name="font">Font to use.</param>
+        /// <param name="spacing">The text spacing.</param>
+        public void SetFont(FlexFont font, FlexSpacing spacing)
+        {
+            this.SetFont(font, spacing, true, true);
+        }
+
+        /// <summary>
         /// Inserts a texture from a given image.
         /// </summary>
         /// <param name="imageName">The sought image name.</param>
@@ -1330,6 +1351,15 @@ namespace QUADATO.Harness.Graphics
         /// <param name="startCap">Cap at the start of the line.</param>
         /// <param name="endCap">Cap at the end of the line.</param>
         public abstract void SetLinePattern(LPattern pattern, LCap startCap, LCap endCap);
+
+        /// <summary>
+        /// Sets line pattern for all subsequent line drawings, without caps.
+        /// </summary>
+        /// <param name="pattern">Line pattern.</param>
+        public void SetLinePattern(LPattern pattern)
+        {
+            this.SetLinePattern(pattern, LCap.None, LCap.None);
+        }
 
         /// <summary>
         /// Sets edge width for all subsequent triangle drawings.

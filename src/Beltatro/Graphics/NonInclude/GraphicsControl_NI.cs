@@ -4,25 +4,18 @@ namespace QUADATO.Harness.Graphics.NonInclude
     using QUADATO.Harness.Common.Events;
     using QUADATO.Harness.Common.Interfaces;
     using QUADATO.Harness.Core;
-    using QUADATO.Harness.Core.DataStructures;
     using QUADATO.Harness.Core.Events;
     using QUADATO.Harness.Core.Graphicals;
     using QUADATO.Harness.Core.Interfaces;
-    using QUADATO.Harness.Core.Properties;
     using QUADATO.Harness.Core.Settings;
     using QUADATO.Harness.Core.UIFactory;
     using QUADATO.Harness.Core.Utils;
-    using QUADATO.Harness.Graphics.Controls;
     using QUADATO.Harness.Graphics.GraphicsControls;
-    using QUADATO.Harness.Graphics.Help;
     using QUADATO.Harness.Graphics.Operators;
     using QUADATO.Harness.Graphics.Renderables.Common;
     using QUADATO.Harness.Graphics.Renderables.Lib2D;
     using QUADATO.Harness.Graphics.Renderables.Lib3D;
-    using QUADATO.Harness.Graphics.Renderables.Markers;
-    using QUADATO.Harness.Graphics.Renderables.RenderableTreeViewer;
     using QUADATO.Harness.Graphics.Selection;
-    using QUADATO.Harness.Graphics.Services;
     using QUADATO.Harness.Input;
     using QUADATO.Harness.MathLib;
     using QUADATO.Harness.MathLib.Geometries;
@@ -71,7 +64,7 @@ namespace QUADATO.Harness.Graphics.NonInclude
 
         public GraphicsControl_NI()
         {
-            this.__designer = Utils.IsInDesigner();
+            this.__designer = Core.Utils.Utils.IsInDesigner();
             if (this.__designer)
             {
                 return;

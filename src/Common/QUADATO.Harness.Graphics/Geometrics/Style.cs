@@ -6,13 +6,11 @@ using System.Drawing.Imaging;
 using System.Linq;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Interfaces;
-using QUADATO.Harness.Common.Logging;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core.Appearance;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Core.Utils;
-using QUADATO.Harness.Graphics.Extensions;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.Serializers;
 using QUADATO.Harness.Graphics.Textures;
@@ -357,6 +355,12 @@ namespace QUADATO.Harness.Graphics.Geometrics
         public Style CopyStyle(bool preserveID)
         {
             return CopyStyle(preserveID, this.Content);
+        }
+
+        /// <summary>Copy with a new ID of the given part of the style.</summary>
+        public Style CopyStyle(StyleContent content)
+        {
+            return CopyStyle(false, content);
         }
 
         public Style CopyStyle(bool preserveID, StyleContent coppiedContent)

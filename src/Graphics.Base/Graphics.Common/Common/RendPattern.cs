@@ -1,6 +1,5 @@
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib.Styling;
-using QUADATO.Harness.Graphics.Renderables.Graph;
 
 namespace QUADATO.Harness.Graphics.Renderables.Common
 {

@@ -11,7 +11,6 @@ using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.MathLib.Interpolation.Flat;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Compatibility.Before_HpD_23;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries
 {

@@ -10,7 +10,6 @@ using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Geometries.Volumetric;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
 
@@ -78,7 +77,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_line;
 
-        protected override IEnumerable<Geometry> CreateGeometries()
+        protected override IEnumerable<Geometry1> CreateGeometries()
         {
             if (_geometry == null)
                 _geometry = new Line3DGeometry(Point3.Zero, Point3.Zero);

@@ -5,7 +5,6 @@ using System.Linq;
 
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Persistence.Interfaces;
 using QUADATO.Harness.Common.Uvp;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Attributes;
@@ -16,8 +15,6 @@ using QUADATO.Harness.Core.Serialization;
 using QUADATO.Harness.Core.Serialization.Interfaces;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Renderers;
-using QUADATO.Harness.Graphics.Renderables.Overlay;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
@@ -30,7 +27,6 @@ using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Graphics.Operators;
-using QUADATO.Harness.Graphics.Renderables.Common.Renderers;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D {

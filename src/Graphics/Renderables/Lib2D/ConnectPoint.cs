@@ -15,7 +15,6 @@ using System.ComponentModel;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Settings;
-using QUADATO.Harness.Graphics.Renderables.Common.Renderers;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D {
     /// <summary>

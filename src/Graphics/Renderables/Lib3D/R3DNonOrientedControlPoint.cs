@@ -1,5 +1,4 @@
 using System;
-using QUADATO.Harness.Core.Scene;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;

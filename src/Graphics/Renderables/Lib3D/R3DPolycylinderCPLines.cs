@@ -1,22 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QUADATO.Harness.Common.Attributes;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Serialization;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Flat;
-using QUADATO.Harness.Graphics.Geometrics.States;
-using QUADATO.Harness.Graphics.Geometrics.Support;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Attributes;
 using QUADATO.Harness.MathLib.Extensions;
 using QUADATO.Harness.MathLib.Lists;
-using QUADATO.Harness.MathLib.Projection;
 using QUADATO.Harness.MathLib.Styling;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D

@@ -6,8 +6,6 @@ using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Common.Extensions;
-using QUADATO.Harness.Common.MessageCode;
-using QUADATO.Harness.Common.MessageCode.DefaultCodes;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;

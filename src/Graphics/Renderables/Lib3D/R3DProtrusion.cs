@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Serialization;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
-using QUADATO.Harness.Graphics.Geometrics.Support;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Attributes;
 using QUADATO.Harness.MathLib.Lists;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D
@@ -95,7 +92,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
 		#region Editable properties
 
-		[Editable(Name = "pgnHeight", Description = "pgdHeight", Category = "pgcAdvanced", UnitClass = Common.UNIT_CLASS.LENGTH)]
+		[Editable(Name = "pgnHeight", Description = "pgdHeight", Category = "pgcAdvanced", UnitClass = QUADATO.Harness.Common.UNIT_CLASS.LENGTH)]
 		public ValueHolder Height_VH { get => (ValueHolder)_geometry.Height_V; set { _geometry.Height_V = value; } }
 
 		#endregion

@@ -4,9 +4,8 @@ using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Core.Settings;
-using QUADATO.Harness.Graphics.Common;
+using QUADATO.Harness.Graphics.NonInclude;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Paths;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Lists;
@@ -15,7 +14,7 @@ using QUADATO.Harness.MathLib.Utils;
 using System;
 using System.Collections.Generic;
 
-namespace QUADATO.Harness.Graphics.NonInclude {
+namespace QUADATO.Harness.Graphics.Renderables.Lib2D {
     [Serializable]
     public abstract class ImportedVectorSubSymbol : BaseTransformRenderable_NI,
         ILineGraphTypeRenderable, IImportedVectorSubSymbol2D, IImportedVectorSubSymbol {

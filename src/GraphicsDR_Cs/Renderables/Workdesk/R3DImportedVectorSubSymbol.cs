@@ -103,7 +103,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
 
         public float Width { get; set; }
 
-        public Props.ValueHolder Width_VH { get; set; }
+        public Core.Props.ValueHolder Width_VH { get; set; }
 
         public LPattern Pattern { get; set; }
 

@@ -1,11 +1,9 @@
 using System.Linq;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Compatibility.Before_HpD_23;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.DataHolders;
 using QUADATO.Harness.MathLib.Interpolation.Flat;
 using QUADATO.Harness.MathLib.Interpolation.Sweep;
-using QUADATO.Harness.MathLib.SoundInterpolation;
 using QUADATO.Harness.MathLib.Utils;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries

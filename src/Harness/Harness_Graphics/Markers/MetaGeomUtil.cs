@@ -5,7 +5,6 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
     using MathLib;
     using MathLib.Extensions;
     using MathLib.Utils;
-    using Utils;
 
     public static class MetaGeomUtil
     {

@@ -2,7 +2,6 @@ using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Graphics.Renderables.CableDrawing.Interfaces;
 using QUADATO.Harness.Graphics.Renderables.CableDrawing.UtilityClasses;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.DataServices;
 using QUADATO.Harness.Graphics.Serializers;
 using QUADATO.Harness.IO;
 using QUADATO.Harness.MathLib;

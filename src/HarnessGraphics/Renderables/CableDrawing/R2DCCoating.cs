@@ -1,6 +1,5 @@
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.DataServices;
 using QUADATO.Harness.Graphics.Serializers;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;

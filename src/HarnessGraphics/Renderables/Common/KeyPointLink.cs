@@ -50,7 +50,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             if (renLink == null) // no catalog part, find the instance
             {
                 if (!Guid.TryParse(_linkId, out var tmp)) return null;
-                var node = context.NodeCache.Find(tmp) as SceneNode;
+                var node = context.NodeCache.Find(tmp, null) as SceneNode;
                 if (node != null) renLink = node.Renderable;
             }
 

@@ -1,8 +1,5 @@
-using QUADATO.Harness.Common.LayerSystem;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Undo;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Core.CoreTable;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;

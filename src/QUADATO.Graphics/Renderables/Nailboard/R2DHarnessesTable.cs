@@ -1,9 +1,6 @@
 using System;
-using QUADATO.Harness.Common.LayerSystem;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Undo;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Core.CoreTable;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;

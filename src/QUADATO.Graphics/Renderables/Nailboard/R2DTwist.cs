@@ -3,22 +3,17 @@ using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Appearance;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Interfaces;
-using QUADATO.Harness.Core.Routing;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;
-using QUADATO.Harness.Graphics.Renderables.Nailboard.Interfaces;
 using QUADATO.Harness.Input;
-using QUADATO.Harness.Input.DataStructures;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.GeoLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Styling;
 using System;
 using System.Collections.Generic;
 using QUADATO.Harness.Common;
-using QUADATO.Harness.Graphics.PointLocations;
 
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 {
@@ -34,7 +29,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 
         #region Constructors
         public R2DTwist(){}
-        public R2DTwist(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, Pattern fillPattern, bool register) 
+        public R2DTwist(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, Core.Appearance.Pattern fillPattern, bool register) 
             : base(segmentInfos, segHatchCfg, fillPattern, register){}
 
         public R2DTwist(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, 

@@ -4,14 +4,11 @@ using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Attributes;
-using QUADATO.Harness.Core.Chars;
-using QUADATO.Harness.Core.Common.StandardFormat;
 using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Input.Actions;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;
 using QUADATO.Harness.MathLib.Lists;
@@ -180,7 +177,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D {
                 }
                 var sc = GraphicsLibrary.Instance;
                 sc.SetLineWidth(_Width);
-                sc.SetLinePattern(_Pattern, LCap.FLAT, LCap.FLAT);
+                sc.SetLinePattern(_Pattern, MathLib.Styling.LCap.FLAT, MathLib.Styling.LCap.FLAT);
                 sc.InsertMarker(_center);
                 sc.SetMarkerSize(LibrarySettings.Instance.ConnectPointSize);
                 sc.SetMarkerSymbol(MSymbol.CROSS);

@@ -5,7 +5,6 @@ using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
-using QUADATO.Harness.Core.Scene;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Renderables.Common;
@@ -15,7 +14,6 @@ using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Graphics.Renderables.Common.Visuals;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 {

@@ -1,5 +1,4 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Versioning;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.MathLib;

@@ -1,5 +1,4 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Core.CoreTable;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using System;
 

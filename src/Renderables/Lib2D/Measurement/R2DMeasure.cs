@@ -2,17 +2,10 @@ using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Enums;
 using QUADATO.Harness.MathLib.Lists;
-using QUADATO.Harness.MathLib.Misc;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Lib2D.Manipulation;
-using QUADATO.Harness.Graphics.Renderables.Misc;
-using QUADATO.Harness.Graphics.Renderables.Text;
-using QUADATO.Harness.Graphics.Rendering;
-using QUADATO.Harness.Input.Input.Input2D;
 using System;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D

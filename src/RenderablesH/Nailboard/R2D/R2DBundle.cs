@@ -9,7 +9,6 @@ using QUADATO.Harness.MathLib.Styling;
 using System;
 using System.Collections.Generic;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.MathLib.Figures;
 
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 {
@@ -26,12 +25,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
         {
         }
 
-        public R2DBundle(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, Pattern fillPattern, bool register)
+        public R2DBundle(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, Core.Appearance.Pattern fillPattern, bool register)
             : base(segmentInfos, segHatchCfg, fillPattern, register)
         {
         }
 
-        public R2DBundle(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, Pattern fillPattern, float width, LPattern pattern, FlexColor color, bool register)
+        public R2DBundle(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, Core.Appearance.Pattern fillPattern, float width, LPattern pattern, FlexColor color, bool register)
             : base(segmentInfos, segHatchCfg, null, width, pattern, color, register)
         {
         }

@@ -11,7 +11,6 @@ using QUADATO.Harness.MathLib.Styling;
 using System;
 using System.Collections.Generic;
 using QUADATO.Harness.MathLib.Lists;
-using QUADATO.Harness.MathLib.Figures;
 
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 {

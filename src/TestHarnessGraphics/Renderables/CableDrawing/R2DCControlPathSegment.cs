@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QUADATO.Harness.Common.Buffering;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.VisualDataLib;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Graphics.Renderables.CableDrawing.UtilityClasses;
 using QUADATO.Harness.Graphics.Renderables.Common;

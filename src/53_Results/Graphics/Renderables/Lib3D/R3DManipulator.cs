@@ -1,9 +1,6 @@
-using QUADATO.Harness.Core.Logging;
 using QUADATO.Harness.Core.Utils;
 using QUADATO.Harness.Graphics.Geometrics;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Algorithms;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Flat;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Solid;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;

@@ -9,8 +9,6 @@ using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Utils;
-using QUADATO.Harness.Core.WorkingContext;
-using QUADATO.Harness.Core.WorkingContext.Plane;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Input;
 using QUADATO.Harness.MathLib;
@@ -19,7 +17,6 @@ using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.Core.Props.Collections;
-using QUADATO.Harness.Core.Resources.Windows;
 
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D

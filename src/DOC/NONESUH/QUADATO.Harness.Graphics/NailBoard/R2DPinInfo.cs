@@ -1,6 +1,7 @@
 using System;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
+using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 

@@ -8,7 +8,6 @@ using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
-using QUADATO.Harness.Core.DataStructures;
 namespace QUADATO.Harness.Graphics.GraphicsControls
 {
     public class EmptyGraphicsControl : GraphicsControl_New

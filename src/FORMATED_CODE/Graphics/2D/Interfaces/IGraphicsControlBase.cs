@@ -13,7 +13,6 @@ using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.Geometrics;
 using System.Runtime.InteropServices;
-using QUADATO.Harness.Core.DataStructures;
 
 namespace QUADATO.Harness.Graphics.GraphicsControls
 {

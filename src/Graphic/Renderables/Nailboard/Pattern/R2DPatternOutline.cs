@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QUADATO.Harness.Core.Props;
-using QUADATO.Harness.MathLib.Intersects;
 using QUADATO.Harness.Input;
 
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard.Pattern

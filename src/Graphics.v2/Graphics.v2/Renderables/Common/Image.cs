@@ -2,7 +2,6 @@ using System;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Graphics.NonInclude;
-using QUADATO.Harness.Graphics.Renderables.Base;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
 using QUADATO.Harness.MathLib;
 

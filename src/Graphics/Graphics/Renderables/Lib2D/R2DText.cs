@@ -3,21 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 
 using QUADATO.Harness.Common;
-using QUADATO.Harness.Common.Attributes;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Transaction;
 using QUADATO.Harness.Common.Uvp;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Attributes;
-using QUADATO.Harness.Core.Notifications;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Core.Settings;
-using QUADATO.Harness.Core.UnitConverters;
-using QUADATO.Harness.Graphics.Renderables.Attributes;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D.Support;
-using QUADATO.Harness.Graphics.Rendering;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Lists;
@@ -458,7 +452,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _alignmentUI = FlexAlignment.Default;
             _trot = rotation;
             _TextPosition_U = new BaseTransform2DVHSyncRenderable.Unit2List();
-            _TextRot_U = Settings.GetUnits().Angle;
+            _TextRot_U = (UNIT)Settings.GetUnits().Angle;
 
             _ContentType = GRAPH_TYPE.TEXT;
 
@@ -489,7 +483,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _alignmentUI = FlexAlignment.Default;
             _trot = rotation;
             _TextPosition_U = new BaseTransform2DVHSyncRenderable.Unit2List();
-            _TextRot_U = Settings.GetUnits().Angle;
+            _TextRot_U = (UNIT)Settings.GetUnits().Angle;
 
             _ContentType = GRAPH_TYPE.TEXT;
 

@@ -1,7 +1,5 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Persistence.Xml;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Common.Control;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using QUADATO.Harness.Common.Collections;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Appearance;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Core.Common.Graphics;
-using QUADATO.Harness.Core.Common.Symbol;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Nailboard.Pattern;

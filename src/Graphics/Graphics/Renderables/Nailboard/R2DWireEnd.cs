@@ -3,7 +3,7 @@ using System.Linq;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Nailboard;
+using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;

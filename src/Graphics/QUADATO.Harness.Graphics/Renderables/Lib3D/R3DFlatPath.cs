@@ -20,7 +20,6 @@ using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
 using Point3 = QUADATO.Harness.MathLib.Point3;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Navigational;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D {
 

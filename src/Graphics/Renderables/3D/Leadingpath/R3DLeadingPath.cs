@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using QUADATO.Harness.Common;
-using QUADATO.Harness.Common.DataStructures;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
@@ -16,7 +15,6 @@ using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;
-using QUADATO.Harness.MathLib.Geometries.Volumetric;
 using QUADATO.Harness.MathLib.Interpolation;
 using QUADATO.Harness.MathLib.Utils;
 

@@ -1,4 +1,4 @@
-namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
+namespace QUADATO.Harness.Graphics.Geometrics
 {
 	/// <summary>
 	/// Defines basic geometry type.

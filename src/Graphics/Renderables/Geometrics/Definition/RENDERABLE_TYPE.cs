@@ -600,6 +600,10 @@ namespace QUADATO.Harness.Graphics.Geometrics
 		/// <summary>
 		/// The 2D partaccessorytable.
 		/// </summary>
-		r2_partaccessorytable
+		r2_partaccessorytable,
+		/// <summary>
+		/// The plain base renderable (a node without a renderable type of its own).
+		/// </summary>
+		BaseRenderable = None
 	}
 }

@@ -6,7 +6,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 	using QUADATO.Harness.Graphics.Geometrics;
 	using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 	using QUADATO.Harness.MathLib;
-	using QUADATO.Harness.MathLib.OpenGL;
 	using QUADATO.Harness.MathLib.Utils;
 	using System;
 

@@ -3,9 +3,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
     using System.Drawing;
     using System.Linq;
     using Common;
+    using QUADATO.Harness.Common;
     using Core;
-    using Core.Density;
-    using Core.Grip;
     using Core.Serialization;
     using Core.Serialization.Interfaces;
     using MathLib;
@@ -13,8 +12,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
     using MathLib.Styling;
     using MathLib.Utils;
     using Core.Attributes;
-    using Common.Persistence;
-    using Common.Uvp;
+    using QUADATO.Harness.Common.Persistence;
+    using QUADATO.Harness.Common.Uvp;
     using Core.Props;
     using Core.Props.Collections;
     using Core.Settings;
@@ -408,12 +407,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _frameType = default(AnnotationFrameType);
             _endType = AnnotationEndType.None;
             _endSize = 0.002f;
-            _endSize_U = (UNIT)Settings.Settings.GetUnits().GetDefaultUnit(UNIT_CLASS.LENGTH);
+            _endSize_U = (UNIT)Core.Settings.Settings.GetUnits().GetDefaultUnit(UNIT_CLASS.LENGTH);
             _MarkPosition_U = new Unit2List();
 
             _TextPosition_U = new Unit2List();
 
-            _TextRot_U = (UNIT)Settings.Settings.GetUnits().Angle;
+            _TextRot_U = (UNIT)Core.Settings.Settings.GetUnits().Angle;
             _ContentType = GRAPH_TYPE.LINE | GRAPH_TYPE.FACE | GRAPH_TYPE.TEXT;
             _lineSpacingUI = FlexSpacing.Default;
         }
@@ -449,9 +448,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
             _TextPosition_U = new Unit2List();
 
-            _TextRot_U = (UNIT)Settings.Settings.GetUnits().Angle;
+            _TextRot_U = (UNIT)Core.Settings.Settings.GetUnits().Angle;
             _endSize = 0.002f;
-            _endSize_U = (UNIT)Settings.Settings.GetUnits().Length;
+            _endSize_U = (UNIT)Core.Settings.Settings.GetUnits().Length;
             _ContentType = GRAPH_TYPE.LINE | GRAPH_TYPE.FACE | GRAPH_TYPE.TEXT;
             _lineSpacingUI = FlexSpacing.Default;
             _longestString = longestString;
@@ -731,7 +730,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             FrameVisible = true;
             EndType = StudioSettings.Instance.BomAnEndType;
             EndSize = 0.002f;
-            EndSizeU = (UNIT)Settings.Settings.GetUnits().GetDefaultUnit(UNIT_CLASS.LENGTH);
+            EndSizeU = (UNIT)Core.Settings.Settings.GetUnits().GetDefaultUnit(UNIT_CLASS.LENGTH);
         }
 
         public AnnotationConfiguration(AnnotationFrameType frameType, bool frameVisible, AnnotationEndType endType, float endSize, UNIT endSizeU)

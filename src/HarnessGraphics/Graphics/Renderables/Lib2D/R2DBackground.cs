@@ -2,15 +2,13 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 {
     using Common;
     using Core;
-    using Core.DataStructures;
-    using Core.Grip;
     using Core.Serialization;
     using Core.Serialization.Interfaces;
     using MathLib;
     using MathLib.Lists;
     using MathLib.Styling;
     using Core.Attributes;
-    using Common.Persistence;
+    using QUADATO.Harness.Common.Persistence;
 
     [SerializedClass("r2_background")]
     [System.Serializable]

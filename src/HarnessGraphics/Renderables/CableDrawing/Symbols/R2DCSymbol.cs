@@ -165,7 +165,7 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing.Symbols
                 otherPoints.AddRange( ent.CreateKeyPoints().Select( pt => ent.Parent.Transform.Matrix * pt ) );
             }
 
-            _KeyPoints = new Point3List( FindExtremeKeyPoints( otherPoints ) );
+            _KeyPoints = new Point3List( BaseTransform2DVHSyncRenderable.FindExtremeKeyPoints( otherPoints ) );
             _KeyPoints.AddRange( groupPoints );
         }
 

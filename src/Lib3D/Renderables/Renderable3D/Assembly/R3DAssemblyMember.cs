@@ -5,7 +5,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
     using QUADATO.Harness.Common.Persistence;
     using QUADATO.Harness.Core.Attributes;
     using QUADATO.Harness.Core.Library;
-    using QUADATO.Harness.Core.Props.Attributes;
     using QUADATO.Harness.Core.Props.Collections;
     using QUADATO.Harness.Graphics.Geometrics;
     using QUADATO.Harness.Graphics.GraphicsControls;

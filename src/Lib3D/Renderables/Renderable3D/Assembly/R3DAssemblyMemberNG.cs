@@ -9,7 +9,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
     using QUADATO.Harness.Core.Attributes;
     using QUADATO.Harness.Core.Library;
     using QUADATO.Harness.Core.Props;
-    using QUADATO.Harness.Core.Props.Attributes;
     using QUADATO.Harness.Core.Props.Collections;
     using QUADATO.Harness.Core.Settings;
     using QUADATO.Harness.Graphics.Geometrics;

@@ -5,11 +5,9 @@ using System.Windows.Forms;
 
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Collections;
 using QUADATO.Harness.IO;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Props;
-using QUADATO.Harness.Core.Props.Attributes;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Input;
@@ -20,7 +18,6 @@ using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Lists.Boundaries;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
-using QUADATO.Harness.Graphics.Converter.RenderPrimitive;
 
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 {

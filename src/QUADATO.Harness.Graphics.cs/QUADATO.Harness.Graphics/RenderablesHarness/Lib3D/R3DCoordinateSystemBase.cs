@@ -13,9 +13,6 @@ using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Input;
-using QUADATO.Harness.Input.Interfaces;
-using QUADATO.Harness.IO.Interfaces;
-using QUADATO.Harness.IO.Mappings;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;
 

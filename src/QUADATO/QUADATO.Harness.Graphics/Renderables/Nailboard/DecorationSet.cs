@@ -1,11 +1,8 @@
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.GeoLib;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Input.DataStructures;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Nailboard;
-using QUADATO.Harness.Graphics.Renderables.Nailboard.Extensions;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Common.Extensions;
 

@@ -4,16 +4,12 @@ using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Extensions;
-using QUADATO.Harness.Input.DataStructures;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
-using QUADATO.Harness.Graphics.Renderables.Nailboard.Extensions;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core.Appearance;
-using QUADATO.Harness.Graphics.ComponentLayout;
 using QUADATO.Harness.Graphics.Geometrics;
-using QUADATO.Harness.Input.Extensions;
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 {
     [SerializedClass("r2dncapacitor")]

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Core.CoreTable;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.Common.LayerSystem;
-using QUADATO.Harness.Common.Undo;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Extensions;

@@ -1,16 +1,10 @@
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.Core.Application;
-using QUADATO.Harness.Graphics.Core;
 using QUADATO.Harness.MathLib.Styling;
-using QUADATO.Harness.Graphics.Renderables.Core;
-using QUADATO.Harness.Graphics.Renderables.Graph;
 using QUADATO.Harness.Core.Enums;
 using QUADATO.Harness.Common.Interfaces;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core.Serialization;
 using QUADATO.Harness.Common;
-using QUADATO.Harness.Graphics.Dataflow.Enum;
-using QUADATO.Harness.Graphics.Serialization;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.Core.Serialization.Interfaces;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using QUADATO.Harness.Core.Application;
-using QUADATO.Harness.Graphics.Renderables.Graph;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.Common.Persistence;

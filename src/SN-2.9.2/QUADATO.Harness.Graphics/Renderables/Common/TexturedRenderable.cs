@@ -8,10 +8,7 @@ using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.Core.Enums;
-using QUADATO.Harness.Graphics.Renderables.Core;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Core;
-using QUADATO.Harness.Graphics.Dataflow.Enum;
 
 using QUADATO.Harness.Graphics.NonInclude;
 

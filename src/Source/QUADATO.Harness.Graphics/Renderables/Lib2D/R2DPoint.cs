@@ -1,23 +1,16 @@
 using System;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Tools;
-using QUADATO.Harness.Core.Extension;
-using QUADATO.Harness.Core.Extension.ExtensionXP;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Common.Uvp;
 using QUADATO.Harness.Core.Attributes;
-using QUADATO.Harness.Core.Controls.PropGrid;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
-using QUADATO.Harness.Core.Props.Grid;
-using QUADATO.Harness.Core.Localization;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Core.Renderables.Actions;
 using QUADATO.Harness.MathLib.Lists;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D

@@ -7,14 +7,11 @@ using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence.Serialization;
 using QUADATO.Harness.Core.Common;
-using QUADATO.Harness.Graphics.CoreServices;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.LoadContext;
-using QUADATO.Harness.Graphics.Services;
 using QUADATO.Harness.Graphics.Textures;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Mesh;
 
 namespace QUADATO.Harness.Graphics.Serializers
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.ErrorHandling;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Graph;
 using QUADATO.Harness.MathLib.Interpolation.Flat;

@@ -6,6 +6,7 @@ using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.LibEntities;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Graphics.Renderables.Common;
+using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;

@@ -1,17 +1,13 @@
 using System;
 
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Environment;
-using QUADATO.Harness.Core.Fields;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Graphics;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.IO;
 using QUADATO.Harness.Input;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
-using E_CT = QUADATO.Harness.Common.CT;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 {

@@ -1,5 +1,4 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Resources;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
 using System.Drawing;

@@ -1,6 +1,4 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Resources;
-using QUADATO.Harness.Common.Units;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.LibEntities;
@@ -10,11 +8,7 @@ using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Transparent;
-using QUADATO.Harness.Graphics.Geometrics.Style;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Enums;
-using QUADATO.Harness.Graphics.Tree;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;
 using QUADATO.Harness.MathLib.Styling;

@@ -1,12 +1,8 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Resources;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
-using QUADATO.Harness.Graphics.Geometrics.Style;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Enums;
-using QUADATO.Harness.Graphics.Tree;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;
 using QUADATO.Harness.MathLib.Styling;

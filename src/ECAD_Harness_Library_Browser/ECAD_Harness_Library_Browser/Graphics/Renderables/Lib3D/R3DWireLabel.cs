@@ -1,12 +1,7 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Resources;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Gui;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Transparent;
-using QUADATO.Harness.Graphics.Geometrics.Style;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Enums;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;
 using System;

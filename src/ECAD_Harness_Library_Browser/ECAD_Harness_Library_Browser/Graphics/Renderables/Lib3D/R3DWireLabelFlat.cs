@@ -1,7 +1,5 @@
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Common.Resources;
 using QUADATO.Harness.Graphics.Geometrics;
-using QUADATO.Harness.Graphics.Geometrics.Geometries.Gui;
 using System;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.Graphics.Renderables.Common;

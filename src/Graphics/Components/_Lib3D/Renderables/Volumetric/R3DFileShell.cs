@@ -6,6 +6,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
     using Harness.Common.Persistence;
     using MathLib.DataHolders;
     using QUADATO.Harness.Graphics.Renderables.Common;
+    using QUADATO.Harness.Graphics.Geometrics;
     using Core;
 
     /// <summary>

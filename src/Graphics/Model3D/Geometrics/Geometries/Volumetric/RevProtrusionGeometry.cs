@@ -5,7 +5,6 @@ using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core.Props;
-using QUADATO.Harness.Core.Units;
 using QUADATO.Harness.MathLib.Extensions;
 using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.Common.Extensions;

@@ -12,6 +12,7 @@ namespace QUADATO.Harness.Graphics
 		/// 3D-BREP.
 		/// </summary>
 		DEFAULT = 0x0,
+		NONE = 0x0,
 		/// <summary>
 		/// All wirelike 3D-wireframe geomatrics (e.g. cable path line, conductor line).
 		/// </summary>

@@ -14,6 +14,10 @@ namespace QUADATO.Harness.Graphics.Geometrics
 		/// </summary>
 		Unnamed = 0x1,
 		/// <summary>
+		/// The node text is shown even where texts are hidden.
+		/// </summary>
+		ForceShowText = 0x2,
+		/// <summary>
 		/// The node transfersion content in case of multiple transfer extensions in part.
 		/// </summary>
 		TransferSelection = 0x4,

@@ -17,7 +17,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         /// <param name="flip">Flip method</param>
         /// <param name="center">Flip center point</param>
         /// <param name="pts">Points to flip</param>
-        public static void FlipPoints (Core.FlipMethod flip, Point3 center, Point3[] pts)
+        public static void FlipPoints (FlipMethod flip, Point3 center, Point3[] pts)
         {
             if (!center.IsValid())
             {
@@ -36,13 +36,13 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         /// <param name="flip">Flip method</param>
         /// <param name="center">Flip center point</param>
         /// <param name="pt">Point to flip</param>
-        public static void FlipPoint(Core.FlipMethod flip, Point3 center, ref Point3 pt)
+        public static void FlipPoint(FlipMethod flip, Point3 center, ref Point3 pt)
         {
             if (!pt.IsValid())
             {
                 return;
             }
-            if (flip == Core.FlipMethod.VERTICAL)
+            if (flip == FlipMethod.VERTICAL)
             {
                 pt.Y = (2 * center.Y) - pt.Y;
             }
@@ -61,14 +61,14 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         /// <param name="arcCenter">Arc center to flip</param>
         /// <param name="start">Start angle of arc to flip</param>
         /// <param name="end">End angle of arc to flip</param>
-        public static void FlipArc(Core.FlipMethod flip, Point3 flipCenter, ref Point3 arcCenter, ref float start, ref float end)
+        public static void FlipArc(FlipMethod flip, Point3 flipCenter, ref Point3 arcCenter, ref float start, ref float end)
         {
             FlipPoint(flip, flipCenter, ref arcCenter);
             if (start.EqualsWithEps(0f) && end.EqualsWithEps(1f))
             {
                 return;
             }
-            if (flip == Core.FlipMethod.VERTICAL)
+            if (flip == FlipMethod.VERTICAL)
             {
                 start = 1f - start;
                 end = 1f - end;

@@ -1,12 +1,10 @@
 using System;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.Graphics.Renderables.Attributes;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
-using QUADATO.Harness.MathLib.Interfaces;
 using QUADATO.Harness.MathLib.Lists;
 
 namespace QUADATO.Harness.Graphics.Renderables.Nailboard

@@ -6,7 +6,6 @@ using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
-using QUADATO.Harness.Core.Converter;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
 {

@@ -2,7 +2,7 @@ using System;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Graphics.Renderables.Common;
 
-namespace QUADATO.Harness.Graphics.Renderables.Lib2D.StaticRenderables
+namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 {
 	[Serializable]
 	public abstract class BaseUserStaticRenderable : BaseTransform2DVHSyncRenderable

@@ -1,5 +1,4 @@
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Selection;
 using QUADATO.Harness.Core.Utils;
 using QUADATO.Harness.Graphics.Renderables;
 using QUADATO.Harness.Graphics.Renderables.Common;

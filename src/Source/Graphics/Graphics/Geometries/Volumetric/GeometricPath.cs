@@ -3,7 +3,6 @@ using QUADATO.Harness.MathLib;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Common.Persistence;
-using QUADATO.Harness.MathLib.Exceptions;
 using QUADATO.Harness.MathLib.Interpolation.Flat;
 using QUADATO.Harness.Graphics.Geometrics.MetaGeometries;
 using QUADATO.Harness.MathLib.Utils;

@@ -1,7 +1,6 @@
 using QUADATO.Harness.Common.Extensions;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
-using QUADATO.Harness.Core.Compatibility.Before_HpD_23;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;

@@ -1,8 +1,6 @@
 using QUADATO.Harness.Common;
-using QUADATO.Harness.Common.Resources;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Renderables.Common;
-using QUADATO.Harness.Graphics.Renderables.Common.Enums;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.Core.Props;
@@ -11,9 +9,7 @@ using System;
 using System.ComponentModel;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core.Attributes;
-using QUADATO.Harness.Core.Container;
 using QUADATO.Harness.MathLib.Utils.Serialization;
-using QUADATO.Harness.Common.Units;
 using System.Windows.Forms;
 using QUADATO.Harness.MathLib.Extensions;
 

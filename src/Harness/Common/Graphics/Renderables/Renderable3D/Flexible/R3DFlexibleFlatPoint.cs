@@ -7,9 +7,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
     using QUADATO.Harness.Common.Interfaces;
     using QUADATO.Harness.Common.Persistence;
     using QUADATO.Harness.Core.Attributes;
-    using QUADATO.Harness.Core.License.Interfaces;
     using QUADATO.Harness.Core.Library;
-    using QUADATO.Harness.Core.Props.Attributes;
     using QUADATO.Harness.Core.Props.Collections;
     using QUADATO.Harness.Core.Settings;
     using QUADATO.Harness.Graphics.Geometrics;

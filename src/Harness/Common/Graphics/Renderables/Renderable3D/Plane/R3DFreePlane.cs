@@ -8,14 +8,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
     using QUADATO.Harness.Common.Persistence;
     using QUADATO.Harness.Core.Interfaces;
     using QUADATO.Harness.Core.Library;
-    using QUADATO.Harness.Core.Maths;
     using QUADATO.Harness.Core.Props.Collections;
     using QUADATO.Harness.Core.Settings;
-    using QUADATO.Harness.Core.Undo;
     using QUADATO.Harness.Graphics.Geometrics;
     using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
     using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
-    using QUADATO.Harness.Graphics.Geometrics.Style;
     using QUADATO.Harness.Graphics.Renderables.Common;
     using QUADATO.Harness.MathLib;
     using QUADATO.Harness.MathLib.Styling;

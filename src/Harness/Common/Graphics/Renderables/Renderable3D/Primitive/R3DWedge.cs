@@ -5,13 +5,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
     using System.Linq;
     using QUADATO.Harness.Common;
     using QUADATO.Harness.Common.Persistence;
-    using QUADATO.Harness.Core.Props.Attributes;
     using QUADATO.Harness.Core.Props.Collections;
     using QUADATO.Harness.Graphics.Geometrics;
     using QUADATO.Harness.Graphics.Geometrics.Geometries;
     using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
     using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
-    using QUADATO.Harness.Graphics.Geometrics.Style;
     using QUADATO.Harness.Graphics.Operators;
     using QUADATO.Harness.Graphics.Renderables.Common;
     using QUADATO.Harness.MathLib;

@@ -2,26 +2,14 @@ using System;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core.Attributes;
 using QUADATO.Harness.Core.Controls;
-using QUADATO.Harness.Core.DataOwners;
 using QUADATO.Harness.Core.Extensions;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations.Controllers;
-using QUADATO.Harness.Graphics.Rendering.Effects;
-using QUADATO.Harness.Graphics.Rendering.Resources.Geometries;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.DataHolders;
-using QUADATO.Harness.MathLib.Primitives;
-using L = QUADATO.Harness.Graphics.Localization.GraphLocalizer;
 using QUADATO.Harness.Core.Props;
-using QUADATO.Harness.ExVol;
-using QUADATO.Harness.Serialization.Serializers.VariantSerializer;
 using QUADATO.Harness.Core.Serialization;
 using QUADATO.Harness.Core.Serialization.Interfaces;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Nodes;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations.Converters;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations.Spaces;
 using QUADATO.Harness.Graphics.Interfaces;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D

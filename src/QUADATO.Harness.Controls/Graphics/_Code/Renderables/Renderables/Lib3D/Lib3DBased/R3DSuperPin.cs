@@ -8,20 +8,9 @@ using QUADATO.Harness.Core.Extensions;
 using QUADATO.Harness.Core.LibEntities;
 using QUADATO.Harness.Core.LibEntities.Enums;
 using QUADATO.Harness.Core.Props;
-using QUADATO.Harness.ExVol;
-using QUADATO.Harness.Graphics.Rendering.Effects;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Primitives;
-using QUADATO.Harness.Graphics.Localization;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations.Controllers;
-using QUADATO.Harness.Graphics.Rendering.Resources.Geometries;
-using QUADATO.Harness.Serialization.Serializers.VariantSerializer;
 using QUADATO.Harness.Core.Serialization;
 using QUADATO.Harness.Core.Serialization.Interfaces;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Nodes;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations.Converters;
-using QUADATO.Harness.Graphics.Renderables.Constituents.Transformations.Spaces;
 using QUADATO.Harness.Graphics.Interfaces;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D

@@ -1,0 +1,23 @@
+using QUADATO.Harness.MathLib;
+
+namespace QUADATO.Harness.Core.Common
+{
+    /// <summary>
+    /// A rotation (Euler angles, radians) applied around a center point.
+    /// </summary>
+    public struct RotationAroundCenter
+    {
+        /// <summary>The rotation angles.</summary>
+        public Vector3 Rotation;
+
+        /// <summary>The center of the rotation.</summary>
+        public Point3 Center;
+
+        /// <summary>Creates a rotation around the given center.</summary>
+        public RotationAroundCenter(Vector3 rotation, Point3 center)
+        {
+            Rotation = rotation;
+            Center = center;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using QUADATO.Harness.MathLib;
+
+namespace QUADATO.Harness.Core.Common
+{
+    /// <summary>
+    /// A scale applied around a center point.
+    /// </summary>
+    public struct ScaleAroundCenter
+    {
+        /// <summary>The scale factors.</summary>
+        public Vector3 Scale;
+
+        /// <summary>The center of the scaling.</summary>
+        public Point3 Center;
+
+        /// <summary>Creates a scale around the given center.</summary>
+        public ScaleAroundCenter(Vector3 scale, Point3 center)
+        {
+            Scale = scale;
+            Center = center;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace QUADATO.Harness.MathLib.Geometries
+{
+    /// <summary>
+    /// An edge of a shell, from one point to another.
+    /// </summary>
+    [Serializable]
+    public struct Edge
+    {
+        /// <summary>Start point.</summary>
+        public Point3 Start;
+        /// <summary>End point.</summary>
+        public Point3 End;
+
+        /// <summary>Creates an edge.</summary>
+        public Edge(Point3 start, Point3 end)
+        {
+            Start = start;
+            End = end;
+        }
+    }
+}

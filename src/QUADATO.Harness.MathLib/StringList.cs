@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace QUADATO.Harness.MathLib
+{
+    /// <summary>
+    /// A list of strings.
+    /// </summary>
+    public class StringList : List<string>
+    {
+        /// <summary>Creates an empty list.</summary>
+        public StringList()
+        {
+        }
+
+        /// <summary>Creates a list holding the given strings.</summary>
+        public StringList(IEnumerable<string> items)
+            : base(items)
+        {
+        }
+    }
+}
