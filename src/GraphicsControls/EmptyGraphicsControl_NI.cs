@@ -80,6 +80,14 @@ namespace QUADATO.Harness.Graphics.GraphicsControls
         public override FlexClipboard.Type SupportedClipBoardTypeIn => FlexClipboard.Type.PARTS;
         public override FlexClipboard.Type SupportedClipBoardTypeOut => FlexClipboard.Type.PARTS;
 
+        public override void ForceInit() { }
+        public override CameraBase GetFittedCamera(IRenderable rnd, CameraBase cam) => cam;
+        public override System.Drawing.Image GetPreviewImage(Size size, CameraBase cam, IRenderable rnd) => null;
+        public override Point3 PixelToWorld(Point3 point) => Point3.Invalid;
+        public override Point3 PixelToWorld(Point3 point, Plane clipPlane) => Point3.Invalid;
+        public override Point3 PixelToWorld(Point3 point, Ray clipRay) => Point3.Invalid;
+        public override Point3 PixelToWindow(Point3 point) => Point3.Invalid;
+
         #region AditionalMethods
         public override double GetWindowAspectRatio() { return 1.0; }
 

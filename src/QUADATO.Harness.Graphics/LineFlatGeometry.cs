@@ -70,6 +70,13 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
         {
         }
         
+        /// <summary>
+        /// Line between two points with the width of one pixel.
+        /// </summary>
+        public LineFlatGeomeryFixed(Point3 start, Point3 end) : this(start, end, 1)
+        {
+        }
+
         public LineFlatGeomeryFixed(Point3 start, Point3 end, int width) : 
             base(start, end, System.Convert.ToSingle(width))
         {

@@ -170,6 +170,26 @@ namespace QUADATO.Harness.MathLib
             }
         }
 
+        /// <summary>The rotation part alone: the upper 3x3 block with the scale removed, no translation.</summary>
+        public Matrix4 ToRotationMatrix()
+        {
+            Vector3 s = Scale;
+            float sx = s.x == 0f ? 1f : s.x;
+            float sy = s.y == 0f ? 1f : s.y;
+            float sz = s.z == 0f ? 1f : s.z;
+            return new Matrix4(
+                _m00 / sx, _m01 / sy, _m02 / sz, 0f,
+                _m10 / sx, _m11 / sy, _m12 / sz, 0f,
+                _m20 / sx, _m21 / sy, _m22 / sz, 0f,
+                0f, 0f, 0f, 1f);
+        }
+
+        /// <summary>The translation part alone, as a matrix that moves by <see cref="Translation"/>.</summary>
+        public Matrix4 ToTranslationMatrix()
+        {
+            return FromTranslation(Translation);
+        }
+
         /// <summary>Matrix that moves by <paramref name="t"/>.</summary>
         public static Matrix4 FromTranslation(Vector3 t)
         {

@@ -335,7 +335,7 @@ namespace QUADATO.Harness.MathLib
         }
 
         /// <summary>Converts a vector to a point.</summary>
-        public static explicit operator Point3(Vector3 v)
+        public static implicit operator Point3(Vector3 v)
         {
             return new Point3(v.x, v.y, v.z);
         }

@@ -258,6 +258,8 @@ namespace QUADATO.Harness.Graphics.GraphicsControls {
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public abstract IRenderable CameraNode { get; }
+        public virtual long MemAlloc => Environment.WorkingSet;
+        public virtual long MemUsed => GC.GetTotalMemory(false);
         #endregion
 
         #region window methods

@@ -112,7 +112,7 @@ namespace QUADATO.Harness.Core.Props
         /// <summary>
         /// The three values as a list of full value holders.
         /// </summary>
-        public static explicit operator ValueHolderList(ValueHolderLightVector v)
+        public static implicit operator ValueHolderList(ValueHolderLightVector v)
         {
             if (v == null)
                 return null;
@@ -122,7 +122,7 @@ namespace QUADATO.Harness.Core.Props
         /// <summary>
         /// The first three values of a list (missing ones are zero without unit).
         /// </summary>
-        public static explicit operator ValueHolderLightVector(ValueHolderList list)
+        public static implicit operator ValueHolderLightVector(ValueHolderList list)
         {
             if (list == null)
                 return null;

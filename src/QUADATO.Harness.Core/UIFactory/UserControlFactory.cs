@@ -7,7 +7,7 @@ namespace QUADATO.Harness.Core.UIFactory
     /// <summary>
     /// Creates the user interface controls that the application registers for each kind of <see cref="UIObject"/>.
     /// </summary>
-    public class UserControlFactory
+    public class UserControlFactory : IDisposable
     {
         private readonly Dictionary<UIObject, Type> _types = new Dictionary<UIObject, Type>();
 
@@ -30,6 +30,14 @@ namespace QUADATO.Harness.Core.UIFactory
                 return null;
             }
             return Activator.CreateInstance(type, ctorParams) as T;
+        }
+
+        /// <summary>
+        /// Drops the registrations: the factory creates no more controls.
+        /// </summary>
+        public void Dispose()
+        {
+            _types.Clear();
         }
     }
 }

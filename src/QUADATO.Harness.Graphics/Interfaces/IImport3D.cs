@@ -9,7 +9,7 @@ namespace QUADATO.Harness.Graphics.Interfaces
 {
     public interface IImport3D : IExchange
     {
-        IEnumerable<SceneNode> Import3D(IList<string> paths, LoadingContext context, Style defaultStyle, Func<ISceneNodeSerializer> getSerializer, Func<ISceneNodeSerializer, ISceneLoader> getLoader, bool saveBrep);
+        IEnumerable<SceneNode> Import3D(IList<string> paths, LoadingContext context, Style defaultStyle, Func<ISceneNodeSerializer> getSerializer, Func<ISceneNodeSerializer, ISceneLoader> getLoader, bool saveBrep = false);
     }
 
     public interface IImport3DWithProgressEvent : IImport3D

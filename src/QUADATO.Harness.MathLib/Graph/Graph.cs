@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using QUADATO.Harness.Common.Persistence;
 
 namespace QUADATO.Harness.MathLib.Graph
 {
@@ -12,8 +13,11 @@ namespace QUADATO.Harness.MathLib.Graph
         where NT : GraphNode<T>
         where ET : GraphEdge<T, NT>
     {
-        private readonly List<NT> _nodes = new List<NT>();
-        private readonly List<ET> _edges = new List<ET>();
+        [Serialized("nodes")]
+        private List<NT> _nodes = new List<NT>();
+
+        [Serialized("edges")]
+        private List<ET> _edges = new List<ET>();
 
         /// <summary>Creates a new empty graph of the same kind.</summary>
         protected abstract Graph<T, NT, ET> NewInstance();

@@ -1,4 +1,5 @@
 using System;
+using QUADATO.Harness.Common.Persistence;
 
 namespace QUADATO.Harness.MathLib.Graph
 {
@@ -8,6 +9,18 @@ namespace QUADATO.Harness.MathLib.Graph
     [Serializable]
     public class GraphEdge<T, NT> where NT : GraphNode<T>
     {
+        [Serialized("from")]
+        private NT _from;
+
+        [Serialized("to")]
+        private NT _to;
+
+        [Serialized("cost")]
+        private double? _cost;
+
+        [Serialized("guid")]
+        private string _guid;
+
         /// <summary>Creates an empty edge (for deserialisation).</summary>
         public GraphEdge()
         {
@@ -24,16 +37,32 @@ namespace QUADATO.Harness.MathLib.Graph
         }
 
         /// <summary>Start node.</summary>
-        public NT From { get; set; }
+        public NT From
+        {
+            get { return _from; }
+            set { _from = value; }
+        }
 
         /// <summary>End node.</summary>
-        public NT To { get; set; }
+        public NT To
+        {
+            get { return _to; }
+            set { _to = value; }
+        }
 
         /// <summary>Cost (length) of the edge; none counts as 1.</summary>
-        public double? Cost { get; set; }
+        public double? Cost
+        {
+            get { return _cost; }
+            set { _cost = value; }
+        }
 
         /// <summary>Unique identifier of the edge.</summary>
-        public string GUID { get; set; }
+        public string GUID
+        {
+            get { return _guid; }
+            set { _guid = value; }
+        }
 
         /// <summary>True when the edge touches the node.</summary>
         public virtual bool Touches(NT node)

@@ -1,5 +1,6 @@
 using System;
 using QUADATO.Harness.Common.Interfaces;
+using QUADATO.Harness.Common.Persistence;
 
 namespace QUADATO.Harness.MathLib.Graph
 {
@@ -10,6 +11,15 @@ namespace QUADATO.Harness.MathLib.Graph
     [Serializable]
     public class GraphNode<T>
     {
+        [Serialized("id")]
+        private string _id;
+
+        [Serialized("name")]
+        private string _name;
+
+        [Serialized("obj")]
+        private T _object;
+
         /// <summary>Creates an empty node (for deserialisation).</summary>
         public GraphNode()
         {
@@ -30,13 +40,25 @@ namespace QUADATO.Harness.MathLib.Graph
         }
 
         /// <summary>Identifier of the node.</summary>
-        public string ID { get; set; }
+        public string ID
+        {
+            get { return _id; }
+            set { _id = value; }
+        }
 
         /// <summary>Name of the node.</summary>
-        public string Name { get; set; }
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
 
         /// <summary>The object carried by the node.</summary>
-        public T Object { get; set; }
+        public T Object
+        {
+            get { return _object; }
+            set { _object = value; }
+        }
 
         /// <inheritdoc/>
         public override string ToString()

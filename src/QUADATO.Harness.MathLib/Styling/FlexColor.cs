@@ -230,6 +230,20 @@ namespace QUADATO.Harness.MathLib.Styling
             return _texture == null ? s : s + ", Texture=" + _texture;
         }
 
+        /// <summary>
+        /// The colour as text; with <paramref name="hex"/> as the compact hexadecimal form RRGGBBAA
+        /// (e.g. to build a name from the colour), otherwise as <see cref="ToString()"/>.
+        /// </summary>
+        public string ToString(bool hex)
+        {
+            if (!hex)
+                return ToString();
+            if (!IsValid())
+                return "Invalid";
+            string s = string.Format(CultureInfo.InvariantCulture, "{0:X2}{1:X2}{2:X2}{3:X2}", R255(), G255(), B255(), A255());
+            return _texture == null ? s : s + "_" + _texture;
+        }
+
         #endregion conversions and equality
 
         #region named colours

@@ -68,9 +68,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         public virtual void FlipPoints(FlipMethod flip, Point3 center)
         { }
 
-        public abstract Geometry1 ToGeometry(IImportedVectorSubSymbol rnd);
+        public virtual Geometry1 ToGeometry(IImportedVectorSubSymbol rnd) => null;
 
-        public abstract IRenderable ToRenderable();
+        public virtual IRenderable ToRenderable() => null;
 
         public virtual Point3List CreateKeyPoints()
         {

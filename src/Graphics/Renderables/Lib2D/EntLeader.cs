@@ -5,6 +5,7 @@ using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Flat;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Lists;
 using System;
 using System.Linq;
 

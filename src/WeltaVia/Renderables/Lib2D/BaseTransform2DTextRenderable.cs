@@ -54,6 +54,17 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         }
 
         /// <summary>
+        /// Simple text transform without setting the text path
+        /// </summary>
+        /// <param name="text">Text</param>
+        /// <param name="pos">Position of the text</param>
+        /// <param name="font">Font</param>
+        protected void TransformText(string text, Point3 pos, FlexFont font)
+        {
+            TransformText(text, pos, font, false);
+        }
+
+        /// <summary>
         /// Simple text transform with list of strings
         /// </summary>
         /// <param name="texts">List of Strings</param>

@@ -12,6 +12,7 @@ using QUADATO.Harness.Core.Utils;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Input;
 using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Extensions;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;

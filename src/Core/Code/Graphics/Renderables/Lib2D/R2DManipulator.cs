@@ -8,6 +8,7 @@ using QUADATO.Harness.Input;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
+using QUADATO.Harness.MathLib.Lists;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 {

@@ -478,6 +478,16 @@ public class BOMAccessoryRenderableEntryList : List<BOMAccessoryRenderableEntry>
         Sort((item1, item2) => cmp.Compare(item1.Text, item2.Text));
     }
 
+    /// <summary>
+    /// Copy of the list with copies of its entries.
+    /// </summary>
+    public BOMAccessoryRenderableEntryList Clone()
+    {
+        BOMAccessoryRenderableEntryList outList = new();
+        outList.AddRange(this.Select(entry => (BOMAccessoryRenderableEntry) entry.Clone()));
+        return outList;
+    }
+
     public static BOMAccessoryRenderableEntryList CastTo(List<BOMAccessoryRenderableEntry> list)
     {
         BOMAccessoryRenderableEntryList outList = new();

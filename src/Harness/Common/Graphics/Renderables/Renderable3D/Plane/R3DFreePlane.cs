@@ -13,6 +13,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
     using QUADATO.Harness.Graphics.Geometrics;
     using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
     using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
+    using static QUADATO.Harness.Graphics.Geometrics.Style;
     using QUADATO.Harness.Graphics.Renderables.Common;
     using QUADATO.Harness.MathLib;
     using QUADATO.Harness.MathLib.Styling;

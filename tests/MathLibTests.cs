@@ -1,0 +1,95 @@
+using System;
+using QUADATO.Harness.Graphics.Renderables.Nailboard;
+using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Interpolation;
+using Xunit;
+using Lib2DUtils = QUADATO.Harness.Graphics.Renderables.Lib2D.Utils;
+
+namespace QUADATO.Harness.Graphics.Tests
+{
+    public class MathLibTests
+    {
+        private const float HalfPi = (float)(Math.PI / 2);
+
+        private static void Near(Point3 expected, Point3 actual)
+        {
+            Assert.True(expected.EqualsWithEps(actual, 1e-4f), "expected " + expected + ", got " + actual);
+        }
+
+        [Fact]
+        public void SegPointRel_Recompute_TransformsByTheMatrix_RightFactorFirst()
+        {
+            // turn a quarter about Z, then move by (10, 0, 0)
+            Matrix4 m = Matrix4.FromTranslation(new Vector3(10f, 0f, 0f)) * Matrix4.FromRotation(HalfPi, Vector3.UnitZ);
+
+            SegPointRel moved = new SegPointRel(new Point3(1f, 0f, 0f), 0.5f).Recompute(m);
+
+            Near(new Point3(10f, 1f, 0f), moved.Position);
+            Assert.Equal(0.5f, moved.Obesity);
+        }
+
+        [Fact]
+        public void Lib2DUtils_ReadsRotationAndScaleOutOfTheMatrix()
+        {
+            Matrix4 m = Matrix4.FromTransform(new Vector3(3f, 4f, 0f), new Vector3(0f, 0f, HalfPi), new Vector3(2f, 2f, 2f));
+
+            Assert.Equal(2f, Lib2DUtils.GetScale(m), 4);
+            Assert.Equal(HalfPi, Lib2DUtils.Get2DRotation(m), 4);
+            Assert.Equal(0.5f, Lib2DUtils.TransformArcAngle(0.25f, m), 4);
+        }
+
+        [Fact]
+        public void CurvePts_Recompute_ByTheInverse_UndoesTheTransform()
+        {
+            Matrix4 m = Matrix4.FromTransform(new Vector3(1f, -2f, 3f), new Vector3(0.3f, -0.7f, 1.1f), new Vector3(2f, 0.5f, 4f));
+            var pts = new CurvePts(new Point3(1f, 2f, 3f), new Point3(4f, 5f, 6f), 1f, 0.1f, new Point3(-1f, 0f, 2f), 1f, 0.1f);
+
+            pts.Recompute(m);
+            Assert.False(pts.LimitPoint.EqualsWithEps(new Point3(1f, 2f, 3f), 1e-2f));
+            pts.Recompute(m.Inverse());
+
+            Near(new Point3(1f, 2f, 3f), pts.LimitPoint);
+        }
+
+        [Fact]
+        public void Inverse_OfSingularMatrix_IsInvalid()
+        {
+            Assert.False(Matrix4.FromScale(new Vector3(1f, 0f, 1f)).Inverse().IsValid());
+        }
+
+        [Fact]
+        public void Plane_Intersect_Ray_HitsThePlane_ParallelRayGivesInvalid()
+        {
+            var plane = new Plane(new Point3(0f, 0f, 5f), new Vector3(0f, 0f, 2f));
+
+            Near(new Point3(2.5f, 5f, 5f), plane.Intersect(new Ray(new Point3(0f, 0f, 0f), new Vector3(1f, 2f, 2f))));
+            Near(new Point3(1f, 1f, 5f), plane.Intersect(new Ray(new Point3(1f, 1f, 9f), new Vector3(0f, 0f, 1f))));
+            Assert.False(plane.Intersect(new Ray(new Point3(0f, 0f, 0f), new Vector3(1f, 1f, 0f))).IsValid());
+        }
+
+        [Fact]
+        public void Box_SumBoxes_MergesValidBoxes_AndIgnoresInvalidOnes()
+        {
+            Box sum = Box.SumBoxes(new[] { new Box(new Point3(0f, 0f, 0f), new Point3(1f, 1f, 1f)), Box.Invalid, new Box(new Point3(3f, -2f, 0.5f), new Point3(2f, 0f, 4f)) });
+
+            Near(new Point3(0f, -2f, 0f), sum.min);
+            Near(new Point3(3f, 1f, 4f), sum.max);
+            Assert.False(Box.SumBoxes(new[] { Box.Invalid }).IsValid());
+        }
+
+        [Fact]
+        public void CatmullRom_RunsThroughTheInnerPoints_AndBendsTowardsTheNeighbours()
+        {
+            Point3 p0 = new Point3(0f, 0f, 0f), p1 = new Point3(1f, 0f, 0f), p2 = new Point3(2f, 0f, 0f), p3 = new Point3(3f, 1f, 0f);
+
+            Near(p1, Interpolation.InterpolateCatmullRom(p0, p1, p2, p3, 0f));
+            Near(p2, Interpolation.InterpolateCatmullRom(p0, p1, p2, p3, 1f));
+            Near(new Point3(1.5f, -0.0625f, 0f), Interpolation.InterpolateCatmullRom(p0, p1, p2, p3, 0.5f));
+            Point3[] pts = Interpolation.InterpolateCatmullRomEnh(p0, p1, p2, p3, 5, 0.5f);
+            Assert.Equal(5, pts.Length);
+            Near(new Point3(1.25f, -0.0234375f, 0f), pts[1]);
+        }
+    }
+}
