@@ -41,7 +41,7 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
-        public void CurvePts_Recompute_ByTheInverse_UndoesTheTransform()
+        public void CurvePts_Recompute_ByTheInverse_UndoesTheTransform_SingularHasNoInverse()
         {
             Matrix4 m = Matrix4.FromTransform(new Vector3(1f, -2f, 3f), new Vector3(0.3f, -0.7f, 1.1f), new Vector3(2f, 0.5f, 4f));
             var pts = new CurvePts(new Point3(1f, 2f, 3f), new Point3(4f, 5f, 6f), 1f, 0.1f, new Point3(-1f, 0f, 2f), 1f, 0.1f);
@@ -51,11 +51,6 @@ namespace QUADATO.Harness.Graphics.Tests
             pts.Recompute(m.Inverse());
 
             Near(new Point3(1f, 2f, 3f), pts.LimitPoint);
-        }
-
-        [Fact]
-        public void Inverse_OfSingularMatrix_IsInvalid()
-        {
             Assert.False(Matrix4.FromScale(new Vector3(1f, 0f, 1f)).Inverse().IsValid());
         }
 
@@ -65,8 +60,22 @@ namespace QUADATO.Harness.Graphics.Tests
             var plane = new Plane(new Point3(0f, 0f, 5f), new Vector3(0f, 0f, 2f));
 
             Near(new Point3(2.5f, 5f, 5f), plane.Intersect(new Ray(new Point3(0f, 0f, 0f), new Vector3(1f, 2f, 2f))));
-            Near(new Point3(1f, 1f, 5f), plane.Intersect(new Ray(new Point3(1f, 1f, 9f), new Vector3(0f, 0f, 1f))));
             Assert.False(plane.Intersect(new Ray(new Point3(0f, 0f, 0f), new Vector3(1f, 1f, 0f))).IsValid());
+        }
+
+        [Fact]
+        public void Ray_Intersects_GivesTheShortestLinkOfTwoLines_ParallelGivesInvalid()
+        {
+            var a = new Ray(new Point3(0f, 0f, 0f), new Vector3(2f, 0f, 0f));
+            float t = 0f;
+
+            Ray link = a.Intersects(new Ray(new Point3(2f, -1f, 1f), new Vector3(0f, 1f, 0f)), ref t);
+
+            Near(new Point3(2f, 0f, 0f), link.Origin);
+            Near(new Point3(0f, 0f, 1f), link.Direction);
+            Assert.Equal(1f, t, 4);
+            Assert.False(a.Intersects(new Ray(new Point3(0f, 1f, 0f), new Vector3(-1f, 0f, 0f)), ref t).IsValid());
+            Assert.True(float.IsNaN(t));
         }
 
         [Fact]

@@ -63,30 +63,40 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
-        public void UnknownKey_ReachesTheRemovedFieldHandler()
+        public void UnknownKey_ReachesTheRemovedFieldHandler_BeforeAfterDeserialize()
         {
             string json = Encoding.UTF8.GetString(Serializer.Serialize(new Removed(), SerializeFormat.Json));
             json = json.Replace("\"keep\"", "\"old\": 42, \"keep\"");
 
             var back = (Removed)Serializer.Deserialize(Encoding.UTF8.GetBytes(json), SerializeFormat.Json);
 
-            Assert.Equal(42, back.Old);
-            Assert.Equal(7, back.Keep);
+            Assert.Equal(49, back.Keep);
         }
 
+        /// <summary>Keeps the value of the removed key "old" in <see cref="Keep"/>, as geometries move old radii into new ones.</summary>
         [SerializedClass("tests_removed")]
-        private class Removed : IWithRemovedFields
+        private class Removed : IWithRemovedFields, ICustomSerializable
         {
             [Serialized("keep")] public int Keep = 7;
-            public int Old;
+            private int _old;
             private readonly RemovedFieldHandler _handler = new RemovedFieldHandler();
 
             public Removed()
             {
-                this.AddRemovedField("old", typeof(int), v => Old = (int)v);
+                this.AddRemovedField("old", typeof(int), v => _old = (int)v);
             }
 
             public IVersionDeserializer RemovedFieldHandler => _handler;
+
+            public void AfterDeserialize() => Keep += _old;
+
+            public void BeforeDeserialize() { }
+
+            public void BeforeSerialize() { }
+
+            public void AfterSerialize() { }
+
+            public bool ShouldSerialize(string fieldName) => true;
         }
     }
 }

@@ -4,7 +4,6 @@ using QUADATO.Harness.Graphics.Renderables.CableDrawing.Interfaces;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;
-using QUADATO.Harness.MathLib.Extensions.Lib3D;
 using System.Collections.Generic;
 
 namespace QUADATO.Harness.Graphics.Renderables.CableDrawing.ControlPathPoints

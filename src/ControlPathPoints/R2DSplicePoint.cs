@@ -2,7 +2,6 @@ using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;
-using QUADATO.Harness.MathLib.Extensions.Lib3D;
 using System.Collections.Generic;
 
 namespace QUADATO.Harness.Graphics.Renderables.CableDrawing.ControlPathPoints

@@ -1,7 +1,6 @@
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Utils.Dimensions;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
 {

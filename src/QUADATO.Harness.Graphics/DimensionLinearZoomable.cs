@@ -1,6 +1,5 @@
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.MathLib;
-using QUADATO.Harness.MathLib.Utils.Dimensions;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
 {

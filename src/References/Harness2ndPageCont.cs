@@ -40,7 +40,7 @@ namespace QUADATO.Harness.Graphics.Serializers
 
         ///@brief Sets a node to be serialized.
         bool Serialize(Geometrics.SceneNode root, bool forceSharedContent, bool changeGeomSaveState, bool disposeLoaders);
-        bool Serialize(IEnumerable<Geometrics.SceneNode> rootNodes, bool forceSharedContent, bool changeGeomSaveState, bool disposeLoaders);
+        bool Serialize(IEnumerable<Geometrics.SceneNode> rootNodes, bool forceSharedContent, bool changeGeomSaveState = true, bool disposeLoaders = true);
 
         bool SerializeWithStyles(Geometrics.SceneNode root, bool serializeSharedGeoms = false, bool disposeLoaders = true);
 

@@ -25,7 +25,7 @@ namespace QUADATO.Harness.Graphics.Hoops
                 case PolylineFlatGeometry pl:
                     return Lines(PrimitiveKind.Polyline, false, ToArray(pl.Points));
                 case PolygonGeometryBase pg:
-                    return Lines(PrimitiveKind.Polygon, true, Close(ToArray(pg.Points)));
+                    return Polygon(ToArray(pg.Points));
                 case LWPolyLineFlatGeometry lw:
                     {
                         HoopsPrimitive p = new HoopsPrimitive(PrimitiveKind.Polyline);
@@ -103,13 +103,13 @@ namespace QUADATO.Harness.Graphics.Hoops
                     return Frustum(PrimitiveKind.Cone, 0f);
                 case PolycylinderGeometryBase pc:
                     {
-                        Point3[] pts = pc.PolycylinderPoints ?? pc.ControlPoints ?? new Point3[0];
+                        Point3[] pts = pc.PolycylinderPoints ?? new Point3[0];
                         HoopsPrimitive p = Lines(PrimitiveKind.Polycylinder, false, pts);
                         p.Radii = new[] { pc.Radius };
                         return p;
                     }
                 case PrismGeometry prism:
-                    return Lines(PrimitiveKind.Polygon, true, Close(ToArray(prism.Points)));
+                    return Polygon(ToArray(prism.Points));
                 default:
                     return null;
             }
@@ -122,6 +122,14 @@ namespace QUADATO.Harness.Graphics.Hoops
             p.Points = pts;
             p.Closed = closed;
             p.Outlines.Add(pts);
+            return p;
+        }
+
+        /// <summary>A closed area with the points as given and its closed outline.</summary>
+        private static HoopsPrimitive Polygon(Point3[] pts)
+        {
+            HoopsPrimitive p = Lines(PrimitiveKind.Polygon, true, Close(pts));
+            p.Points = pts;
             return p;
         }
 

@@ -104,17 +104,17 @@ namespace QUADATO.Harness.Graphics.Hoops
             return (Hidden & type) == 0;
         }
 
-        /// <summary>The colour set for the first of the given types, or invalid.</summary>
+        /// <summary>The colour set for the given types (a colour set for them alone before one set for all), or invalid.</summary>
         public FlexColor GetColor(GRAPH_TYPE type)
         {
             foreach (KeyValuePair<GRAPH_TYPE, FlexColor> c in Colors)
             {
-                if ((c.Key & type) != 0 || c.Key == type)
+                if (c.Key != GRAPH_TYPE.ALL && (c.Key & type) != 0)
                 {
                     return c.Value;
                 }
             }
-            return FlexColor.Invalid;
+            return Colors.TryGetValue(GRAPH_TYPE.ALL, out FlexColor all) ? all : FlexColor.Invalid;
         }
 
         /// <summary>Copies primitives and attributes from another segment.</summary>

@@ -5,7 +5,6 @@ using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Extensions;
-using QUADATO.Harness.MathLib.Extensions.Lib3D;
 namespace QUADATO.Harness.Graphics.Renderables.CableDrawing.ControlPathPoints
 {
     /// <summary>

@@ -14,6 +14,14 @@ namespace QUADATO.Harness.Common.Extensions
         }
 
         /// <summary>
+        /// The name of the object's type.
+        /// </summary>
+        public static string GetTypeName(this object obj)
+        {
+            return obj.GetType().Name;
+        }
+
+        /// <summary>
         /// A text naming the object for the log: its type and hash code.
         /// </summary>
         public static string GetObjectIdentifier(this object obj)

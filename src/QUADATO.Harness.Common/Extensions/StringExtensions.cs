@@ -24,6 +24,30 @@ namespace QUADATO.Harness.Common.Extensions
         }
 
         /// <summary>
+        /// Tells whether the text is null or has no characters.
+        /// </summary>
+        public static bool IsNullOrEmpty(this string text)
+        {
+            return string.IsNullOrEmpty(text);
+        }
+
+        /// <summary>
+        /// Tells whether the text is null, empty or only white space.
+        /// </summary>
+        public static bool IsNullOrWhiteSpace(this string text)
+        {
+            return string.IsNullOrWhiteSpace(text);
+        }
+
+        /// <summary>
+        /// Tells whether the text is null or has no characters.
+        /// </summary>
+        public static bool IsEmpty(this string text)
+        {
+            return string.IsNullOrEmpty(text);
+        }
+
+        /// <summary>
         /// Tells whether the text has at least one character.
         /// </summary>
         public static bool IsNotNullOrEmpty(this string text)

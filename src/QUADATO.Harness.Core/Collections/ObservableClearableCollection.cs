@@ -52,6 +52,12 @@ namespace QUADATO.Harness.Core.Collections
             }
         }
 
+        /// <summary>Adds the given items one by one.</summary>
+        public void AddRange(params T[] items)
+        {
+            AddRange((IEnumerable<T>)items);
+        }
+
         /// <summary>Removes all items without keeping them as cleared items.</summary>
         protected void HardClear()
         {

@@ -34,7 +34,7 @@ namespace QUADATO.Harness.Graphics.Serializers
             this.AddToScene(scene, out repaired, ctrl);
         }
 
-        public void AddToScene(IRenderable scene, out bool repaired, IGraphicsControl ctrl)
+        public void AddToScene(IRenderable scene, out bool repaired, IGraphicsControl ctrl = null)
         {
             if (this.Renderables != null)
             {

@@ -1091,6 +1091,26 @@ namespace QUADATO.Harness.Graphics
         }
 
         /// <summary>
+        /// Draws a single text label at given position, optionally centred horizontally
+        /// over the position and with a fixed (not zoomable) size.
+        /// </summary>
+        /// <param name="pos">Position of the text label.</param>
+        /// <param name="text">Text to draw.</param>
+        /// <param name="font">Font to use.</param>
+        /// <param name="zoomable">Indicates whether the text is zoomable.</param>
+        /// <param name="transformable">Indicates whether the text is transformable.</param>
+        /// <param name="requestCenterText">Centres the text horizontally over the position (the position is at its bottom).</param>
+        /// <param name="textFixSize">Keeps the size of the text on the screen (the text is not zoomable).</param>
+        public void InsertText(Point3 pos, string text, FlexFont font, bool zoomable = true, bool transformable = true, bool requestCenterText = false, bool textFixSize = false)
+        {
+            bool zoom = zoomable && !textFixSize;
+            if (requestCenterText)
+                this.InsertAdjustedText(new Point3[] { pos }, new string[] { text }, font, 0f, TxtHLocation.Center, TxtVLocation.Bottom, zoom, transformable);
+            else
+                this.InsertText(pos, text, font, zoom, transformable);
+        }
+
+        /// <summary>
         /// Sets the font for subsequent text drawings.
         /// </summary>
         /// <param name="font">Font to use.</param>

@@ -130,7 +130,7 @@ namespace QUADATO.Harness.Graphics.LoadContext
         }
 
 
-        public IEnumerable<T> Find(IEnumerable<Guid> ids, Func<ISceneNodeDeSerializer> getSerializer) => ids.Select(id => Find(id, getSerializer));
+        public IEnumerable<T> Find(IEnumerable<Guid> ids, Func<ISceneNodeDeSerializer> getSerializer = null) => ids.Select(id => Find(id, getSerializer));
         public virtual T Find(Guid? id, Func<ISceneNodeDeSerializer> getSerializer)
         {
             if (!id.HasValue) return default;

@@ -57,7 +57,7 @@ namespace QUADATO.Harness.Graphics.GraphicsControls
       mouse_event.dwFlags = TME_HOVER;
       mouse_event.dwHoverTime = HOVER_DEFAULT;
       mouse_event.cbSize = (uint)Marshal.SizeOf(mouse_event);
-      USER32.TrackMouseEvent(ref mouse_event);
+      try { USER32.TrackMouseEvent(ref mouse_event); } catch (EntryPointNotFoundException) { } catch (DllNotFoundException) { } // no user32 under Mono
     }
     #endregion
 

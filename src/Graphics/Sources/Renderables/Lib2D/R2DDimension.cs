@@ -11,7 +11,6 @@ using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
-using QUADATO.Harness.MathLib.Utils.Dimensions;
 using QUADATO.Harness.MathLib.Utils;
 using System;
 

@@ -45,6 +45,14 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
         }
 
         /// <summary>
+        /// Only the crossing point, without bending; the line is shown.
+        /// </summary>
+        public ComputesPts(Point3 crossPt)
+            : this(crossPt, Point3.Invalid, Point3.Invalid, float.NaN, true)
+        {
+        }
+
+        /// <summary>
         /// Vrati posledni bod pro linie.
         /// </summary>
         public Point3 GetLineEndPt()

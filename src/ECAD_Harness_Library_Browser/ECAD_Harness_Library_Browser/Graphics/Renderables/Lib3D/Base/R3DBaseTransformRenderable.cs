@@ -9,7 +9,6 @@ using System;
 using System.ComponentModel;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core.Attributes;
-using QUADATO.Harness.MathLib.Utils.Serialization;
 using System.Windows.Forms;
 using QUADATO.Harness.MathLib.Extensions;
 

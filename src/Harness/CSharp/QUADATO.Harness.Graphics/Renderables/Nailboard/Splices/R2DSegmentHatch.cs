@@ -13,7 +13,6 @@ using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
-using QUADATO.Harness.MathLib.Utils.Collections3D;
 using System;
 using System.Collections.Generic;
 using System.Linq;

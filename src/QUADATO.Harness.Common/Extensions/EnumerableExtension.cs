@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace QUADATO.Harness.Common.Extensions
@@ -7,8 +8,16 @@ namespace QUADATO.Harness.Common.Extensions
     /// <summary>
     /// Sequence and dictionary helpers.
     /// </summary>
-    public static class EnumerableExtensions
+    public static class EnumerableExtension
     {
+        /// <summary>
+        /// A new list of the items, each cast to <typeparamref name="T"/>.
+        /// </summary>
+        public static List<T> ToList<T>(System.Collections.IEnumerable source)
+        {
+            return source.Cast<T>().ToList();
+        }
+
         /// <summary>
         /// The sequence, or an empty one when it is null.
         /// </summary>
@@ -107,6 +116,101 @@ namespace QUADATO.Harness.Common.Extensions
                 {
                     yield return child;
                 }
+            }
+        }
+
+        /// <summary>
+        /// A sequence holding just <paramref name="item"/>.
+        /// </summary>
+        public static IEnumerable<T> Enumerate<T>(this T item)
+        {
+            yield return item;
+        }
+
+        /// <summary>
+        /// Tells whether the sequence has no items.
+        /// </summary>
+        public static bool IsEmpty<T>(this IEnumerable<T> source)
+        {
+            return !source.Any();
+        }
+
+        /// <summary>
+        /// Tells whether the sequence is null or has no items.
+        /// </summary>
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
+        {
+            return source == null || !source.Any();
+        }
+
+        /// <summary>
+        /// Tells whether the sequence has at least one item.
+        /// </summary>
+        public static bool IsNotNullOrEmpty<T>(this IEnumerable<T> source)
+        {
+            return source != null && source.Any();
+        }
+
+        /// <summary>
+        /// The items without the first <paramref name="fromStart"/> and the last <paramref name="fromEnd"/> ones.
+        /// </summary>
+        public static IEnumerable<T> Skip<T>(this IEnumerable<T> source, int fromStart, int fromEnd)
+        {
+            List<T> list = source.ToList();
+            return list.Skip(fromStart).Take(Math.Max(0, list.Count - fromStart - fromEnd));
+        }
+
+        /// <summary>
+        /// The items, keeping only the first one of those with the same key.
+        /// </summary>
+        public static IEnumerable<T> Distinct<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
+        {
+            HashSet<TKey> seen = new HashSet<TKey>();
+            foreach (T item in source)
+            {
+                if (seen.Add(keySelector(item)))
+                {
+                    yield return item;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds the items to the collection.
+        /// </summary>
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (T item in items)
+            {
+                collection.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// A read-only copy of the collection.
+        /// </summary>
+        public static ReadOnlyCollection<T> AsReadOnly<T>(this ICollection<T> collection)
+        {
+            return new ReadOnlyCollection<T>(collection.ToList());
+        }
+
+        /// <summary>
+        /// The value kept under <paramref name="key"/>, or the default value when the key is missing.
+        /// </summary>
+        public static TValue TryGet<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)
+        {
+            TValue value;
+            return dictionary.TryGetValue(key, out value) ? value : default(TValue);
+        }
+
+        /// <summary>
+        /// Sets the value of each key of <paramref name="pairs"/>, adding the missing keys.
+        /// </summary>
+        public static void SetRange<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IEnumerable<KeyValuePair<TKey, TValue>> pairs)
+        {
+            foreach (KeyValuePair<TKey, TValue> pair in pairs)
+            {
+                dictionary[pair.Key] = pair.Value;
             }
         }
 

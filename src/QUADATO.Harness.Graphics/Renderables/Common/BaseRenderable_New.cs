@@ -1,0 +1,1745 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using QUADATO.Harness.Common.Persistence;
+using QUADATO.Harness.Core;
+using QUADATO.Harness.Core.Interfaces;
+using QUADATO.Harness.Core.Library.Interfaces;
+using QUADATO.Harness.Core.Props.Collections;
+using QUADATO.Harness.Core.Serialization.FlexStream;
+using QUADATO.Harness.Core.Serialization.Interfaces;
+using QUADATO.Harness.Core.Serialization.Managers;
+using QUADATO.Harness.Core.Settings;
+using QUADATO.Harness.Core.Utils;
+using QUADATO.Harness.Graphics.Geometrics;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.LoadContext;
+using QUADATO.Harness.Graphics.Operators;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Lists;
+using QUADATO.Harness.MathLib.Styling;
+
+namespace QUADATO.Harness.Graphics.Renderables.Common
+{
+    /// <summary>
+    /// Base of the 3D renderables: a renderable over a <see cref="SceneNode"/> that holds its geometries,
+    /// matrix, style and flags. The renderer draws the node; the renderable fills it with the geometries
+    /// that <see cref="CreateGeometries"/> yields, and re-binds them in <see cref="SetUpGeometries"/>
+    /// after the node was loaded.
+    /// </summary>
+    [SerializedClass("r_base")]
+    public class BaseRenderable_New : IRenderable, IWithRemovedFields
+    {
+        /// <summary>Last key handed out to a renderable without node (negative, apart from node IDs).</summary>
+        private static long __lastKey;
+
+        #region Serialized fields
+        /// <summary>Unique identifier.</summary>
+        [Serialized("id", true)]
+        protected string _ID;
+
+        /// <summary>Key of the STEP data.</summary>
+        [Serialized("stepguid")]
+        protected internal string _STEPguid;
+
+        /// <summary>BRep names.</summary>
+        [Serialized("breps")]
+        protected List<string> _exportList;
+
+        /// <summary>Part GUID and version.</summary>
+        [Serialized("partgv")]
+        protected string _partGuidVer;
+        #endregion
+
+        #region Runtime fields
+        /// <summary>The node holding geometries, matrix and style.</summary>
+        [NonSerialized]
+        protected SceneNode _SceneNode;
+
+        /// <summary>Creation parameters (loading context).</summary>
+        [NonSerialized]
+        protected IRenderableParams _renderableParams;
+
+        /// <summary>Name used while there is no node.</summary>
+        [NonSerialized]
+        protected string _Name;
+
+        /// <summary>Parent while there is no node parent.</summary>
+        [NonSerialized]
+        protected IRenderable _parent;
+
+        /// <summary>Children that have no node of their own in the node tree.</summary>
+        [NonSerialized]
+        protected RenderableList _children = new RenderableList();
+
+        /// <summary>The ID the renderable had in the file it was loaded from.</summary>
+        [NonSerialized]
+        protected string _OriginalGUIDForLoad;
+
+        /// <summary>Colour used while there is no node.</summary>
+        [NonSerialized]
+        protected FlexColor _Color = FlexColor.White;
+
+        /// <summary>The graphics types the renderable draws.</summary>
+        [NonSerialized]
+        protected GRAPH_TYPE _ContentType = GRAPH_TYPE.FACE;
+
+        /// <summary>The graphics types the node holds now; NONE means <see cref="ContentType"/>.</summary>
+        [NonSerialized]
+        protected GRAPH_TYPE _CurrentContent = GRAPH_TYPE.NONE;
+
+        /// <summary>Whether the renderable may be selected.</summary>
+        [NonSerialized]
+        protected bool _Selectable = true;
+
+        /// <summary>Whether the renderable may be highlighted.</summary>
+        [NonSerialized]
+        protected bool _Highlightable = true;
+
+        /// <summary>Whether the renderable shows in the tree view.</summary>
+        [NonSerialized]
+        protected bool _TreeNodeVisible = true;
+
+        /// <summary>Whether selecting this renderable selects its parent.</summary>
+        [NonSerialized]
+        protected bool _TransferSelectionAct;
+
+        /// <summary>Selection priority.</summary>
+        [NonSerialized]
+        protected int _SelectionPriority;
+
+        /// <summary>Actions the user may not perform.</summary>
+        [NonSerialized]
+        protected RenderableActionType _disabledActions;
+
+        /// <summary>Whether the renderable raises its events.</summary>
+        [NonSerialized]
+        protected bool __raiseevents = true;
+
+        /// <summary>Key points in local coordinates.</summary>
+        [NonSerialized]
+        protected List<Point3> _KeyPoints;
+
+        [NonSerialized]
+        private long _gsId;
+
+        [NonSerialized]
+        private RenderableUpdateType _needUpdateFlags = RenderableUpdateType.None;
+
+        [NonSerialized]
+        private int _editDepth;
+
+        [NonSerialized]
+        private bool _dirty;
+
+        [NonSerialized]
+        private bool _transferManeuvre;
+
+        [NonSerialized]
+        private SelectionType _selectableType = SelectionType.Entity;
+
+        [NonSerialized]
+        private int _renderPriority;
+
+        [NonSerialized]
+        private float _transparency;
+
+        [NonSerialized]
+        private bool _ignoreNode;
+
+        [NonSerialized]
+        private bool _ownCalculateKeyPoints;
+
+        [NonSerialized]
+        private bool _delayedKeyPoints;
+
+        [NonSerialized]
+        private bool _vertexKeyPoints;
+
+        [NonSerialized]
+        private bool _qualityEnabled = true;
+
+        [NonSerialized]
+        private bool _raiseEventOnDataModified = true;
+
+        [NonSerialized]
+        private StringList _stepList;
+
+        [NonSerialized]
+        private Sphere _bs;
+
+        [NonSerialized]
+        private StreamPosition _clipBoardTag;
+
+        [NonSerialized]
+        private RenderableSubEntity _subEntity;
+
+        [NonSerialized]
+        private object _tag;
+
+        [NonSerialized]
+        private ILibPool _libPool;
+
+        [NonSerialized]
+        private int _loadStorageID;
+
+        [NonSerialized]
+        private IStorageRead _storage;
+
+        [NonSerialized]
+        private IFlexReader _readerStream;
+
+        [NonSerialized]
+        private List<Geometry1> _hookedGeometries;
+
+        [NonSerialized]
+        private byte[] _safetyData;
+
+        [NonSerialized]
+        private int _safetyDataPos;
+
+        [NonSerialized]
+        private FlexNamedColor _colorNamed = FlexNamedColor.Empty;
+
+        /// <summary>Keys of fields that older files hold and this version reads differently.</summary>
+        [NonSerialized]
+        private RemovedFieldHandler _removedFieldHandler = new RemovedFieldHandler();
+        #endregion
+
+        #region Events
+        /// <summary>Raised when the renderable got highlighted.</summary>
+        public event EventHandler Highlighted;
+
+        /// <summary>Raised when the highlight was removed.</summary>
+        public event EventHandler DeHighlighted;
+
+        /// <summary>Raised when the renderable got selected.</summary>
+        public event EventHandler Selected;
+
+        /// <summary>Raised when the renderable got deselected.</summary>
+        public event EventHandler DeSelected;
+
+        /// <summary>Raised when <see cref="Dirty"/> changes.</summary>
+        public event EventHandler DirtyChanged;
+
+        /// <summary>Raised after the renderable was updated.</summary>
+        public event EventHandler Updated;
+        #endregion
+
+        #region Constructors
+        /// <summary>Creates a renderable without a node (used for deserialization and as scene root).</summary>
+        public BaseRenderable_New()
+        {
+            _ID = Guid.NewGuid().ToString();
+            SetDisabledActions();
+        }
+
+        /// <summary>Creates a renderable with a new node in the loading context of the parameters.</summary>
+        public BaseRenderable_New(IRenderableParams param)
+            : this()
+        {
+            _renderableParams = param;
+            CreateNode(param?.LoadingContext);
+        }
+
+        /// <summary>Creates a renderable with a new node, registered under the given key.</summary>
+        public BaseRenderable_New(long refkey, IRenderableParams param)
+            : this(param)
+        {
+            _gsId = refkey;
+            Register();
+        }
+        #endregion
+
+        #region Node
+        /// <summary>Renderable type stored in the node; the factory creates the renderable from it on load.</summary>
+        protected virtual RENDERABLE_TYPE RenderableType
+        {
+            get { return RENDERABLE_TYPE.BaseRenderable; }
+        }
+
+        /// <summary>Creation parameters.</summary>
+        public IRenderableParams RenderableParams
+        {
+            get { return _renderableParams; }
+        }
+
+        /// <summary>The node holding geometries, matrix and style.</summary>
+        public SceneNode Node
+        {
+            get { return _SceneNode; }
+            set
+            {
+                if (_SceneNode == value)
+                    return;
+                _SceneNode = value;
+                if (_SceneNode == null)
+                    return;
+                if (_SceneNode.Renderable != this)
+                    _SceneNode.Renderable = this;
+                SetUpGeometries();
+            }
+        }
+
+        /// <summary>Creates the node in the given context and fills it with <see cref="CreateGeometries"/>.</summary>
+        protected void CreateNode(LoadingContext context)
+        {
+            _SceneNode = SceneNode.CreateNewNode(context);
+            _SceneNode.RenderableType = RenderableType;
+            _SceneNode.Renderable = this;
+            FillGeometries();
+            SyncFlagsToNode();
+        }
+
+        /// <summary>Replaces the node geometries with the created ones.</summary>
+        private void FillGeometries()
+        {
+            GeometryUpdated_Unhook();
+            _SceneNode.Geometries.Clear();
+            foreach (Geometry1 g in CreateGeometries())
+            {
+                if (g != null)
+                    _SceneNode.Geometries.Add(g);
+            }
+            AfterCreateGeometries();
+            AfterCreate();
+        }
+
+        /// <summary>The geometries of a new renderable.</summary>
+        protected virtual IEnumerable<Geometry1> CreateGeometries()
+        {
+            yield break;
+        }
+
+        /// <summary>Called after the created geometries were put into the node.</summary>
+        protected virtual void AfterCreateGeometries()
+        {
+        }
+
+        /// <summary>Called after the renderable filled its node (on creation and on each geometry update).</summary>
+        protected virtual void AfterCreate()
+        {
+        }
+
+        /// <summary>Binds the fields of the renderable to the geometries of a loaded node.</summary>
+        protected virtual void SetUpGeometries()
+        {
+        }
+
+        /// <summary>Calls <see cref="GeometryUpdated"/> whenever a geometry of the node changes.</summary>
+        protected void GeometryUpdated_Hook()
+        {
+            GeometryUpdated_Unhook();
+            if (_SceneNode == null)
+                return;
+            _hookedGeometries = _SceneNode.Geometries.Where(g => g != null).ToList();
+            foreach (Geometry1 g in _hookedGeometries)
+                g.AfterUpdate += Geometry_AfterUpdate;
+        }
+
+        /// <summary>Stops the calls of <see cref="GeometryUpdated"/>.</summary>
+        protected void GeometryUpdated_Unhook()
+        {
+            if (_hookedGeometries == null)
+                return;
+            foreach (Geometry1 g in _hookedGeometries)
+                g.AfterUpdate -= Geometry_AfterUpdate;
+            _hookedGeometries = null;
+        }
+
+        private void Geometry_AfterUpdate(object sender, EventArgs e)
+        {
+            GeometryUpdated(sender as Geometry1);
+        }
+
+        /// <summary>Called after a geometry of the node changed.</summary>
+        protected virtual void GeometryUpdated(Geometry1 geometry)
+        {
+            MakeDirty();
+        }
+
+        /// <summary>Writes the selection flags into the node.</summary>
+        public void SyncFlagsToNode()
+        {
+            if (_SceneNode == null)
+                return;
+            SceneNodeFlags f = _SceneNode.Flags;
+            f = _Selectable ? f | SceneNodeFlags.Selectable : f & ~SceneNodeFlags.Selectable;
+            f = _Highlightable ? f | SceneNodeFlags.Highlightable : f & ~SceneNodeFlags.Highlightable;
+            f = _TreeNodeVisible ? f & ~SceneNodeFlags.TreeInvisible : f | SceneNodeFlags.TreeInvisible;
+            f = _TransferSelectionAct ? f | SceneNodeFlags.TransferSelection : f & ~SceneNodeFlags.TransferSelection;
+            _SceneNode.Flags = f;
+        }
+
+        /// <summary>Called by the node when it is disposed.</summary>
+        /// <param name="disposeNode">Whether the renderable disposes the node too.</param>
+        public void DisposeWithNode(bool disposeNode)
+        {
+            SceneNode node = _SceneNode;
+            _SceneNode = null;
+            Dispose();
+            if (disposeNode && node != null && !node.IsDisposed)
+                node.Dispose();
+        }
+
+        /// <summary>Style of the node.</summary>
+        public Style Style
+        {
+            get { return _SceneNode?.Style; }
+            set
+            {
+                if (_SceneNode == null)
+                    return;
+                _SceneNode.Style = value;
+                OnStyleChanged();
+            }
+        }
+
+        /// <summary>Called after the style was set.</summary>
+        protected virtual void OnStyleChanged()
+        {
+            MakeDirty();
+        }
+
+        /// <summary>A style like the current one but with the given diffuse colour and alpha.</summary>
+        protected virtual Style GetStyleByColor(FlexColor color)
+        {
+            Style s = Style ?? new Style(Name ?? GetType().Name) { IsInternalStyle = true };
+            return s.ChangeDiffuse(color, true).ChangeAlpha(color.A, false);
+        }
+
+        /// <summary>Material: the ID of the node style.</summary>
+        public virtual Guid Material
+        {
+            get { return _SceneNode?.StyleId ?? Guid.Empty; }
+            set
+            {
+                if (_SceneNode == null)
+                    return;
+                _SceneNode.SetStyleId(value == Guid.Empty ? (Guid?)null : value);
+                OnMaterialChanged();
+            }
+        }
+
+        /// <summary>Called after the material was set.</summary>
+        protected virtual void OnMaterialChanged()
+        {
+            MakeDirty();
+        }
+
+        /// <summary>User properties of the node.</summary>
+        public virtual PropertyList Properties
+        {
+            get { return _SceneNode != null ? _SceneNode.UserProperties : new PropertyList(); }
+            set
+            {
+                if (_SceneNode != null)
+                    _SceneNode.UserProperties = value;
+            }
+        }
+        #endregion
+
+        #region Identity and names
+        /// <summary>Unique identifier.</summary>
+        public string ID
+        {
+            get { return _ID; }
+        }
+
+        /// <summary>Sets the identifier.</summary>
+        public void SetID(string newID)
+        {
+            _ID = newID;
+        }
+
+        /// <summary>Gives the renderable a new identifier.</summary>
+        public void CreateNewID(bool force, bool deregister, string newid)
+        {
+            if (!force && !string.IsNullOrEmpty(_ID))
+                return;
+            if (deregister)
+                RenderableConfig.RenderableCache.Remove(this);
+            _ID = newid ?? Guid.NewGuid().ToString();
+        }
+
+        /// <summary>Gives the renderable a new GUID.</summary>
+        public void CreateNewIDOnly()
+        {
+            _ID = Guid.NewGuid().ToString();
+        }
+
+        /// <summary>Name (kept in the node).</summary>
+        public virtual string Name
+        {
+            get { return _SceneNode != null ? _SceneNode.Name : _Name; }
+            set { SetName(value); }
+        }
+
+        /// <summary>Stores the name (in the node when there is one).</summary>
+        protected void SetName(string name)
+        {
+            if (_SceneNode != null)
+                _SceneNode.Name = name;
+            else
+                _Name = name;
+            MakeDirty();
+            OnAfterNameChanged();
+        }
+
+        /// <summary>Called after the name changed.</summary>
+        protected virtual void OnAfterNameChanged()
+        {
+        }
+
+        /// <summary>Names the renderable by <see cref="GetGeneratedName"/>, unless the name generator supplies a name.</summary>
+        public virtual void GenerateName()
+        {
+            string name = GetGeneratedName();
+            RenderableNameGenerator.Instance.OnNameNeeded(this, ref name);
+            Name = name;
+        }
+
+        /// <summary>The name a new renderable gets.</summary>
+        protected virtual string GetGeneratedName(string defaultName = null)
+        {
+            return defaultName ?? GetName();
+        }
+
+        /// <summary>The base of generated names: the type name.</summary>
+        protected virtual string GetName()
+        {
+            return GetType().Name;
+        }
+
+        /// <summary>Names of the renderable and all its parents, separated by '/'.</summary>
+        public string FullPath
+        {
+            get
+            {
+                IRenderable p = Parent;
+                string own = Name ?? _ID;
+                return p == null ? own : p.FullPath + "/" + own;
+            }
+        }
+
+        /// <summary>Returns the name.</summary>
+        public override string ToString()
+        {
+            return Name ?? GetType().Name;
+        }
+        #endregion
+
+        #region Tree
+        /// <summary>Parent: the renderable of the parent node, or the parent set without node.</summary>
+        public IRenderable Parent
+        {
+            get
+            {
+                SceneNode p = _SceneNode?.Parent;
+                return p != null ? p.Renderable : _parent;
+            }
+        }
+
+        /// <summary>Renderables of the sub nodes and the children without node.</summary>
+        public IEnumerable<IRenderable> Children
+        {
+            get
+            {
+                IEnumerable<IRenderable> fromNodes = _SceneNode == null
+                    ? Enumerable.Empty<IRenderable>()
+                    : _SceneNode.SubNodes.Select(n => (IRenderable)n.Renderable);
+                return fromNodes.Concat(_children).ToList();
+            }
+        }
+
+        /// <summary>Number of direct children.</summary>
+        public int ChildCount
+        {
+            get { return Children.Count(); }
+        }
+
+        /// <summary>Number of all descendants.</summary>
+        public int ChildAllCount
+        {
+            get { return Children.Sum(c => 1 + c.ChildAllCount); }
+        }
+
+        /// <summary>Whether the renderable is registered in the graphics library.</summary>
+        public bool Attached
+        {
+            get { return _gsId != 0; }
+        }
+
+        /// <summary>Sets the parent without touching the parent's children.</summary>
+        public void SetParent(IRenderable parent)
+        {
+            _parent = parent;
+        }
+
+        /// <summary>Replaces the children.</summary>
+        public void SetChildren(RenderableList list)
+        {
+            ClearChildrenOnly();
+            foreach (IRenderable c in list ?? new RenderableList())
+                AddChildOnly(c);
+        }
+
+        /// <summary>Adds a child: its node becomes a sub node of this node.</summary>
+        /// <returns>False if the child is null, this renderable itself, or already a child.</returns>
+        public virtual bool Add(IRenderable node)
+        {
+            if (node == null || node == this || Contains(node))
+                return false;
+            IRenderable old = node.Parent;
+            if (old != null)
+                old.Remove(node);
+            if (RenderableConfig.Generate_names && string.IsNullOrEmpty(node.Name))
+                node.GenerateName();
+            AddChildOnly(node);
+            if (Attached)
+            {
+                node.Register();
+                node.ForEach(c => c.Register());
+            }
+            MakeDirty();
+            return true;
+        }
+
+        /// <summary>Adds a child to the tree only.</summary>
+        public void AddChildOnly(IRenderable what)
+        {
+            SceneNode child = (what as BaseRenderable_New)?.Node;
+            if (_SceneNode != null && child != null)
+                _SceneNode.Add(child);
+            else
+                _children.Add(what);
+            what.SetParent(this);
+        }
+
+        /// <summary>Adds children.</summary>
+        public void AddRange(IEnumerable<IRenderable> nodes)
+        {
+            foreach (IRenderable n in nodes.ToList())
+                Add(n);
+        }
+
+        /// <summary>Removes a child (its node leaves this node).</summary>
+        public virtual void Remove(IRenderable node)
+        {
+            if (node == null)
+                return;
+            SceneNode child = (node as BaseRenderable_New)?.Node;
+            bool removed = (_SceneNode != null && child != null && _SceneNode.Remove(child)) | _children.Remove(node);
+            if (!removed)
+                return;
+            if (node.Attached)
+            {
+                GraphicsLibrary lib = GraphicsLibrary.Instance;
+                node.ForEach(c => lib._Remove(c));
+                lib._Remove(node);
+            }
+            node.SetParent(null);
+            MakeDirty();
+        }
+
+        /// <summary>Removes children.</summary>
+        public void Remove(IEnumerable<IRenderable> children)
+        {
+            foreach (IRenderable c in children.ToList())
+                Remove(c);
+        }
+
+        /// <summary>Whether the renderable is a direct child.</summary>
+        public bool Contains(IRenderable node)
+        {
+            return Children.Contains(node);
+        }
+
+        /// <summary>Removes all children.</summary>
+        public void ClearChildren()
+        {
+            Remove(Children.ToList());
+        }
+
+        /// <summary>Empties the child lists without deregistering.</summary>
+        public void ClearChildrenOnly()
+        {
+            if (_SceneNode != null)
+            {
+                foreach (SceneNode n in _SceneNode.SubNodes.ToList())
+                    _SceneNode.Remove(n);
+            }
+            foreach (IRenderable c in _children)
+                c.SetParent(null);
+            _children.Clear();
+        }
+
+        /// <summary>Removes all children and the own geometries.</summary>
+        public void Clear_All()
+        {
+            ClearChildren();
+            DeleteContent(false);
+        }
+
+        /// <summary>Moves a child of this renderable under another parent.</summary>
+        public void MoveRenderable(IRenderable ParentNew, IRenderable what)
+        {
+            SceneNode child = (what as BaseRenderable_New)?.Node;
+            if (_SceneNode != null && child != null)
+                _SceneNode.Remove(child);
+            _children.Remove(what);
+            ParentNew.AddChildOnly(what);
+            MakeDirty();
+        }
+
+        /// <summary>Runs the action on all descendants (depth first, this renderable excluded).</summary>
+        public void ForEach(Action<IRenderable> action)
+        {
+            foreach (IRenderable c in Children)
+            {
+                action(c);
+                c.ForEach(action);
+            }
+        }
+
+        /// <summary>Runs the action on the direct children only.</summary>
+        public void ForEachExcl(Action<IRenderable> action)
+        {
+            foreach (IRenderable c in Children)
+                action(c);
+        }
+
+        /// <summary>Runs the predicate on all descendants; a false result skips the descendants of that child.</summary>
+        public void ForEach_Ex(Predicate<IRenderable> action)
+        {
+            foreach (IRenderable c in Children)
+            {
+                if (action(c))
+                    c.ForEach_Ex(action);
+            }
+        }
+
+        /// <summary>All descendants matching the predicate.</summary>
+        public List<IRenderable> FindAll(Predicate<IRenderable> match)
+        {
+            var result = new List<IRenderable>();
+            ForEach(r =>
+            {
+                if (match(r))
+                    result.Add(r);
+            });
+            return result;
+        }
+
+        /// <summary>Whether any descendant matches.</summary>
+        public bool Exists(Predicate<IRenderable> match)
+        {
+            foreach (IRenderable c in Children)
+            {
+                if (match(c) || c.Exists(match))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>Whether all descendants match.</summary>
+        public bool TrueForAll(Predicate<IRenderable> match)
+        {
+            return !Exists(r => !match(r));
+        }
+
+        /// <summary>Collects this renderable and all descendants with their IDs.</summary>
+        public void GetAllRenderables(Dictionary<IRenderable, string> rndrs)
+        {
+            rndrs[this] = _ID;
+            foreach (IRenderable c in Children)
+                c.GetAllRenderables(rndrs);
+        }
+        #endregion
+
+        #region Registration and update
+        /// <summary>Key in the graphics library (the node's internal ID once registered).</summary>
+        public long GS_ID
+        {
+            get { return _gsId; }
+            set { _gsId = value; }
+        }
+
+        /// <summary>Registers the renderable in the graphics library, under the internal ID of its node when it has one.</summary>
+        public void Register()
+        {
+            GraphicsLibrary lib = GraphicsLibrary.Instance;
+            if (_gsId == 0)
+                _gsId = _SceneNode != null && _SceneNode.InternalId != 0 ? _SceneNode.InternalId : NewKey(lib);
+            lib._Register(this, _gsId);
+            if (RenderableConfig.InitialRegisterInHash)
+                RenderableConfig.RenderableCache.Add(this);
+        }
+
+        /// <summary>A key not used in the graphics library yet, for renderables without node.</summary>
+        private static long NewKey(GraphicsLibrary lib)
+        {
+            do
+            {
+                __lastKey--;
+            }
+            while (lib.Contains(__lastKey));
+            return __lastKey;
+        }
+
+        /// <summary>The pending update.</summary>
+        public RenderableUpdateType _needUpdate
+        {
+            get { return _needUpdateFlags; }
+            set { _needUpdateFlags = value; }
+        }
+
+        /// <summary>Marks the update as pending and performs it unless an edit is in progress.</summary>
+        protected void _TryUpdate(RenderableUpdateType type)
+        {
+            _needUpdateFlags |= type;
+            if (_editDepth == 0)
+                Update(false, false, true);
+        }
+
+        /// <summary>Performs the pending update of this renderable and its descendants.</summary>
+        public void Update()
+        {
+            Update(false, true, true);
+        }
+
+        /// <summary>
+        /// Performs the pending update: geometries are created again, flags written into the node;
+        /// the node carries the matrix itself.
+        /// </summary>
+        public virtual void Update(bool recurse, bool recurseChildren, bool doDirty)
+        {
+            if (_editDepth > 0)
+                return;
+            RenderableUpdateType type = _needUpdateFlags;
+            if (type != RenderableUpdateType.None && _SceneNode != null)
+            {
+                _needUpdateFlags = RenderableUpdateType.None;
+                if ((type & RenderableUpdateType.Geometry) != 0)
+                {
+                    FillGeometries();
+                    _KeyPoints = null;
+                }
+                if ((type & RenderableUpdateType.Properties) != 0)
+                    SyncFlagsToNode();
+                _SceneNode.RaiseAfterUpdate();
+                if (doDirty)
+                    MakeDirty();
+                if (__raiseevents && RenderableConfig.RaiseUpdateEvent)
+                    Updated?.Invoke(this, EventArgs.Empty);
+            }
+            if (recurseChildren)
+            {
+                foreach (IRenderable c in Children)
+                    c.Update(false, true, doDirty);
+            }
+            if (recurse && Parent != null)
+                Parent.Update(true, false, doDirty);
+        }
+
+        /// <summary>Opens the segment of the renderable in the graphics library.</summary>
+        public void Open()
+        {
+            GraphicsLibrary.Instance.OpenSegment(this);
+        }
+
+        /// <summary>Closes the segment opened by <see cref="Open"/>.</summary>
+        public void Close()
+        {
+            GraphicsLibrary.Instance.CloseSegment();
+        }
+
+        /// <summary>Removes the geometries of the node.</summary>
+        public void DeleteContent(bool open)
+        {
+            if (_SceneNode == null)
+                return;
+            GeometryUpdated_Unhook();
+            _SceneNode.Geometries.Clear();
+        }
+
+        /// <summary>Whether the node has no geometry.</summary>
+        public bool IsEmpty()
+        {
+            return _SceneNode == null || _SceneNode.Geometries.Count == 0;
+        }
+
+        /// <summary>Tesselates the drawn geometry into shells.</summary>
+        public void Tesselate()
+        {
+            GraphicsLibrary.Instance.Tesselate(this);
+        }
+
+        /// <summary>Makes the renderable a passive decoration: not selectable, not highlightable, not in the tree.</summary>
+        public void MortifyRenderable(bool visible)
+        {
+            _Selectable = false;
+            _Highlightable = false;
+            _TreeNodeVisible = false;
+            _disabledActions = RenderableActionType.All;
+            SyncFlagsToNode();
+            Visible = visible;
+        }
+
+        /// <summary>Size factor of manipulators and key points for the given setting.</summary>
+        protected virtual float ToManScaleRatio(CommonSettings.ManipSize manSize)
+        {
+            switch (manSize)
+            {
+                case CommonSettings.ManipSize.Small:
+                    return .5f;
+                case CommonSettings.ManipSize.Half:
+                    return .75f;
+                case CommonSettings.ManipSize.High:
+                    return 1.5f;
+                case CommonSettings.ManipSize.Large:
+                    return 2f;
+                default:
+                    return 1f;
+            }
+        }
+        #endregion
+
+        #region Appearance
+        /// <summary>Colour: the diffuse colour and alpha of the style.</summary>
+        public virtual FlexColor Color
+        {
+            get
+            {
+                Style s = Style;
+                if (s == null || !s.Diffuse.HasValue)
+                    return _Color;
+                return new FlexColor(s.Diffuse.Value, s.Alpha ?? 1f);
+            }
+            set
+            {
+                _Color = value;
+                if (_SceneNode != null)
+                    Style = GetStyleByColor(value);
+                MakeDirty();
+            }
+        }
+
+        /// <summary>The named colour last set; setting it sets <see cref="Color"/>.</summary>
+        public FlexNamedColor ColorNamed
+        {
+            get { return _colorNamed; }
+            set
+            {
+                _colorNamed = value;
+                FlexColor c;
+                if (FlexColor.Colors.TryGetValue(value, out c))
+                    Color = c;
+            }
+        }
+
+        /// <summary>Colour command for the property grid.</summary>
+        public virtual RendColor ColorCMD
+        {
+            get { return new RendColor(this); }
+        }
+
+        /// <summary>Transparency (0 opaque .. 1 invisible), kept as the style alpha.</summary>
+        public float Transparency
+        {
+            get { return _transparency; }
+            set
+            {
+                _transparency = value;
+                if (_SceneNode != null)
+                    Style = (Style ?? new Style(Name ?? GetType().Name) { IsInternalStyle = true }).ChangeAlpha(1f - value, true);
+            }
+        }
+
+        /// <summary>Visibility of the node.</summary>
+        public virtual bool Visible
+        {
+            get { return _SceneNode == null || _SceneNode.IsVisible; }
+            set
+            {
+                if (_SceneNode != null)
+                    _SceneNode.IsVisible = value;
+            }
+        }
+
+        /// <summary>The graphics types the renderable draws.</summary>
+        public GRAPH_TYPE ContentType
+        {
+            get { return _ContentType; }
+            set { _ContentType = value; }
+        }
+
+        /// <summary>The graphics types the node holds now; NONE means <see cref="ContentType"/>.</summary>
+        public GRAPH_TYPE CurrentContent
+        {
+            get { return _CurrentContent; }
+            set { _CurrentContent = value; }
+        }
+
+        /// <summary>Drawing priority.</summary>
+        public int RenderPriority
+        {
+            get { return _renderPriority; }
+            set { _renderPriority = value; }
+        }
+
+        /// <summary>Whether the renderable is left out of the structure (tree, selection).</summary>
+        public bool IgnoreNode
+        {
+            get { return _ignoreNode; }
+            set { _ignoreNode = value; }
+        }
+
+        /// <summary>Called before the control colours the renderable; true if it coloured itself.</summary>
+        public bool OnChangingColor(FlexColor color, bool set)
+        {
+            return false;
+        }
+
+        /// <summary>Called after the control coloured the renderable.</summary>
+        public void OnChangedColor(FlexColor color, bool set)
+        {
+        }
+        #endregion
+
+        #region Selection
+        /// <summary>Whether the renderable may be selected.</summary>
+        public virtual bool Selectable
+        {
+            get { return _Selectable; }
+            set
+            {
+                _Selectable = value;
+                SyncFlagsToNode();
+            }
+        }
+
+        /// <summary>Whether the renderable may be highlighted.</summary>
+        public virtual bool Highlightable
+        {
+            get { return _Highlightable; }
+            set
+            {
+                _Highlightable = value;
+                SyncFlagsToNode();
+            }
+        }
+
+        /// <summary>Whether the renderable shows in the tree view.</summary>
+        public virtual bool TreeNodeVisible
+        {
+            get { return _TreeNodeVisible; }
+            set
+            {
+                _TreeNodeVisible = value;
+                SyncFlagsToNode();
+            }
+        }
+
+        /// <summary>Whether selecting this renderable selects its parent.</summary>
+        public bool TransferSelection
+        {
+            get { return _TransferSelectionAct; }
+            set
+            {
+                _TransferSelectionAct = value;
+                SyncFlagsToNode();
+            }
+        }
+
+        /// <summary>Whether moving this renderable moves its parent.</summary>
+        public bool TransferManeuvre
+        {
+            get { return _transferManeuvre; }
+            set { _transferManeuvre = value; }
+        }
+
+        /// <summary>What part of the renderable gets selected.</summary>
+        public SelectionType SelectableType
+        {
+            get { return _selectableType; }
+            set { _selectableType = value; }
+        }
+
+        /// <summary>Selection priority.</summary>
+        public int SelectionPriority
+        {
+            get { return _SelectionPriority; }
+            set { _SelectionPriority = value; }
+        }
+
+        /// <summary>The selected sub-entity (face, edge, vertex).</summary>
+        public RenderableSubEntity SubEntity
+        {
+            get { return _subEntity; }
+            set { _subEntity = value; }
+        }
+
+        /// <summary>Called when the renderable got selected.</summary>
+        public virtual void OnSelect()
+        {
+            if (__raiseevents)
+                Selected?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Called when the renderable got deselected.</summary>
+        public virtual void OnDeselect()
+        {
+            if (__raiseevents)
+                DeSelected?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Called when the renderable got highlighted.</summary>
+        public virtual void OnHighlight()
+        {
+            if (__raiseevents)
+                Highlighted?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Called when the highlight was removed.</summary>
+        public virtual void OnDeHighlight()
+        {
+            if (__raiseevents)
+                DeHighlighted?.Invoke(this, EventArgs.Empty);
+        }
+        #endregion
+
+        #region Actions
+        /// <summary>Actions the user may not perform.</summary>
+        public virtual RenderableActionType DisabledActions
+        {
+            get { return _disabledActions; }
+            set { _disabledActions = value; }
+        }
+
+        /// <summary>Sets the initial <see cref="_disabledActions"/>; called by the constructor.</summary>
+        protected virtual void SetDisabledActions()
+        {
+            _disabledActions = RenderableActionType.None;
+        }
+
+        private bool IsEnabled(RenderableActionType action)
+        {
+            return (_disabledActions & action) == 0;
+        }
+
+        private void SetEnabled(RenderableActionType action, bool enabled)
+        {
+            if (enabled)
+                _disabledActions &= ~action;
+            else
+                _disabledActions |= action;
+        }
+
+        /// <summary>Whether the user may move the renderable.</summary>
+        public bool TranslateEnabled
+        {
+            get { return IsEnabled(RenderableActionType.Translate); }
+            set { SetEnabled(RenderableActionType.Translate, value); }
+        }
+
+        /// <summary>Whether the user may rotate the renderable.</summary>
+        public bool RotateEnabled
+        {
+            get { return IsEnabled(RenderableActionType.Rotate); }
+            set { SetEnabled(RenderableActionType.Rotate, value); }
+        }
+
+        /// <summary>Whether the user may scale the renderable.</summary>
+        public bool ScaleEnabled
+        {
+            get { return IsEnabled(RenderableActionType.Scale); }
+            set { SetEnabled(RenderableActionType.Scale, value); }
+        }
+
+        /// <summary>Whether the user may delete the renderable.</summary>
+        public bool DeleteEnabled
+        {
+            get { return IsEnabled(RenderableActionType.Delete); }
+            set { SetEnabled(RenderableActionType.Delete, value); }
+        }
+
+        /// <summary>Whether the user may change the quality.</summary>
+        public bool QualityEnabled
+        {
+            get { return _qualityEnabled && IsEnabled(RenderableActionType.Quality); }
+            set
+            {
+                _qualityEnabled = value;
+                SetEnabled(RenderableActionType.Quality, value);
+            }
+        }
+
+        /// <summary>Whether the property of the given name shows in the property grid.</summary>
+        public virtual bool ShowProperty(string name)
+        {
+            return true;
+        }
+        #endregion
+
+        #region Dirty tracking and editing
+        /// <summary>Unsaved changes.</summary>
+        public bool Dirty
+        {
+            get { return _dirty; }
+            set
+            {
+                if (_dirty == value)
+                    return;
+                _dirty = value;
+                if (__raiseevents)
+                    DirtyChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Marks the renderable dirty when dirty processing is on.</summary>
+        protected void MakeDirty()
+        {
+            if (RenderableConfig.Process_Dirty)
+                Dirty = true;
+        }
+
+        /// <summary>Whether changes of the data raise events.</summary>
+        public bool RaiseEventOnDataModified
+        {
+            get { return _raiseEventOnDataModified; }
+            set { _raiseEventOnDataModified = value; }
+        }
+
+        /// <summary>Starts a batch of changes: updates wait for <see cref="EndEdit"/>.</summary>
+        public void BeginEdit()
+        {
+            _editDepth++;
+        }
+
+        /// <summary>Ends a batch of changes and performs the pending update.</summary>
+        public void EndEdit()
+        {
+            if (_editDepth > 0)
+                _editDepth--;
+            if (_editDepth == 0 && _needUpdateFlags != RenderableUpdateType.None)
+                Update(false, false, true);
+        }
+        #endregion
+
+        #region Bounds and transform
+        /// <summary>Bounding sphere.</summary>
+        public Sphere BS
+        {
+            get { return _bs; }
+            set { _bs = value; }
+        }
+
+        /// <summary>Bounding box of this renderable and its children (local coordinates).</summary>
+        public virtual Box BoundingBox
+        {
+            get { return this.ComputeBoundingBox(); }
+        }
+
+        /// <summary>Bounding box of the drawing in the node's coordinates, as the renderer knows it.</summary>
+        public virtual Box BoundingBoxLocal
+        {
+            get { return Attached ? GraphicsLibrary.Instance.GetBoundingBoxLocal(this) : Box.Invalid; }
+        }
+
+        /// <summary>Bounding sphere around <see cref="BoundingBox"/>.</summary>
+        public virtual Sphere BoundingSphere
+        {
+            get
+            {
+                Box b = BoundingBox;
+                if (!b.IsValid())
+                    return Sphere.Invalid;
+                return new Sphere(b.Center, (b.max - b.min).Length * 0.5f);
+            }
+        }
+
+        /// <summary>Whether the renderable counts for the bounding box of the scene.</summary>
+        public virtual bool UseForBoundingBox
+        {
+            get { return Visible; }
+        }
+
+        /// <summary>Net transform of the node.</summary>
+        public virtual Matrix4Transform Transform
+        {
+            get
+            {
+                if (_SceneNode == null)
+                    return new Matrix4Transform(Matrix4.Identity);
+                return new Matrix4Transform(_SceneNode.NetMatrix);
+            }
+            set
+            {
+                if (_SceneNode == null)
+                    return;
+                SceneNode p = _SceneNode.Parent;
+                Matrix4 local = p != null ? p.NetMatrix.Inverse() * value.Matrix : value.Matrix;
+                SetNodeMatrix(local);
+            }
+        }
+
+        /// <summary>Sets the local matrix of the node.</summary>
+        protected void SetNodeMatrix(Matrix4 m)
+        {
+            if (_SceneNode == null)
+                return;
+            _SceneNode.SetMatrix(m.Translation, m.Rotation, m.Scale);
+            MakeDirty();
+        }
+
+        /// <summary>Translation of the node.</summary>
+        public virtual Vector3 Translation
+        {
+            get { return _SceneNode != null ? _SceneNode.Translation : Vector3.Zero; }
+            set
+            {
+                if (_SceneNode == null)
+                    return;
+                _SceneNode.Translation = value;
+                MakeDirty();
+            }
+        }
+
+        /// <summary>Scale of the node.</summary>
+        public virtual Vector3 Scale
+        {
+            get { return _SceneNode != null ? _SceneNode.Scale : Vector3.Ones; }
+            set
+            {
+                if (_SceneNode == null)
+                    return;
+                _SceneNode.Scale = value;
+                MakeDirty();
+            }
+        }
+
+        /// <summary>Origin of the renderable in world coordinates.</summary>
+        public virtual Point3 Origin
+        {
+            get { return NetOrigin; }
+        }
+
+        /// <summary>Origin of the renderable in world coordinates (the translation of the net matrix).</summary>
+        public Point3 NetOrigin
+        {
+            get { return _SceneNode != null ? _SceneNode.NetMatrix * Point3.Zero : Point3.Zero; }
+        }
+
+        /// <summary>Applies the matrix after the local matrix of the node.</summary>
+        public virtual void TransformBy(Matrix4 m)
+        {
+            if (_SceneNode == null)
+                return;
+            SetNodeMatrix(m * _SceneNode.Matrix);
+        }
+        #endregion
+
+        #region Key points
+        /// <summary>Whether the renderable computes its key points itself.</summary>
+        public bool OwnCalculateKeyPoints
+        {
+            get { return _ownCalculateKeyPoints; }
+            set { _ownCalculateKeyPoints = value; }
+        }
+
+        /// <summary>Whether key points are computed only once their absolute positions are known.</summary>
+        public bool DelayedKeyPoints
+        {
+            get { return _delayedKeyPoints; }
+            set { _delayedKeyPoints = value; }
+        }
+
+        /// <summary>Whether the vertices of the node's meta geometry serve as key points.</summary>
+        public virtual bool VertexKeyPoints
+        {
+            get { return _vertexKeyPoints; }
+            set { _vertexKeyPoints = value; }
+        }
+
+        /// <summary>Fills <see cref="_KeyPoints"/> (node coordinates); the base renderable has the origin.</summary>
+        protected virtual void CreateKeyPoints()
+        {
+            if (_KeyPoints == null)
+                _KeyPoints = new List<Point3>();
+            else
+                _KeyPoints.Clear();
+            _KeyPoints.Add(Point3.Zero);
+        }
+
+        /// <summary>Transform from key point coordinates to world coordinates: the net matrix of the node.</summary>
+        protected virtual Matrix4 KeyPointsTransform
+        {
+            get { return _SceneNode != null ? _SceneNode.NetMatrix : Matrix4.Identity; }
+        }
+
+        /// <summary>Computes the key points and returns them in node coordinates.</summary>
+        public virtual List<Point3> PrepareKeyPoints(FMouseEventArgs e)
+        {
+            CreateKeyPoints();
+            return new List<Point3>(_KeyPoints);
+        }
+
+        /// <summary>Offsets of key point groups in <see cref="PrepareKeyPoints"/>; none by default.</summary>
+        public virtual List<int> PrepareKeyPointsOffsets(FMouseEventArgs e)
+        {
+            return new List<int>();
+        }
+
+        /// <summary>The key point of the given index in world coordinates.</summary>
+        public virtual Point3 GetKeyPointPosition(int index)
+        {
+            if (_KeyPoints == null)
+                CreateKeyPoints();
+            return KeyPointsTransform * _KeyPoints[index];
+        }
+
+        /// <summary>All key points in world coordinates.</summary>
+        public List<Point3> GetKeyPointsPositions(FMouseEventArgs e)
+        {
+            Matrix4 m = GetKeyPointsTransform();
+            return PrepareKeyPoints(e).Select(p => m * p).ToList();
+        }
+
+        /// <summary>Transform from key point coordinates to world coordinates.</summary>
+        public Matrix4 GetKeyPointsTransform()
+        {
+            return KeyPointsTransform;
+        }
+
+        /// <summary>Creates a key point renderable for the given position.</summary>
+        public IKeyPoint GetNewKeyPointInstance(Point3 position, IRenderable parent, int index)
+        {
+            return GetNewKeyPoint(position, parent, index);
+        }
+
+        /// <summary>Creates a key point renderable; the 3D key point by default.</summary>
+        protected virtual IKeyPoint GetNewKeyPoint(Point3 position, IRenderable parent, int index)
+        {
+            return new KeyPoint_NEW(position, parent, index, _renderableParams);
+        }
+        #endregion
+
+        #region Life cycle hooks
+        /// <summary>Called after the renderable and its children were added to the tree on load.</summary>
+        public virtual void AfterEstablished()
+        {
+        }
+
+        /// <summary>Called after the whole scene was loaded and registered.</summary>
+        public virtual void AfterFullLoad()
+        {
+        }
+
+        /// <summary>Called on the clone after <see cref="Clone()"/>.</summary>
+        public virtual void AfterClone(IRenderable orig)
+        {
+        }
+
+        /// <summary>Called before the renderable is deleted by the user: the node is marked deleted.</summary>
+        public virtual void BeforeDelete()
+        {
+            if (_SceneNode != null)
+                _SceneNode.IsDeleted = true;
+        }
+
+        /// <summary>Called after the renderable was deleted by the user.</summary>
+        public virtual void AfterDelete()
+        {
+        }
+
+        /// <summary>Called before a deletion is undone.</summary>
+        public virtual void BeforeDeleteUndo()
+        {
+        }
+
+        /// <summary>Called after a deletion was undone: the node is no longer deleted.</summary>
+        public virtual void AfterDeleteUndo()
+        {
+            if (_SceneNode != null)
+                _SceneNode.IsDeleted = false;
+        }
+
+        /// <summary>Called before the tree structure is saved.</summary>
+        public virtual void BeforeStructureSerialize()
+        {
+        }
+
+        /// <summary>Called after the tree structure was saved.</summary>
+        public virtual void AfterStructureSerialize()
+        {
+        }
+
+        /// <summary>Removes the renderable from its parent and the graphics library and disposes it with its node.</summary>
+        public void Destroy()
+        {
+            IRenderable p = Parent;
+            if (p != null)
+                p.Remove(this);
+            else if (Attached)
+                GraphicsLibrary.Instance._Remove(this);
+            foreach (IRenderable c in _children.ToList())
+                c.Destroy();
+            DisposeWithNode(true);
+        }
+
+        /// <summary>Releases links and event handlers.</summary>
+        public virtual void Dispose()
+        {
+            GeometryUpdated_Unhook();
+            _children.Clear();
+            _parent = null;
+            _KeyPoints = null;
+            Highlighted = null;
+            DeHighlighted = null;
+            Selected = null;
+            DeSelected = null;
+            DirtyChanged = null;
+            Updated = null;
+        }
+        #endregion
+
+        #region Serialization
+        /// <summary>Called before the renderable is written.</summary>
+        public virtual void BeforeSerialize()
+        {
+        }
+
+        /// <summary>Called after the renderable was written.</summary>
+        public virtual void AfterSerialize()
+        {
+        }
+
+        /// <summary>Called before the renderable is read.</summary>
+        public virtual void BeforeDeserialize()
+        {
+        }
+
+        /// <summary>Restores the runtime state after the renderable was read.</summary>
+        public virtual void AfterDeserialize()
+        {
+            if (_children == null)
+                _children = new RenderableList();
+            _CurrentContent = GRAPH_TYPE.NONE;
+            __raiseevents = true;
+            _qualityEnabled = true;
+            _raiseEventOnDataModified = true;
+            _selectableType = SelectionType.Entity;
+            if (string.IsNullOrEmpty(_ID))
+                _ID = Guid.NewGuid().ToString();
+        }
+
+        /// <summary>Whether the field of the given persistence name is written.</summary>
+        public virtual bool ShouldSerialize(string fieldName)
+        {
+            return true;
+        }
+
+        /// <summary>Kind of object on the clipboard.</summary>
+        public virtual FlexClipboard.Type ClipBoardObjectType
+        {
+            get { return FlexClipboard.Type.R3D; }
+        }
+
+        /// <summary>Position of the renderable in the clipboard stream.</summary>
+        public StreamPosition ClipBoardTag
+        {
+            get { return _clipBoardTag; }
+            set { _clipBoardTag = value; }
+        }
+
+        /// <summary>Handler of the fields that older files hold and this version reads differently.</summary>
+        public IVersionDeserializer RemovedFieldHandler
+        {
+            get { return _removedFieldHandler ?? (_removedFieldHandler = new RemovedFieldHandler()); }
+        }
+
+        /// <summary>Clones the renderable (with its children) through the persistence.</summary>
+        public IRenderable Clone()
+        {
+            Dictionary<string, string> vocab;
+            return Clone(out vocab);
+        }
+
+        /// <summary>Clones the renderable with new IDs.</summary>
+        public IRenderable Clone(out Dictionary<string, string> vocab)
+        {
+            List<BaseRenderable_New> clones = new CloneRndr<BaseRenderable_New>().Clone(new List<BaseRenderable_New> { this }, true, out vocab);
+            return clones.Count > 0 ? clones[0] : null;
+        }
+
+        /// <summary>Any object attached by the user.</summary>
+        public object Tag
+        {
+            get { return _tag; }
+            set { _tag = value; }
+        }
+        #endregion
+
+        #region STEP, BRep and safety data
+        /// <summary>Key of the STEP data.</summary>
+        public string StepGUID
+        {
+            get { return _STEPguid; }
+            set { _STEPguid = value; }
+        }
+
+        /// <summary>STEP data.</summary>
+        public StringList StepList
+        {
+            get { return _stepList; }
+            set { _stepList = value; }
+        }
+
+        /// <summary>BRep names.</summary>
+        public List<string> BRepList
+        {
+            get { return _exportList; }
+            set { _exportList = value; }
+        }
+
+        /// <summary>Whether the renderable has BRep data.</summary>
+        public bool HasBrep()
+        {
+            return _exportList != null && _exportList.Count > 0;
+        }
+
+        /// <summary>Part GUID and version.</summary>
+        public string PartGUIDVer
+        {
+            get { return _partGuidVer; }
+            set { _partGuidVer = value; }
+        }
+
+        /// <summary>Library pool the renderable was loaded from.</summary>
+        public ILibPool LibPool
+        {
+            get { return _libPool; }
+            set { _libPool = value; }
+        }
+
+        /// <summary>Storage ID the renderable was loaded from.</summary>
+        public int LoadStorageID
+        {
+            get { return _loadStorageID; }
+            set { _loadStorageID = value; }
+        }
+
+        /// <summary>Storage the renderable was loaded from.</summary>
+        public IStorageRead Storage
+        {
+            get { return _storage; }
+            set { _storage = value; }
+        }
+
+        /// <summary>Stream the renderable was loaded from.</summary>
+        public IFlexReader ReaderStream
+        {
+            get { return _readerStream; }
+            set { _readerStream = value; }
+        }
+
+        /// <summary>The ID the renderable had in the file it was loaded from.</summary>
+        public string OriginalGUIDForLoad
+        {
+            get { return _OriginalGUIDForLoad; }
+            set { _OriginalGUIDForLoad = value; }
+        }
+
+        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/>.</summary>
+        public void LoadStepData(IFlexReader rdr)
+        {
+            if (rdr == null || string.IsNullOrEmpty(_STEPguid))
+                return;
+            byte[] b = rdr.ReadChunk(_STEPguid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
+            if (b != null && b.Length > 0)
+                _stepList = (StringList)FileManager.DeserializeObject(b);
+        }
+
+        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/> from a library storage.</summary>
+        public void LoadStepData(int fid, ILibraryProviderRead std)
+        {
+            if (std == null || string.IsNullOrEmpty(_STEPguid))
+                return;
+            IStorageRead storage = std.StorageRead;
+            byte[] b = storage?.StorageGetDataBuffer(fid, _STEPguid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
+            if (b != null && b.Length > 0)
+                _stepList = (StringList)FileManager.DeserializeObject(b);
+        }
+
+        /// <summary>Whether extra binary data is saved with the renderable.</summary>
+        public virtual bool GenerateSafetyData
+        {
+            get { return false; }
+        }
+
+        /// <summary>The extra binary data: the serialized node.</summary>
+        public virtual byte[] FillSafetyData()
+        {
+            return _SceneNode != null ? FileManager.SerializeObject(_SceneNode) : new byte[0];
+        }
+
+        /// <summary>Writes the extra binary data to a stream.</summary>
+        public virtual void FillSafetyData(Stream where)
+        {
+            byte[] b = FillSafetyData();
+            where.Write(b, 0, b.Length);
+        }
+
+        /// <summary>Starts writing the extra data in pieces.</summary>
+        public int BeginFillSafetyData()
+        {
+            _safetyData = FillSafetyData() ?? new byte[0];
+            _safetyDataPos = 0;
+            return _safetyData.Length;
+        }
+
+        /// <summary>Copies the next piece of the extra data into the buffer; false when done.</summary>
+        public bool FillSafetyData(byte[] buffer, out int len)
+        {
+            len = 0;
+            if (_safetyData == null || _safetyDataPos >= _safetyData.Length)
+                return false;
+            len = Math.Min(buffer.Length, _safetyData.Length - _safetyDataPos);
+            Array.Copy(_safetyData, _safetyDataPos, buffer, 0, len);
+            _safetyDataPos += len;
+            return true;
+        }
+
+        /// <summary>Ends writing the extra data in pieces.</summary>
+        public void EndFillSafetyData()
+        {
+            _safetyData = null;
+            _safetyDataPos = 0;
+        }
+
+        /// <summary>Restores the node from the extra data written by <see cref="FillSafetyData()"/>.</summary>
+        public virtual void LoadFromSafetyData(byte[] userdata)
+        {
+            if (userdata == null || userdata.Length == 0)
+                return;
+            if (FileManager.DeserializeObject(userdata) is SceneNode node)
+                Node = node;
+        }
+
+        /// <summary>Writes the renderable with its children to a file.</summary>
+        public void WriteFlp(string filename, bool CleanSTEPInfo)
+        {
+            var csm = new ControlSceneManager(this, false);
+            csm.CleanSTEPInfo = CleanSTEPInfo;
+            IFlexWriter fw = FileManager.OpenUpdate(filename, FlexStreamFileType.Instances, false);
+            if (fw == null)
+                return;
+            csm.Save(fw, "MainStruct", true, false);
+            FileManager.FinalizeWriterStream(fw);
+        }
+        #endregion
+    }
+}

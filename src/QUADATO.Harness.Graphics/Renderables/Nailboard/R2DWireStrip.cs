@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QUADATO.Harness.Common.Persistence;
+using QUADATO.Harness.Core;
+using QUADATO.Harness.Graphics.Renderables.Common;
+using QUADATO.Harness.Graphics.Renderables.Lib2D;
+using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Styling;
+
+namespace QUADATO.Harness.Graphics.Renderables.Nailboard
+{
+    /// <summary>
+    /// Stripes across a 2D wire: small filled quads repeated along each visible polygon segment of the wire.
+    /// </summary>
+    [Serializable]
+    [SerializedClass("r2_wireStrip")]
+    public class R2DWireStrip : BaseWorkStatic2DRenderable
+    {
+        /// <summary>The polygon segments of the wire (computed by the wire, not stored).</summary>
+        [NonSerialized]
+        private List<WirePolygonSegment> _polygonSegments;
+
+        /// <summary>The polygon segments of the wire; setting them redraws the renderable.</summary>
+        public List<WirePolygonSegment> PolygonSegments
+        {
+            get { return _polygonSegments; }
+            set
+            {
+                _polygonSegments = value;
+                _TryUpdate(RenderableUpdateType.Geometry);
+            }
+        }
+
+        /// <summary>Creates an unregistered renderable (deserialization).</summary>
+        public R2DWireStrip()
+        {
+            Init();
+        }
+
+        /// <summary>Creates the renderable, registering it when <paramref name="register"/> is true.</summary>
+        public R2DWireStrip(bool register)
+        {
+            Init();
+            if (register)
+                Register();
+        }
+
+        private void Init()
+        {
+            _ContentType = GRAPH_TYPE.FACE;
+            _Color = FlexColor.Black;
+            _TransferSelectionAct = true;
+            _Highlightable = true;
+            _Selectable = true;
+        }
+
+        protected override void Create()
+        {
+            base.Create();
+            if (_polygonSegments == null)
+                return;
+            foreach (WirePolygonSegment segment in _polygonSegments)
+            {
+                if (segment == null || !segment.IsValid || !segment.Visible || segment.Points == null
+                    || segment.Points.Count() < 2)
+                    continue;
+                foreach (WireStripItem strip in WirePolygonHelper.CreateStripsFromPoints(segment.Points, Width))
+                    GraphicsLibrary.Instance.InsertPolygon(strip.ToPoints());
+            }
+        }
+
+        public override void FlipPoints(FlipMethod flip, Point3 center)
+        {
+        }
+    }
+}
