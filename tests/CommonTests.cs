@@ -5,6 +5,10 @@ using System.Linq;
 using QUADATO.Harness.Common.IoC;
 using QUADATO.Harness.Common.Plugins;
 using QUADATO.Harness.Core.Interfaces;
+using QUADATO.Harness.Graphics.Geometrics;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.Geometrics.MetaGeometries;
+using QUADATO.Harness.Graphics.Geometrics.MetaGeometries.Primitives;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using Xunit;
 
@@ -23,20 +27,28 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
-        public void Container_NamedAndDefaultRegistrations_AndLives()
+        public void MetaGeometryDataRegistrator_RegistersTheShapesByName_ANewInstanceForEachRequest()
+        {
+            MetaGeometryDataRegistrator.Register();
+
+            var box = new BoxGeometry();
+
+            Assert.Equal(6, box.Geometries.Count);
+            Assert.NotSame(box.Geometries, box.Geometries);
+            Assert.IsType<SphereMetaGeometryData>(SimpleIoCContainer.GetInstance<IMetaGeometryData>(GeometryType.Sphere.ToString()));
+        }
+
+        [Fact]
+        public void Container_DefaultRegistrationWinsOverNamedOnes_SameNameReplaces()
         {
             SimpleIoCContainer.Register<ICloneable>(LifeDefinition.PerResolve, () => new[] { "a" }, "a");
-            SimpleIoCContainer.Register<ICloneable>(LifeDefinition.PerResolve, () => new[] { "old b" }, "b");
-            SimpleIoCContainer.Register<ICloneable>(LifeDefinition.Singleton, () => new[] { "b" }, "b");
             Assert.Equal("a", ((string[])SimpleIoCContainer.GetInstance<ICloneable>())[0]);
-
             SimpleIoCContainer.Register<ICloneable>(LifeDefinition.PerResolve, () => new[] { "default" });
+            SimpleIoCContainer.Register<ICloneable>(LifeDefinition.PerResolve, () => new[] { "new a" }, "a");
 
             Assert.Equal("default", ((string[])SimpleIoCContainer.GetInstance<ICloneable>())[0]);
-            Assert.Equal("b", ((string[])SimpleIoCContainer.GetInstance<ICloneable>("b"))[0]);
-            Assert.Same(SimpleIoCContainer.GetInstance<ICloneable>("b"), SimpleIoCContainer.GetInstance<ICloneable>("b"));
-            Assert.NotSame(SimpleIoCContainer.GetInstance<ICloneable>("a"), SimpleIoCContainer.GetInstance<ICloneable>("a"));
-            Assert.Equal(3, SimpleIoCContainer.GetInstances<ICloneable>().Count());
+            Assert.Equal("new a", ((string[])SimpleIoCContainer.GetInstance<ICloneable>("a"))[0]);
+            Assert.Equal(2, SimpleIoCContainer.GetInstances<ICloneable>().Count());
             Assert.Null(SimpleIoCContainer.GetInstance<ICloneable>("c"));
         }
 

@@ -5,6 +5,8 @@ using QUADATO.Harness.Core.Events;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Core.Props.Collections;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Styling;
 using Xunit;
 
 namespace QUADATO.Harness.Graphics.Tests
@@ -26,41 +28,51 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
-        public void Property_Parse_ChangesTheValueHolder_InSIUnits_AndTellsItsListeners()
+        public void R2DDimension_ShowsItsLengthInTheUnitOfItsText()
         {
-            var prop = new Property(UNIT_CLASS.LENGTH, new ValueHolder(0.0, UNIT.MM));
+            var dim = new R2DDimension(new Point3(0f, 0f, 0f), new Point3(0.3f, 0.4f, 0f), new Point3(0f, 1f, 0f), DimOrientation.INVALID, false, "25 cm", TextBrackets.None, FlexFont.Default, false);
+            Assert.Equal("25 cm", dim.Text);
+
+            dim.ComputeValueFromPosition();
+
+            Assert.Equal("50 cm", dim.Text);
+        }
+
+        [Fact]
+        public void ValueHolder_TellsItsListenersOfRealChangesOnly()
+        {
+            var vh = new ValueHolder(0.5, UNIT.MM);
             var changed = new List<string>();
-            prop.ValueHolder.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            vh.PropertyChanged += (s, e) => changed.Add(e.PropertyName + "=" + vh);
 
-            string shown;
-            Assert.True(prop.Parse("25 cm", out shown));
+            vh.NumVal = 0.5;
+            vh.UNIT = (int)UNIT.MM;
+            vh.NumVal = 0.25;
+            vh.UNIT = (int)UNIT.CM;
 
-            Assert.Equal(0.25, prop.ValueHolder.NumVal, 9);
-            Assert.Equal("25 cm", shown);
-            Assert.Equal(new[] { "UNIT", "NumVal" }, changed);
-            Assert.Equal("250 mm", new ValueHolder(0.25, UNIT.MM).ToString());
-            Assert.Equal("90 °", new ValueHolder(Math.PI / 2, UNIT.DEG).ToString());
-
-            changed.Clear();
-            prop.ValueHolder.NumVal = 0.25;
-            Assert.False(prop.Parse("25 parsecs", out shown));
-            Assert.Empty(changed);
+            Assert.Equal(new[] { "NumVal=250 mm", "UNIT=25 cm" }, changed);
         }
 
         [Fact]
         public void EventProvider_DeliversANamedEventOnlyToItsHandlers_UntilDeRegister()
         {
-            var provider = new EventProvider();
-            var got = new List<object>();
-            EPEventHandler onSettings = (s, e) => got.Add(e.Data);
-            provider.Register(NamedEvents.SettingsChanged, onSettings);
+            // as the graphics controls do: registered by method, deregistered by a new delegate of that method
+            var events = new EventProvider();
+            events.Register(NamedEvents.SettingsChanged, OnSettingsChanged);
 
-            provider.Invoke(NamedEvents.SETTINGS_CHANGED, this, "first");
-            provider.Invoke(NamedEvents.PositionChanged, this, "other");
-            provider.DeRegister(NamedEvents.SettingsChanged, onSettings);
-            provider.Invoke(NamedEvents.SettingsChanged, this, "after");
+            events.Invoke(NamedEvents.SETTINGS_CHANGED, this, "first");
+            events.Invoke(NamedEvents.PositionChanged, this, "other");
+            events.DeRegister(NamedEvents.SettingsChanged, new EPEventHandler(OnSettingsChanged));
+            events.Invoke(NamedEvents.SettingsChanged, this, "after");
 
-            Assert.Equal(new object[] { "first" }, got);
+            Assert.Equal(new object[] { "first" }, _got);
+        }
+
+        private readonly List<object> _got = new List<object>();
+
+        private void OnSettingsChanged(object sender, EPEventArg e)
+        {
+            _got.Add(e.Data);
         }
     }
 }

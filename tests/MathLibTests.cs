@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.Renderables.Nailboard;
 using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;
 using QUADATO.Harness.MathLib;
@@ -86,6 +88,30 @@ namespace QUADATO.Harness.Graphics.Tests
             Near(new Point3(0f, -2f, 0f), sum.min);
             Near(new Point3(3f, 1f, 4f), sum.max);
             Assert.False(Box.SumBoxes(new[] { Box.Invalid }).IsValid());
+        }
+
+        [Fact]
+        public void PolycylinderGeometry_InterpolatesItsPathThroughTheControlPoints()
+        {
+            Point3[] at = { new Point3(0f, 0f, 0f), new Point3(1f, 0f, 0f), new Point3(2f, 1f, 0f), new Point3(3f, 1f, 0f) };
+            var pcyl = new PolycylinderGeometryInterpolated(at.Select(p => new PolycylinderControlPoint(p, false, -1f)), 0.1f, PathInterpolationAlg.Rounded);
+
+            ControlPathSegment[] segments = pcyl.GetControlPathSegments();
+
+            Assert.Equal(3, segments.Length);
+            for (int i = 0; i < 3; i++)
+            {
+                Near(at[i], segments[i].ControlPoints.First());
+                Near(at[i + 1], segments[i].ControlPoints.Last());
+            }
+            Point3[] middle = segments[1].ControlPoints;
+            Assert.True(middle.Length > 4);
+            for (int k = 1; k < middle.Length - 1; k++)
+            {
+                // the S-bend between (1, 0) and (2, 1) is point-symmetric about (1.5, 0.5) and climbs all the way
+                Near(new Point3(3f, 1f, 0f), middle[k] + middle[middle.Length - 1 - k]);
+                Assert.True(middle[k].y > middle[k - 1].y && middle[k].x > middle[k - 1].x);
+            }
         }
 
         [Fact]

@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using System.Linq;
+using QUADATO.Harness.Common;
+using QUADATO.Harness.Core;
+using QUADATO.Harness.Core.Common;
+using QUADATO.Harness.Core.Graphicals;
+using QUADATO.Harness.Core.Library;
+using QUADATO.Harness.Core.Serialization.Managers;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.GraphicsControls;
+using QUADATO.Harness.Graphics.Hoops;
+using QUADATO.Harness.Graphics.LoadContext;
+using QUADATO.Harness.Graphics.NonInclude;
+using QUADATO.Harness.Graphics.Renderables.Common;
+using QUADATO.Harness.Graphics.Renderables.Lib2D;
+using QUADATO.Harness.Graphics.Renderables.Lib3D;
+using QUADATO.Harness.Graphics.Serializers;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Styling;
+using Xunit;
+
+namespace QUADATO.Harness.Graphics.Tests
+{
+    /// <summary>
+    /// The base renderables: a 2D line (BaseTransformRenderable_NI, drawn into its segment) and a 3D box
+    /// (BaseTransformRenderable_New, drawn by its scene node), as the stand-in renderer holds them.
+    /// </summary>
+    [Collection("GraphicsLibrary")]
+    public class RenderableTests
+    {
+        /// <summary>A view of the stand-in renderer; makes GraphicsLibrary.Instance the stand-in's.</summary>
+        private static GraphicsControl_New NewControl()
+        {
+            return (GraphicsControl_New)Singleton<GraphicCtrlLoader>.Instance.GetNewControl(
+                GRAPHIC_CONTROL_TYPE.Type_3D_Workspace, DriverType.Default, AntialiasingType.None);
+        }
+
+        /// <summary>The box around what the renderer holds for the renderable, in world coordinates.</summary>
+        private static Box Drawn(IRenderable r)
+        {
+            return GraphicsLibrary.Instance.GetBoundingBox(r);
+        }
+
+        /// <summary>Asserts the box corners (to 0.001).</summary>
+        private static void AssertBox(Point3 min, Point3 max, Box b)
+        {
+            Assert.True(b.min.Distance(min) < 1e-3f && b.max.Distance(max) < 1e-3f, "drawn " + b);
+        }
+
+        [Fact]
+        public void R2DLine_IsDrawnIntoItsSegment_Moved_AndDrawnAgainFromItsBytes()
+        {
+            NewControl();
+            var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), true);
+            line.Update();
+            AssertBox(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), Drawn(line));
+
+            line.TranslateBy(new Vector3(5f, 2f, 0f));
+            line.Color = FlexColor.Red;
+            AssertBox(new Point3(5f, 2f, 0f), new Point3(15f, 2f, 0f), Drawn(line));
+
+            var back = (R2DLine)FileManager.DeserializeObject(FileManager.SerializeObject(line));
+            Assert.Equal(line.ID, back.ID);
+            Assert.False(back.Attached);
+            back.Register();
+            back.Update();
+            AssertBox(new Point3(5f, 2f, 0f), new Point3(15f, 2f, 0f), Drawn(back));
+            Assert.Equal(FlexColor.Red, ((HoopsGraphicsLibrary)GraphicsLibrary.Instance).SegmentOf(back).GetColor(GRAPH_TYPE.LINE));
+        }
+
+        [Fact]
+        public void R3DBox_FillsItsNode_Moves_AndComesBackFromTheStorage()
+        {
+            GraphicsControl_New gc = NewControl();
+            var box = new R3DBox(new Point3(1f, 2f, 3f), new Vector3(2f, 4f, 6f), Vector3.Zero, false, gc);
+            gc.Scene.Add(box);
+            Assert.True(box.Attached);
+            Assert.IsType<BoxGeometry>(box.Node.Geometries.Single());
+            AssertBox(new Point3(1f, 2f, 3f), new Point3(3f, 6f, 9f), Drawn(box));
+
+            box.TranslateBy(new Vector3(10f, 0f, 0f));
+            AssertBox(new Point3(11f, 2f, 3f), new Point3(13f, 6f, 9f), Drawn(box));
+
+            // Saved as the program saves a 3D window (scene node serializer into the part storage), loaded by SceneLoaderStd.
+            string dir = Path.Combine(Path.GetTempPath(), "rt3d_" + Guid.NewGuid().ToString("N"));
+            var storage = new FolderStorage(dir);
+            int fid = storage.StorageOpenWrite(new GUIDVer(Guid.NewGuid(), 1));
+            SceneNodeSerializerFactory.GetSTDSerializer(storage, fid, "Main").Serialize(((BaseRenderable_New)gc.Scene).Node, true, false, false);
+            using (var loader = new SceneLoaderStd(storage, "Main", fid))
+            {
+                loader.LoadData(SerializerLifetime.OnRequest, true, new LoadingContext("rt3d"));
+                var back = Assert.IsType<R3DBox>(loader.Renderables.Single());
+                Assert.NotSame(box, back);
+                Assert.True(back.Attached);
+                AssertBox(new Point3(11f, 2f, 3f), new Point3(13f, 6f, 9f), Drawn(back));
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void NI_Update_WaitsForEndEdit_AndDrawsVisibilityAndTransparency()
+        {
+            NewControl();
+            var lib = (HoopsGraphicsLibrary)GraphicsLibrary.Instance;
+            var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), true);
+            line.Update();
+
+            line.BeginEdit();
+            line.EndPoint = new Point3(20f, 0f, 0f);
+            line.Visible = false;
+            AssertBox(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), Drawn(line));
+            Assert.True(lib.SegmentOf(line).IsVisible(GRAPH_TYPE.LINE));
+            line.EndEdit();
+            AssertBox(new Point3(0f, 0f, 0f), new Point3(20f, 0f, 0f), Drawn(line));
+            Assert.False(lib.SegmentOf(line).IsVisible(GRAPH_TYPE.LINE));
+
+            line.Color = new FlexColor(1f, 0f, 0f, 1f);
+            line.Transparency = 0.25f;
+            Assert.Equal(0.75f, lib.SegmentOf(line).GetColor(GRAPH_TYPE.LINE).A, 3);
+        }
+
+        [Fact]
+        public void NI_Child_IsPlacedThroughItsParentAndConstruction_AndItsSegmentGoesWithRemove()
+        {
+            NewControl();
+            var parent = new BaseTransformRenderable_NI(0L);
+            parent.TranslateBy(new Vector3(100f, 0f, 0f));
+            var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), false);
+            parent.Add(line);
+            Assert.True(line.Attached);
+            AssertBox(new Point3(100f, 0f, 0f), new Point3(110f, 0f, 0f), Drawn(line));
+            // The origin of a line is its middle (its construction frame).
+            Assert.True(line.NetOrigin.Distance(new Point3(105f, 0f, 0f)) < 1e-3f, "origin " + line.NetOrigin);
+
+            line.Transform = new Matrix4Transform(Matrix4.FromTranslation(new Vector3(50f, 50f, 0f)));
+            AssertBox(new Point3(45f, 50f, 0f), new Point3(55f, 50f, 0f), Drawn(line));
+
+            var lib = (HoopsGraphicsLibrary)GraphicsLibrary.Instance;
+            long key = line.GS_ID;
+            parent.Remove(line);
+            Assert.False(line.Attached);
+            Assert.False(lib.Contains(key));
+        }
+
+        [Fact]
+        public void New_Child_TakesAWorldTransformUnderItsParent_AndRedrawsItsGeometries()
+        {
+            GraphicsControl_New gc = NewControl();
+            var parent = new R3DBox(new Point3(100f, 0f, 0f), new Vector3(1f, 1f, 1f), Vector3.Zero, false, gc);
+            gc.Scene.Add(parent);
+            var box = new R3DBox(new Point3(0f, 0f, 0f), new Vector3(2f, 2f, 2f), Vector3.Zero, false, gc);
+            parent.Add(box);
+            Assert.Same(parent, box.Parent);
+
+            box.Transform = new Matrix4Transform(Matrix4.FromTranslation(new Vector3(10f, 0f, 0f)));
+            Assert.True(box.NetOrigin.Distance(new Point3(10f, 0f, 0f)) < 1e-3f, "origin " + box.NetOrigin);
+
+            box.DeleteContent(false);
+            Assert.True(box.IsEmpty());
+            box._needUpdate = RenderableUpdateType.Geometry;
+            box.Update();
+            Assert.IsType<BoxGeometry>(box.Node.Geometries.Single());
+        }
+    }
+
+    /// <summary>
+    /// Tests that use the one graphics library and the static renderable settings run alone, not beside other classes.
+    /// </summary>
+    [CollectionDefinition("GraphicsLibrary", DisableParallelization = true)]
+    public class GraphicsLibraryCollection
+    {
+    }
+}
