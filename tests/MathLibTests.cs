@@ -122,9 +122,9 @@ namespace QUADATO.Harness.Graphics.Tests
             Near(p1, Interpolation.InterpolateCatmullRom(p0, p1, p2, p3, 0f));
             Near(p2, Interpolation.InterpolateCatmullRom(p0, p1, p2, p3, 1f));
             Near(new Point3(1.5f, -0.0625f, 0f), Interpolation.InterpolateCatmullRom(p0, p1, p2, p3, 0.5f));
-            Point3[] pts = Interpolation.InterpolateCatmullRomEnh(p0, p1, p2, p3, 5, 0.5f);
+            Point3[] pts = Interpolation.InterpolateCatmullRomEnh(p0, p1, p2, p3, 5, 0.6f);
             Assert.Equal(5, pts.Length);
-            Near(new Point3(1.25f, -0.0234375f, 0f), pts[1]);
+            Near(new Point3(1.26875f, -0.028125f, 0f), pts[1]);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace QUADATO.Harness.Graphics.NonInclude
     /// and applies colour, matrix and visibility, as far as <see cref="_needUpdate"/> asks for.
     /// </remarks>
     [SerializedClass("br_ni")]
-    public class BaseRenderable_NI : IRenderable, IWithRemovedFields
+    public class BaseRenderable_NI : RenderableBase, IRenderable, IWithRemovedFields
     {
         #region Static
         /// <summary>Last key handed out to a renderable of this line.</summary>
@@ -40,10 +40,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         #endregion
 
         #region Serialized fields
-        /// <summary>Unique identifier.</summary>
-        [Serialized("id", true)]
-        protected string _ID;
-
         /// <summary>User name.</summary>
         [Serialized("name")]
         protected string _Name;
@@ -68,17 +64,17 @@ namespace QUADATO.Harness.Graphics.NonInclude
         [Serialized("prio")]
         protected int _RenderPriority;
 
-        /// <summary>Actions the user may not perform.</summary>
+        /// <summary>Writes and reads <see cref="RenderableBase._disabledActions"/> under its persistence key.</summary>
         [Serialized("disact")]
-        protected RenderableActionType _disabledActions;
+        private RenderableActionType DisabledActionsStored
+        {
+            get { return _disabledActions; }
+            set { _disabledActions = value; }
+        }
 
         /// <summary>Key of the STEP data of this renderable.</summary>
         [Serialized("stepguid")]
         protected string _stepGuid;
-
-        /// <summary>Part GUID and version this renderable comes from.</summary>
-        [Serialized("partgv")]
-        protected string _partGuidVer;
 
         /// <summary>BRep names.</summary>
         [Serialized("breps")]
@@ -90,54 +86,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         #endregion
 
         #region Runtime fields
-        /// <summary>Children.</summary>
-        [NonSerialized]
-        protected RenderableList _children = new RenderableList();
-
-        /// <summary>Parent.</summary>
-        [NonSerialized]
-        protected IRenderable _parent;
-
-        /// <summary>Key in the graphics library (0 when not registered).</summary>
-        [NonSerialized]
-        protected long _gsId;
-
-        /// <summary>The graphics types the segment holds now; NONE means <see cref="_ContentType"/>.</summary>
-        [NonSerialized]
-        protected GRAPH_TYPE _CurrentContent = GRAPH_TYPE.NONE;
-
-        /// <summary>Whether the renderable may be selected.</summary>
-        [NonSerialized]
-        protected bool _Selectable = true;
-
-        /// <summary>Whether the renderable may be highlighted.</summary>
-        [NonSerialized]
-        protected bool _Highlightable = true;
-
-        /// <summary>Whether the renderable shows in the tree view.</summary>
-        [NonSerialized]
-        protected bool _TreeNodeVisible = true;
-
-        /// <summary>Whether selecting this renderable selects its parent instead.</summary>
-        [NonSerialized]
-        protected bool _TransferSelectionAct;
-
-        /// <summary>Whether moving this renderable moves its parent instead.</summary>
-        [NonSerialized]
-        protected bool _transferManeuvre;
-
-        /// <summary>Selection priority, higher wins.</summary>
-        [NonSerialized]
-        protected int _SelectionPriority;
-
-        /// <summary>What part of the renderable gets selected.</summary>
-        [NonSerialized]
-        protected SelectionType _selectableType = SelectionType.Entity;
-
-        /// <summary>Whether the renderable raises its events.</summary>
-        [NonSerialized]
-        protected bool __raiseevents = true;
-
         /// <summary>Pending update.</summary>
         [NonSerialized]
         private RenderableUpdateType _needUpdateFlags = RenderableUpdateType.All;
@@ -146,86 +94,14 @@ namespace QUADATO.Harness.Graphics.NonInclude
         [NonSerialized]
         private int _editDepth;
 
-        /// <summary>Unsaved changes.</summary>
-        [NonSerialized]
-        private bool _dirty;
-
-        /// <summary>Key points in local coordinates.</summary>
-        [NonSerialized]
-        protected List<Point3> _KeyPoints;
-
-        [NonSerialized]
-        private bool _ownCalculateKeyPoints;
-
-        [NonSerialized]
-        private bool _delayedKeyPoints;
-
         [NonSerialized]
         private bool _vertexKeyPoints;
 
         [NonSerialized]
-        private bool _qualityEnabled = true;
-
-        [NonSerialized]
-        private bool _raiseEventOnDataModified = true;
-
-        [NonSerialized]
-        private StringList _stepList;
-
-        [NonSerialized]
-        private Sphere _bs;
-
-        [NonSerialized]
-        private StreamPosition _clipBoardTag;
-
-        [NonSerialized]
-        private RenderableSubEntity _subEntity;
-
-        [NonSerialized]
-        private object _tag;
-
-        [NonSerialized]
-        private ILibPool _libPool;
-
-        [NonSerialized]
-        private int _loadStorageID;
-
-        [NonSerialized]
-        private IStorageRead _storage;
-
-        [NonSerialized]
-        private IFlexReader _readerStream;
-
-        [NonSerialized]
         private string _originalGuidForLoad;
-
-        [NonSerialized]
-        private byte[] _safetyData;
-
-        [NonSerialized]
-        private int _safetyDataPos;
-
-        /// <summary>Keys of fields that older files hold and this version reads differently.</summary>
-        [NonSerialized]
-        private RemovedFieldHandler _removedFieldHandler = new RemovedFieldHandler();
         #endregion
 
         #region Events
-        /// <summary>Raised when the renderable got highlighted.</summary>
-        public event EventHandler Highlighted;
-
-        /// <summary>Raised when the highlight was removed.</summary>
-        public event EventHandler DeHighlighted;
-
-        /// <summary>Raised when the renderable got selected.</summary>
-        public event EventHandler Selected;
-
-        /// <summary>Raised when the renderable got deselected.</summary>
-        public event EventHandler DeSelected;
-
-        /// <summary>Raised when <see cref="Dirty"/> changes.</summary>
-        public event EventHandler DirtyChanged;
-
         /// <summary>Raised after the renderable was redrawn.</summary>
         public event EventHandler Updated;
         #endregion
@@ -234,8 +110,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         /// <summary>Creates an unregistered renderable.</summary>
         public BaseRenderable_NI()
         {
-            _ID = Guid.NewGuid().ToString();
-            SetDisabledActions();
         }
 
         /// <summary>Creates a renderable registered under the given key of the graphics library.</summary>
@@ -248,18 +122,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         #endregion
 
         #region Identity and names
-        /// <summary>Unique identifier.</summary>
-        public string ID
-        {
-            get { return _ID; }
-        }
-
-        /// <summary>Sets the identifier.</summary>
-        public void SetID(string newID)
-        {
-            _ID = newID;
-        }
-
         /// <summary>Gives the renderable a new identifier.</summary>
         /// <param name="force">Also when it has one already.</param>
         /// <param name="deregister">Remove the old identifier from the renderable cache.</param>
@@ -271,12 +133,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
             if (deregister)
                 RenderableConfig.RenderableCache.Remove(this);
             _ID = newid ?? Guid.NewGuid().ToString();
-        }
-
-        /// <summary>Gives the renderable a new GUID.</summary>
-        public void CreateNewIDOnly()
-        {
-            _ID = Guid.NewGuid().ToString();
         }
 
         /// <summary>User name.</summary>
@@ -334,18 +190,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         public int ChildAllCount
         {
             get { return _children.Sum(c => 1 + c.ChildAllCount); }
-        }
-
-        /// <summary>Whether the renderable is registered in the graphics library.</summary>
-        public bool Attached
-        {
-            get { return _gsId != 0; }
-        }
-
-        /// <summary>Sets the parent without touching the parent's children.</summary>
-        public void SetParent(IRenderable parent)
-        {
-            _parent = parent;
         }
 
         /// <summary>Replaces the children.</summary>
@@ -521,13 +365,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         #endregion
 
         #region Registration
-        /// <summary>Key in the graphics library.</summary>
-        public long GS_ID
-        {
-            get { return _gsId; }
-            set { _gsId = value; }
-        }
-
         /// <summary>Registers the renderable in the graphics library, with a new key if it has none.</summary>
         public void Register()
         {
@@ -669,11 +506,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         {
         }
 
-        /// <summary>Called after <see cref="Create"/>, with the segment open.</summary>
-        protected virtual void AfterCreate()
-        {
-        }
-
         /// <summary>Sets the segment matrix; the base renderable has none.</summary>
         protected virtual void ApplyMatrix(GraphicsLibrary lib)
         {
@@ -712,12 +544,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
             GraphicsLibrary.Instance.OpenSegment(this);
         }
 
-        /// <summary>Closes the segment opened by <see cref="Open"/>.</summary>
-        public void Close()
-        {
-            GraphicsLibrary.Instance.CloseSegment();
-        }
-
         /// <summary>Deletes the drawn geometry of this renderable.</summary>
         /// <param name="open">Whether the library must open the segment itself.</param>
         public void DeleteContent(bool open)
@@ -746,24 +572,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
             _TreeNodeVisible = false;
             _disabledActions = RenderableActionType.All;
             Visible = visible;
-        }
-
-        /// <summary>Size factor of manipulators and key points for the given setting.</summary>
-        protected virtual float ToManScaleRatio(CommonSettings.ManipSize manSize)
-        {
-            switch (manSize)
-            {
-                case CommonSettings.ManipSize.Small:
-                    return .5f;
-                case CommonSettings.ManipSize.Half:
-                    return .75f;
-                case CommonSettings.ManipSize.High:
-                    return 1.5f;
-                case CommonSettings.ManipSize.Large:
-                    return 2f;
-                default:
-                    return 1f;
-            }
         }
         #endregion
 
@@ -822,13 +630,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         {
             get { return _ContentType; }
             set { _ContentType = value; }
-        }
-
-        /// <summary>The graphics types the segment holds now; NONE means <see cref="ContentType"/>.</summary>
-        public GRAPH_TYPE CurrentContent
-        {
-            get { return _CurrentContent; }
-            set { _CurrentContent = value; }
         }
 
         /// <summary>Drawing priority.</summary>
@@ -908,166 +709,12 @@ namespace QUADATO.Harness.Graphics.NonInclude
             get { return _TransferSelectionAct; }
             set { _TransferSelectionAct = value; }
         }
-
-        /// <summary>Whether moving this renderable moves its parent.</summary>
-        public bool TransferManeuvre
-        {
-            get { return _transferManeuvre; }
-            set { _transferManeuvre = value; }
-        }
-
-        /// <summary>What part of the renderable gets selected.</summary>
-        public SelectionType SelectableType
-        {
-            get { return _selectableType; }
-            set { _selectableType = value; }
-        }
-
-        /// <summary>Selection priority.</summary>
-        public int SelectionPriority
-        {
-            get { return _SelectionPriority; }
-            set { _SelectionPriority = value; }
-        }
-
-        /// <summary>The selected sub-entity (face, edge, vertex).</summary>
-        public RenderableSubEntity SubEntity
-        {
-            get { return _subEntity; }
-            set { _subEntity = value; }
-        }
-
-        /// <summary>Called when the renderable got selected.</summary>
-        public virtual void OnSelect()
-        {
-            if (__raiseevents)
-                Selected?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>Called when the renderable got deselected.</summary>
-        public virtual void OnDeselect()
-        {
-            if (__raiseevents)
-                DeSelected?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>Called when the renderable got highlighted.</summary>
-        public virtual void OnHighlight()
-        {
-            if (__raiseevents)
-                Highlighted?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>Called when the highlight was removed.</summary>
-        public virtual void OnDeHighlight()
-        {
-            if (__raiseevents)
-                DeHighlighted?.Invoke(this, EventArgs.Empty);
-        }
         #endregion
 
         #region Actions
-        /// <summary>Actions the user may not perform.</summary>
-        public virtual RenderableActionType DisabledActions
-        {
-            get { return _disabledActions; }
-            set { _disabledActions = value; }
-        }
-
-        /// <summary>Sets the initial <see cref="_disabledActions"/>; called by the constructor.</summary>
-        protected virtual void SetDisabledActions()
-        {
-            _disabledActions = RenderableActionType.None;
-        }
-
-        private bool IsEnabled(RenderableActionType action)
-        {
-            return (_disabledActions & action) == 0;
-        }
-
-        private void SetEnabled(RenderableActionType action, bool enabled)
-        {
-            if (enabled)
-                _disabledActions &= ~action;
-            else
-                _disabledActions |= action;
-        }
-
-        /// <summary>Whether the user may move the renderable.</summary>
-        public bool TranslateEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Translate); }
-            set { SetEnabled(RenderableActionType.Translate, value); }
-        }
-
-        /// <summary>Whether the user may rotate the renderable.</summary>
-        public bool RotateEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Rotate); }
-            set { SetEnabled(RenderableActionType.Rotate, value); }
-        }
-
-        /// <summary>Whether the user may scale the renderable.</summary>
-        public bool ScaleEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Scale); }
-            set { SetEnabled(RenderableActionType.Scale, value); }
-        }
-
-        /// <summary>Whether the user may delete the renderable.</summary>
-        public bool DeleteEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Delete); }
-            set { SetEnabled(RenderableActionType.Delete, value); }
-        }
-
-        /// <summary>Whether the user may change the quality.</summary>
-        public bool QualityEnabled
-        {
-            get { return _qualityEnabled && IsEnabled(RenderableActionType.Quality); }
-            set
-            {
-                _qualityEnabled = value;
-                SetEnabled(RenderableActionType.Quality, value);
-            }
-        }
-
-        /// <summary>Whether the property of the given name shows in the property grid.</summary>
-        public virtual bool ShowProperty(string name)
-        {
-            return true;
-        }
         #endregion
 
         #region Dirty tracking and editing
-        /// <summary>Unsaved changes.</summary>
-        public bool Dirty
-        {
-            get { return _dirty; }
-            set
-            {
-                if (_dirty == value)
-                    return;
-                _dirty = value;
-                if (__raiseevents)
-                    DirtyChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        /// <summary>Marks the renderable dirty when dirty processing is on.</summary>
-        protected void MakeDirty()
-        {
-            if (RenderableConfig.Process_Dirty)
-                Dirty = true;
-        }
-
-        /// <summary>Whether changes of the data raise events.</summary>
-        public bool RaiseEventOnDataModified
-        {
-            get { return _raiseEventOnDataModified; }
-            set { _raiseEventOnDataModified = value; }
-        }
-
         /// <summary>Starts a batch of changes: updates wait for <see cref="EndEdit"/>.</summary>
         public void BeginEdit()
         {
@@ -1085,13 +732,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         #endregion
 
         #region Bounds and transform
-        /// <summary>Bounding sphere.</summary>
-        public Sphere BS
-        {
-            get { return _bs; }
-            set { _bs = value; }
-        }
-
         /// <summary>Bounding box of the drawing in world coordinates.</summary>
         public virtual Box BoundingBox
         {
@@ -1139,20 +779,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         #endregion
 
         #region Key points
-        /// <summary>Whether the renderable computes its key points itself.</summary>
-        public bool OwnCalculateKeyPoints
-        {
-            get { return _ownCalculateKeyPoints; }
-            set { _ownCalculateKeyPoints = value; }
-        }
-
-        /// <summary>Whether key points are computed only once their absolute positions are known.</summary>
-        public bool DelayedKeyPoints
-        {
-            get { return _delayedKeyPoints; }
-            set { _delayedKeyPoints = value; }
-        }
-
         /// <summary>Whether the vertices of the drawing serve as key points.</summary>
         public virtual bool VertexKeyPoints
         {
@@ -1161,7 +787,7 @@ namespace QUADATO.Harness.Graphics.NonInclude
         }
 
         /// <summary>Fills <see cref="_KeyPoints"/> (local coordinates); the base takes the drawn vertices if asked to.</summary>
-        protected virtual void CreateKeyPoints()
+        protected override void CreateKeyPoints()
         {
             if (_KeyPoints == null)
                 _KeyPoints = new List<Point3>();
@@ -1172,101 +798,26 @@ namespace QUADATO.Harness.Graphics.NonInclude
         }
 
         /// <summary>Transform from key point coordinates to world coordinates.</summary>
-        protected virtual Matrix4 KeyPointsTransform
+        protected override Matrix4 KeyPointsTransform
         {
             get { return Transform.Matrix; }
         }
 
-        /// <summary>Computes the key points and returns them in local coordinates.</summary>
-        public virtual List<Point3> PrepareKeyPoints(FMouseEventArgs e)
-        {
-            CreateKeyPoints();
-            return new List<Point3>(_KeyPoints);
-        }
-
-        /// <summary>Offsets of key point groups in <see cref="PrepareKeyPoints"/>; none by default.</summary>
-        public virtual List<int> PrepareKeyPointsOffsets(FMouseEventArgs e)
-        {
-            return new List<int>();
-        }
-
-        /// <summary>The key point of the given index in world coordinates.</summary>
-        public virtual Point3 GetKeyPointPosition(int index)
-        {
-            if (_KeyPoints == null)
-                CreateKeyPoints();
-            return KeyPointsTransform * _KeyPoints[index];
-        }
-
-        /// <summary>All key points in world coordinates.</summary>
-        public List<Point3> GetKeyPointsPositions(FMouseEventArgs e)
-        {
-            Matrix4 m = GetKeyPointsTransform();
-            return PrepareKeyPoints(e).Select(p => m * p).ToList();
-        }
-
-        /// <summary>Transform from key point coordinates to world coordinates.</summary>
-        public Matrix4 GetKeyPointsTransform()
-        {
-            return KeyPointsTransform;
-        }
-
-        /// <summary>Creates a key point renderable for the given position.</summary>
-        public IKeyPoint GetNewKeyPointInstance(Point3 position, IRenderable parent, int index)
-        {
-            return GetNewKeyPoint(position, parent, index);
-        }
-
         /// <summary>Creates a key point renderable; 2D key point by default.</summary>
-        protected virtual IKeyPoint GetNewKeyPoint(Point3 position, IRenderable parent, int index)
+        protected override IKeyPoint GetNewKeyPoint(Point3 position, IRenderable parent, int index)
         {
             return new KeyPoint_NI(position, parent, index);
         }
         #endregion
 
         #region Life cycle hooks
-        /// <summary>Called after the renderable and its children were added to the tree on load.</summary>
-        public virtual void AfterEstablished()
-        {
-        }
-
-        /// <summary>Called after the whole scene was loaded and registered.</summary>
-        public virtual void AfterFullLoad()
-        {
-        }
-
-        /// <summary>Called on the clone after <see cref="Clone()"/>.</summary>
-        public virtual void AfterClone(IRenderable orig)
-        {
-        }
-
         /// <summary>Called before the renderable is deleted by the user.</summary>
         public virtual void BeforeDelete()
         {
         }
 
-        /// <summary>Called after the renderable was deleted by the user.</summary>
-        public virtual void AfterDelete()
-        {
-        }
-
-        /// <summary>Called before a deletion is undone.</summary>
-        public virtual void BeforeDeleteUndo()
-        {
-        }
-
         /// <summary>Called after a deletion was undone.</summary>
         public virtual void AfterDeleteUndo()
-        {
-        }
-
-        /// <summary>Called before the tree structure is saved.</summary>
-        public virtual void BeforeStructureSerialize()
-        {
-        }
-
-        /// <summary>Called after the tree structure was saved.</summary>
-        public virtual void AfterStructureSerialize()
         {
         }
 
@@ -1286,36 +837,14 @@ namespace QUADATO.Harness.Graphics.NonInclude
         }
 
         /// <summary>Releases links and event handlers.</summary>
-        public virtual void Dispose()
+        public override void Dispose()
         {
-            _children.Clear();
-            _parent = null;
-            _KeyPoints = null;
-            Highlighted = null;
-            DeHighlighted = null;
-            Selected = null;
-            DeSelected = null;
-            DirtyChanged = null;
+            base.Dispose();
             Updated = null;
         }
         #endregion
 
         #region Serialization
-        /// <summary>Called before the renderable is written.</summary>
-        public virtual void BeforeSerialize()
-        {
-        }
-
-        /// <summary>Called after the renderable was written.</summary>
-        public virtual void AfterSerialize()
-        {
-        }
-
-        /// <summary>Called before the renderable is read.</summary>
-        public virtual void BeforeDeserialize()
-        {
-        }
-
         /// <summary>Restores the runtime state after the renderable was read.</summary>
         public virtual void AfterDeserialize()
         {
@@ -1334,29 +863,10 @@ namespace QUADATO.Harness.Graphics.NonInclude
                 _ID = Guid.NewGuid().ToString();
         }
 
-        /// <summary>Whether the field of the given persistence name is written.</summary>
-        public virtual bool ShouldSerialize(string fieldName)
-        {
-            return true;
-        }
-
         /// <summary>Kind of object on the clipboard.</summary>
         public virtual FlexClipboard.Type ClipBoardObjectType
         {
             get { return FlexClipboard.Type.NULL; }
-        }
-
-        /// <summary>Position of the renderable in the clipboard stream.</summary>
-        public StreamPosition ClipBoardTag
-        {
-            get { return _clipBoardTag; }
-            set { _clipBoardTag = value; }
-        }
-
-        /// <summary>Handler of the fields that older files hold and this version reads differently.</summary>
-        public IVersionDeserializer RemovedFieldHandler
-        {
-            get { return _removedFieldHandler ?? (_removedFieldHandler = new RemovedFieldHandler()); }
         }
 
         /// <summary>Clones the renderable (with its children) through the persistence.</summary>
@@ -1373,13 +883,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
             List<BaseRenderable_NI> clones = new CloneRndr<BaseRenderable_NI>().Clone(new List<BaseRenderable_NI> { this }, true, out vocab);
             return clones.Count > 0 ? clones[0] : null;
         }
-
-        /// <summary>Any object attached by the user.</summary>
-        public object Tag
-        {
-            get { return _tag; }
-            set { _tag = value; }
-        }
         #endregion
 
         #region STEP, BRep and safety data
@@ -1388,13 +891,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         {
             get { return _stepGuid; }
             set { _stepGuid = value; }
-        }
-
-        /// <summary>STEP data.</summary>
-        public StringList StepList
-        {
-            get { return _stepList; }
-            set { _stepList = value; }
         }
 
         /// <summary>BRep names.</summary>
@@ -1408,41 +904,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         public bool HasBrep()
         {
             return _brepList != null && _brepList.Count > 0;
-        }
-
-        /// <summary>Part GUID and version.</summary>
-        public string PartGUIDVer
-        {
-            get { return _partGuidVer; }
-            set { _partGuidVer = value; }
-        }
-
-        /// <summary>Library pool the renderable was loaded from.</summary>
-        public ILibPool LibPool
-        {
-            get { return _libPool; }
-            set { _libPool = value; }
-        }
-
-        /// <summary>Storage ID the renderable was loaded from.</summary>
-        public int LoadStorageID
-        {
-            get { return _loadStorageID; }
-            set { _loadStorageID = value; }
-        }
-
-        /// <summary>Storage the renderable was loaded from.</summary>
-        public IStorageRead Storage
-        {
-            get { return _storage; }
-            set { _storage = value; }
-        }
-
-        /// <summary>Stream the renderable was loaded from.</summary>
-        public IFlexReader ReaderStream
-        {
-            get { return _readerStream; }
-            set { _readerStream = value; }
         }
 
         /// <summary>The ID the renderable had in the file it was loaded from.</summary>
@@ -1473,14 +934,8 @@ namespace QUADATO.Harness.Graphics.NonInclude
                 _stepList = (StringList)FileManager.DeserializeObject(b);
         }
 
-        /// <summary>Whether the drawing is saved with the renderable (for renderables that cannot redraw it).</summary>
-        public virtual bool GenerateSafetyData
-        {
-            get { return false; }
-        }
-
         /// <summary>The drawing as bytes.</summary>
-        public virtual byte[] FillSafetyData()
+        public override byte[] FillSafetyData()
         {
             return GraphicsLibrary.Instance.Serialize(this);
         }
@@ -1489,35 +944,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         public virtual void FillSafetyData(Stream where)
         {
             GraphicsLibrary.Instance.Serialize(this, where);
-        }
-
-        /// <summary>Starts writing the drawing in pieces.</summary>
-        /// <returns>The total size.</returns>
-        public int BeginFillSafetyData()
-        {
-            _safetyData = FillSafetyData() ?? new byte[0];
-            _safetyDataPos = 0;
-            return _safetyData.Length;
-        }
-
-        /// <summary>Copies the next piece of the drawing into the buffer.</summary>
-        /// <returns>False when everything was copied.</returns>
-        public bool FillSafetyData(byte[] buffer, out int len)
-        {
-            len = 0;
-            if (_safetyData == null || _safetyDataPos >= _safetyData.Length)
-                return false;
-            len = Math.Min(buffer.Length, _safetyData.Length - _safetyDataPos);
-            Array.Copy(_safetyData, _safetyDataPos, buffer, 0, len);
-            _safetyDataPos += len;
-            return true;
-        }
-
-        /// <summary>Ends writing the drawing in pieces.</summary>
-        public void EndFillSafetyData()
-        {
-            _safetyData = null;
-            _safetyDataPos = 0;
         }
 
         /// <summary>Restores the drawing from bytes written by <see cref="FillSafetyData()"/>.</summary>

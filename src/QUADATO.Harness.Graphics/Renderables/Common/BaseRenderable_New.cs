@@ -30,16 +30,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
     /// after the node was loaded.
     /// </summary>
     [SerializedClass("r_base")]
-    public class BaseRenderable_New : IRenderable, IWithRemovedFields
+    public class BaseRenderable_New : RenderableBase, IRenderable, IWithRemovedFields
     {
         /// <summary>Last key handed out to a renderable without node (negative, apart from node IDs).</summary>
         private static long __lastKey;
 
         #region Serialized fields
-        /// <summary>Unique identifier.</summary>
-        [Serialized("id", true)]
-        protected string _ID;
-
         /// <summary>Key of the STEP data.</summary>
         [Serialized("stepguid")]
         protected internal string _STEPguid;
@@ -47,10 +43,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         /// <summary>BRep names.</summary>
         [Serialized("breps")]
         protected List<string> _exportList;
-
-        /// <summary>Part GUID and version.</summary>
-        [Serialized("partgv")]
-        protected string _partGuidVer;
         #endregion
 
         #region Runtime fields
@@ -66,14 +58,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         [NonSerialized]
         protected string _Name;
 
-        /// <summary>Parent while there is no node parent.</summary>
-        [NonSerialized]
-        protected IRenderable _parent;
-
-        /// <summary>Children that have no node of their own in the node tree.</summary>
-        [NonSerialized]
-        protected RenderableList _children = new RenderableList();
-
         /// <summary>The ID the renderable had in the file it was loaded from.</summary>
         [NonSerialized]
         protected string _OriginalGUIDForLoad;
@@ -86,59 +70,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         [NonSerialized]
         protected GRAPH_TYPE _ContentType = GRAPH_TYPE.FACE;
 
-        /// <summary>The graphics types the node holds now; NONE means <see cref="ContentType"/>.</summary>
-        [NonSerialized]
-        protected GRAPH_TYPE _CurrentContent = GRAPH_TYPE.NONE;
-
-        /// <summary>Whether the renderable may be selected.</summary>
-        [NonSerialized]
-        protected bool _Selectable = true;
-
-        /// <summary>Whether the renderable may be highlighted.</summary>
-        [NonSerialized]
-        protected bool _Highlightable = true;
-
-        /// <summary>Whether the renderable shows in the tree view.</summary>
-        [NonSerialized]
-        protected bool _TreeNodeVisible = true;
-
-        /// <summary>Whether selecting this renderable selects its parent.</summary>
-        [NonSerialized]
-        protected bool _TransferSelectionAct;
-
-        /// <summary>Selection priority.</summary>
-        [NonSerialized]
-        protected int _SelectionPriority;
-
-        /// <summary>Actions the user may not perform.</summary>
-        [NonSerialized]
-        protected RenderableActionType _disabledActions;
-
-        /// <summary>Whether the renderable raises its events.</summary>
-        [NonSerialized]
-        protected bool __raiseevents = true;
-
-        /// <summary>Key points in local coordinates.</summary>
-        [NonSerialized]
-        protected List<Point3> _KeyPoints;
-
-        [NonSerialized]
-        private long _gsId;
-
         [NonSerialized]
         private RenderableUpdateType _needUpdateFlags = RenderableUpdateType.None;
 
         [NonSerialized]
         private int _editDepth;
-
-        [NonSerialized]
-        private bool _dirty;
-
-        [NonSerialized]
-        private bool _transferManeuvre;
-
-        [NonSerialized]
-        private SelectionType _selectableType = SelectionType.Entity;
 
         [NonSerialized]
         private int _renderPriority;
@@ -150,80 +86,16 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         private bool _ignoreNode;
 
         [NonSerialized]
-        private bool _ownCalculateKeyPoints;
-
-        [NonSerialized]
-        private bool _delayedKeyPoints;
-
-        [NonSerialized]
         private bool _vertexKeyPoints;
-
-        [NonSerialized]
-        private bool _qualityEnabled = true;
-
-        [NonSerialized]
-        private bool _raiseEventOnDataModified = true;
-
-        [NonSerialized]
-        private StringList _stepList;
-
-        [NonSerialized]
-        private Sphere _bs;
-
-        [NonSerialized]
-        private StreamPosition _clipBoardTag;
-
-        [NonSerialized]
-        private RenderableSubEntity _subEntity;
-
-        [NonSerialized]
-        private object _tag;
-
-        [NonSerialized]
-        private ILibPool _libPool;
-
-        [NonSerialized]
-        private int _loadStorageID;
-
-        [NonSerialized]
-        private IStorageRead _storage;
-
-        [NonSerialized]
-        private IFlexReader _readerStream;
 
         [NonSerialized]
         private List<Geometry1> _hookedGeometries;
 
         [NonSerialized]
-        private byte[] _safetyData;
-
-        [NonSerialized]
-        private int _safetyDataPos;
-
-        [NonSerialized]
         private FlexNamedColor _colorNamed = FlexNamedColor.Empty;
-
-        /// <summary>Keys of fields that older files hold and this version reads differently.</summary>
-        [NonSerialized]
-        private RemovedFieldHandler _removedFieldHandler = new RemovedFieldHandler();
         #endregion
 
         #region Events
-        /// <summary>Raised when the renderable got highlighted.</summary>
-        public event EventHandler Highlighted;
-
-        /// <summary>Raised when the highlight was removed.</summary>
-        public event EventHandler DeHighlighted;
-
-        /// <summary>Raised when the renderable got selected.</summary>
-        public event EventHandler Selected;
-
-        /// <summary>Raised when the renderable got deselected.</summary>
-        public event EventHandler DeSelected;
-
-        /// <summary>Raised when <see cref="Dirty"/> changes.</summary>
-        public event EventHandler DirtyChanged;
-
         /// <summary>Raised after the renderable was updated.</summary>
         public event EventHandler Updated;
         #endregion
@@ -232,8 +104,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         /// <summary>Creates a renderable without a node (used for deserialization and as scene root).</summary>
         public BaseRenderable_New()
         {
-            _ID = Guid.NewGuid().ToString();
-            SetDisabledActions();
         }
 
         /// <summary>Creates a renderable with a new node in the loading context of the parameters.</summary>
@@ -315,11 +185,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
 
         /// <summary>Called after the created geometries were put into the node.</summary>
         protected virtual void AfterCreateGeometries()
-        {
-        }
-
-        /// <summary>Called after the renderable filled its node (on creation and on each geometry update).</summary>
-        protected virtual void AfterCreate()
         {
         }
 
@@ -442,18 +307,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         #endregion
 
         #region Identity and names
-        /// <summary>Unique identifier.</summary>
-        public string ID
-        {
-            get { return _ID; }
-        }
-
-        /// <summary>Sets the identifier.</summary>
-        public void SetID(string newID)
-        {
-            _ID = newID;
-        }
-
         /// <summary>Gives the renderable a new identifier.</summary>
         public void CreateNewID(bool force, bool deregister, string newid)
         {
@@ -462,12 +315,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             if (deregister)
                 RenderableConfig.RenderableCache.Remove(this);
             _ID = newid ?? Guid.NewGuid().ToString();
-        }
-
-        /// <summary>Gives the renderable a new GUID.</summary>
-        public void CreateNewIDOnly()
-        {
-            _ID = Guid.NewGuid().ToString();
         }
 
         /// <summary>Name (kept in the node).</summary>
@@ -564,18 +411,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         public int ChildAllCount
         {
             get { return Children.Sum(c => 1 + c.ChildAllCount); }
-        }
-
-        /// <summary>Whether the renderable is registered in the graphics library.</summary>
-        public bool Attached
-        {
-            get { return _gsId != 0; }
-        }
-
-        /// <summary>Sets the parent without touching the parent's children.</summary>
-        public void SetParent(IRenderable parent)
-        {
-            _parent = parent;
         }
 
         /// <summary>Replaces the children.</summary>
@@ -760,13 +595,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         #endregion
 
         #region Registration and update
-        /// <summary>Key in the graphics library (the node's internal ID once registered).</summary>
-        public long GS_ID
-        {
-            get { return _gsId; }
-            set { _gsId = value; }
-        }
-
         /// <summary>Registers the renderable in the graphics library, under the internal ID of its node when it has one.</summary>
         public void Register()
         {
@@ -850,12 +678,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             GraphicsLibrary.Instance.OpenSegment(this);
         }
 
-        /// <summary>Closes the segment opened by <see cref="Open"/>.</summary>
-        public void Close()
-        {
-            GraphicsLibrary.Instance.CloseSegment();
-        }
-
         /// <summary>Removes the geometries of the node.</summary>
         public void DeleteContent(bool open)
         {
@@ -886,24 +708,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             _disabledActions = RenderableActionType.All;
             SyncFlagsToNode();
             Visible = visible;
-        }
-
-        /// <summary>Size factor of manipulators and key points for the given setting.</summary>
-        protected virtual float ToManScaleRatio(CommonSettings.ManipSize manSize)
-        {
-            switch (manSize)
-            {
-                case CommonSettings.ManipSize.Small:
-                    return .5f;
-                case CommonSettings.ManipSize.Half:
-                    return .75f;
-                case CommonSettings.ManipSize.High:
-                    return 1.5f;
-                case CommonSettings.ManipSize.Large:
-                    return 2f;
-                default:
-                    return 1f;
-            }
         }
         #endregion
 
@@ -976,13 +780,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             set { _ContentType = value; }
         }
 
-        /// <summary>The graphics types the node holds now; NONE means <see cref="ContentType"/>.</summary>
-        public GRAPH_TYPE CurrentContent
-        {
-            get { return _CurrentContent; }
-            set { _CurrentContent = value; }
-        }
-
         /// <summary>Drawing priority.</summary>
         public int RenderPriority
         {
@@ -1053,166 +850,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 SyncFlagsToNode();
             }
         }
-
-        /// <summary>Whether moving this renderable moves its parent.</summary>
-        public bool TransferManeuvre
-        {
-            get { return _transferManeuvre; }
-            set { _transferManeuvre = value; }
-        }
-
-        /// <summary>What part of the renderable gets selected.</summary>
-        public SelectionType SelectableType
-        {
-            get { return _selectableType; }
-            set { _selectableType = value; }
-        }
-
-        /// <summary>Selection priority.</summary>
-        public int SelectionPriority
-        {
-            get { return _SelectionPriority; }
-            set { _SelectionPriority = value; }
-        }
-
-        /// <summary>The selected sub-entity (face, edge, vertex).</summary>
-        public RenderableSubEntity SubEntity
-        {
-            get { return _subEntity; }
-            set { _subEntity = value; }
-        }
-
-        /// <summary>Called when the renderable got selected.</summary>
-        public virtual void OnSelect()
-        {
-            if (__raiseevents)
-                Selected?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>Called when the renderable got deselected.</summary>
-        public virtual void OnDeselect()
-        {
-            if (__raiseevents)
-                DeSelected?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>Called when the renderable got highlighted.</summary>
-        public virtual void OnHighlight()
-        {
-            if (__raiseevents)
-                Highlighted?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>Called when the highlight was removed.</summary>
-        public virtual void OnDeHighlight()
-        {
-            if (__raiseevents)
-                DeHighlighted?.Invoke(this, EventArgs.Empty);
-        }
         #endregion
 
         #region Actions
-        /// <summary>Actions the user may not perform.</summary>
-        public virtual RenderableActionType DisabledActions
-        {
-            get { return _disabledActions; }
-            set { _disabledActions = value; }
-        }
-
-        /// <summary>Sets the initial <see cref="_disabledActions"/>; called by the constructor.</summary>
-        protected virtual void SetDisabledActions()
-        {
-            _disabledActions = RenderableActionType.None;
-        }
-
-        private bool IsEnabled(RenderableActionType action)
-        {
-            return (_disabledActions & action) == 0;
-        }
-
-        private void SetEnabled(RenderableActionType action, bool enabled)
-        {
-            if (enabled)
-                _disabledActions &= ~action;
-            else
-                _disabledActions |= action;
-        }
-
-        /// <summary>Whether the user may move the renderable.</summary>
-        public bool TranslateEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Translate); }
-            set { SetEnabled(RenderableActionType.Translate, value); }
-        }
-
-        /// <summary>Whether the user may rotate the renderable.</summary>
-        public bool RotateEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Rotate); }
-            set { SetEnabled(RenderableActionType.Rotate, value); }
-        }
-
-        /// <summary>Whether the user may scale the renderable.</summary>
-        public bool ScaleEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Scale); }
-            set { SetEnabled(RenderableActionType.Scale, value); }
-        }
-
-        /// <summary>Whether the user may delete the renderable.</summary>
-        public bool DeleteEnabled
-        {
-            get { return IsEnabled(RenderableActionType.Delete); }
-            set { SetEnabled(RenderableActionType.Delete, value); }
-        }
-
-        /// <summary>Whether the user may change the quality.</summary>
-        public bool QualityEnabled
-        {
-            get { return _qualityEnabled && IsEnabled(RenderableActionType.Quality); }
-            set
-            {
-                _qualityEnabled = value;
-                SetEnabled(RenderableActionType.Quality, value);
-            }
-        }
-
-        /// <summary>Whether the property of the given name shows in the property grid.</summary>
-        public virtual bool ShowProperty(string name)
-        {
-            return true;
-        }
         #endregion
 
         #region Dirty tracking and editing
-        /// <summary>Unsaved changes.</summary>
-        public bool Dirty
-        {
-            get { return _dirty; }
-            set
-            {
-                if (_dirty == value)
-                    return;
-                _dirty = value;
-                if (__raiseevents)
-                    DirtyChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        /// <summary>Marks the renderable dirty when dirty processing is on.</summary>
-        protected void MakeDirty()
-        {
-            if (RenderableConfig.Process_Dirty)
-                Dirty = true;
-        }
-
-        /// <summary>Whether changes of the data raise events.</summary>
-        public bool RaiseEventOnDataModified
-        {
-            get { return _raiseEventOnDataModified; }
-            set { _raiseEventOnDataModified = value; }
-        }
-
         /// <summary>Starts a batch of changes: updates wait for <see cref="EndEdit"/>.</summary>
         public void BeginEdit()
         {
@@ -1230,13 +873,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         #endregion
 
         #region Bounds and transform
-        /// <summary>Bounding sphere.</summary>
-        public Sphere BS
-        {
-            get { return _bs; }
-            set { _bs = value; }
-        }
-
         /// <summary>Bounding box of this renderable and its children (local coordinates).</summary>
         public virtual Box BoundingBox
         {
@@ -1343,20 +979,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         #endregion
 
         #region Key points
-        /// <summary>Whether the renderable computes its key points itself.</summary>
-        public bool OwnCalculateKeyPoints
-        {
-            get { return _ownCalculateKeyPoints; }
-            set { _ownCalculateKeyPoints = value; }
-        }
-
-        /// <summary>Whether key points are computed only once their absolute positions are known.</summary>
-        public bool DelayedKeyPoints
-        {
-            get { return _delayedKeyPoints; }
-            set { _delayedKeyPoints = value; }
-        }
-
         /// <summary>Whether the vertices of the node's meta geometry serve as key points.</summary>
         public virtual bool VertexKeyPoints
         {
@@ -1365,7 +987,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         }
 
         /// <summary>Fills <see cref="_KeyPoints"/> (node coordinates); the base renderable has the origin.</summary>
-        protected virtual void CreateKeyPoints()
+        protected override void CreateKeyPoints()
         {
             if (_KeyPoints == null)
                 _KeyPoints = new List<Point3>();
@@ -1375,74 +997,19 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         }
 
         /// <summary>Transform from key point coordinates to world coordinates: the net matrix of the node.</summary>
-        protected virtual Matrix4 KeyPointsTransform
+        protected override Matrix4 KeyPointsTransform
         {
             get { return _SceneNode != null ? _SceneNode.NetMatrix : Matrix4.Identity; }
         }
 
-        /// <summary>Computes the key points and returns them in node coordinates.</summary>
-        public virtual List<Point3> PrepareKeyPoints(FMouseEventArgs e)
-        {
-            CreateKeyPoints();
-            return new List<Point3>(_KeyPoints);
-        }
-
-        /// <summary>Offsets of key point groups in <see cref="PrepareKeyPoints"/>; none by default.</summary>
-        public virtual List<int> PrepareKeyPointsOffsets(FMouseEventArgs e)
-        {
-            return new List<int>();
-        }
-
-        /// <summary>The key point of the given index in world coordinates.</summary>
-        public virtual Point3 GetKeyPointPosition(int index)
-        {
-            if (_KeyPoints == null)
-                CreateKeyPoints();
-            return KeyPointsTransform * _KeyPoints[index];
-        }
-
-        /// <summary>All key points in world coordinates.</summary>
-        public List<Point3> GetKeyPointsPositions(FMouseEventArgs e)
-        {
-            Matrix4 m = GetKeyPointsTransform();
-            return PrepareKeyPoints(e).Select(p => m * p).ToList();
-        }
-
-        /// <summary>Transform from key point coordinates to world coordinates.</summary>
-        public Matrix4 GetKeyPointsTransform()
-        {
-            return KeyPointsTransform;
-        }
-
-        /// <summary>Creates a key point renderable for the given position.</summary>
-        public IKeyPoint GetNewKeyPointInstance(Point3 position, IRenderable parent, int index)
-        {
-            return GetNewKeyPoint(position, parent, index);
-        }
-
         /// <summary>Creates a key point renderable; the 3D key point by default.</summary>
-        protected virtual IKeyPoint GetNewKeyPoint(Point3 position, IRenderable parent, int index)
+        protected override IKeyPoint GetNewKeyPoint(Point3 position, IRenderable parent, int index)
         {
             return new KeyPoint_NEW(position, parent, index, _renderableParams);
         }
         #endregion
 
         #region Life cycle hooks
-        /// <summary>Called after the renderable and its children were added to the tree on load.</summary>
-        public virtual void AfterEstablished()
-        {
-        }
-
-        /// <summary>Called after the whole scene was loaded and registered.</summary>
-        public virtual void AfterFullLoad()
-        {
-        }
-
-        /// <summary>Called on the clone after <see cref="Clone()"/>.</summary>
-        public virtual void AfterClone(IRenderable orig)
-        {
-        }
-
         /// <summary>Called before the renderable is deleted by the user: the node is marked deleted.</summary>
         public virtual void BeforeDelete()
         {
@@ -1450,31 +1017,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 _SceneNode.IsDeleted = true;
         }
 
-        /// <summary>Called after the renderable was deleted by the user.</summary>
-        public virtual void AfterDelete()
-        {
-        }
-
-        /// <summary>Called before a deletion is undone.</summary>
-        public virtual void BeforeDeleteUndo()
-        {
-        }
-
         /// <summary>Called after a deletion was undone: the node is no longer deleted.</summary>
         public virtual void AfterDeleteUndo()
         {
             if (_SceneNode != null)
                 _SceneNode.IsDeleted = false;
-        }
-
-        /// <summary>Called before the tree structure is saved.</summary>
-        public virtual void BeforeStructureSerialize()
-        {
-        }
-
-        /// <summary>Called after the tree structure was saved.</summary>
-        public virtual void AfterStructureSerialize()
-        {
         }
 
         /// <summary>Removes the renderable from its parent and the graphics library and disposes it with its node.</summary>
@@ -1491,37 +1038,15 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         }
 
         /// <summary>Releases links and event handlers.</summary>
-        public virtual void Dispose()
+        public override void Dispose()
         {
             GeometryUpdated_Unhook();
-            _children.Clear();
-            _parent = null;
-            _KeyPoints = null;
-            Highlighted = null;
-            DeHighlighted = null;
-            Selected = null;
-            DeSelected = null;
-            DirtyChanged = null;
+            base.Dispose();
             Updated = null;
         }
         #endregion
 
         #region Serialization
-        /// <summary>Called before the renderable is written.</summary>
-        public virtual void BeforeSerialize()
-        {
-        }
-
-        /// <summary>Called after the renderable was written.</summary>
-        public virtual void AfterSerialize()
-        {
-        }
-
-        /// <summary>Called before the renderable is read.</summary>
-        public virtual void BeforeDeserialize()
-        {
-        }
-
         /// <summary>Restores the runtime state after the renderable was read.</summary>
         public virtual void AfterDeserialize()
         {
@@ -1536,29 +1061,10 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 _ID = Guid.NewGuid().ToString();
         }
 
-        /// <summary>Whether the field of the given persistence name is written.</summary>
-        public virtual bool ShouldSerialize(string fieldName)
-        {
-            return true;
-        }
-
         /// <summary>Kind of object on the clipboard.</summary>
         public virtual FlexClipboard.Type ClipBoardObjectType
         {
             get { return FlexClipboard.Type.R3D; }
-        }
-
-        /// <summary>Position of the renderable in the clipboard stream.</summary>
-        public StreamPosition ClipBoardTag
-        {
-            get { return _clipBoardTag; }
-            set { _clipBoardTag = value; }
-        }
-
-        /// <summary>Handler of the fields that older files hold and this version reads differently.</summary>
-        public IVersionDeserializer RemovedFieldHandler
-        {
-            get { return _removedFieldHandler ?? (_removedFieldHandler = new RemovedFieldHandler()); }
         }
 
         /// <summary>Clones the renderable (with its children) through the persistence.</summary>
@@ -1574,13 +1080,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             List<BaseRenderable_New> clones = new CloneRndr<BaseRenderable_New>().Clone(new List<BaseRenderable_New> { this }, true, out vocab);
             return clones.Count > 0 ? clones[0] : null;
         }
-
-        /// <summary>Any object attached by the user.</summary>
-        public object Tag
-        {
-            get { return _tag; }
-            set { _tag = value; }
-        }
         #endregion
 
         #region STEP, BRep and safety data
@@ -1589,13 +1088,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             get { return _STEPguid; }
             set { _STEPguid = value; }
-        }
-
-        /// <summary>STEP data.</summary>
-        public StringList StepList
-        {
-            get { return _stepList; }
-            set { _stepList = value; }
         }
 
         /// <summary>BRep names.</summary>
@@ -1609,41 +1101,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         public bool HasBrep()
         {
             return _exportList != null && _exportList.Count > 0;
-        }
-
-        /// <summary>Part GUID and version.</summary>
-        public string PartGUIDVer
-        {
-            get { return _partGuidVer; }
-            set { _partGuidVer = value; }
-        }
-
-        /// <summary>Library pool the renderable was loaded from.</summary>
-        public ILibPool LibPool
-        {
-            get { return _libPool; }
-            set { _libPool = value; }
-        }
-
-        /// <summary>Storage ID the renderable was loaded from.</summary>
-        public int LoadStorageID
-        {
-            get { return _loadStorageID; }
-            set { _loadStorageID = value; }
-        }
-
-        /// <summary>Storage the renderable was loaded from.</summary>
-        public IStorageRead Storage
-        {
-            get { return _storage; }
-            set { _storage = value; }
-        }
-
-        /// <summary>Stream the renderable was loaded from.</summary>
-        public IFlexReader ReaderStream
-        {
-            get { return _readerStream; }
-            set { _readerStream = value; }
         }
 
         /// <summary>The ID the renderable had in the file it was loaded from.</summary>
@@ -1674,14 +1131,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 _stepList = (StringList)FileManager.DeserializeObject(b);
         }
 
-        /// <summary>Whether extra binary data is saved with the renderable.</summary>
-        public virtual bool GenerateSafetyData
-        {
-            get { return false; }
-        }
-
         /// <summary>The extra binary data: the serialized node.</summary>
-        public virtual byte[] FillSafetyData()
+        public override byte[] FillSafetyData()
         {
             return _SceneNode != null ? FileManager.SerializeObject(_SceneNode) : new byte[0];
         }
@@ -1691,33 +1142,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             byte[] b = FillSafetyData();
             where.Write(b, 0, b.Length);
-        }
-
-        /// <summary>Starts writing the extra data in pieces.</summary>
-        public int BeginFillSafetyData()
-        {
-            _safetyData = FillSafetyData() ?? new byte[0];
-            _safetyDataPos = 0;
-            return _safetyData.Length;
-        }
-
-        /// <summary>Copies the next piece of the extra data into the buffer; false when done.</summary>
-        public bool FillSafetyData(byte[] buffer, out int len)
-        {
-            len = 0;
-            if (_safetyData == null || _safetyDataPos >= _safetyData.Length)
-                return false;
-            len = Math.Min(buffer.Length, _safetyData.Length - _safetyDataPos);
-            Array.Copy(_safetyData, _safetyDataPos, buffer, 0, len);
-            _safetyDataPos += len;
-            return true;
-        }
-
-        /// <summary>Ends writing the extra data in pieces.</summary>
-        public void EndFillSafetyData()
-        {
-            _safetyData = null;
-            _safetyDataPos = 0;
         }
 
         /// <summary>Restores the node from the extra data written by <see cref="FillSafetyData()"/>.</summary>
