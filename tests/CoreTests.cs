@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Core.Events;
