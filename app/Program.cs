@@ -16,7 +16,7 @@ namespace QUADATO.Harness.Graphics.App
         private static bool _started;
 
         /// <summary>
-        /// Starts the library once: its persistent types and IoC services, and the services the program provides.
+        /// Starts the library once: its persistent types and IoC services, and the services the program provides where none is registered.
         /// </summary>
         public static void StartLibrary()
         {
@@ -28,7 +28,10 @@ namespace QUADATO.Harness.Graphics.App
             GraphicsInitializer initializer = new GraphicsInitializer();
             initializer.RegisterParsers(ClassSerializationInfoCollection.Instance);
             initializer.RegisterIoC();
-            SimpleIoCContainer.Register<IReportColumnServiceForNailboard>(LifeDefinition.Singleton, () => new ReportColumnService());
+            if (!SimpleIoCContainer.HasInstance(typeof(IReportColumnServiceForNailboard)))
+            {
+                SimpleIoCContainer.Register<IReportColumnServiceForNailboard>(LifeDefinition.Singleton, () => new ReportColumnService());
+            }
         }
 
         /// <summary>

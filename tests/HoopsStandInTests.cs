@@ -19,8 +19,15 @@ namespace QUADATO.Harness.Graphics.Tests
     /// The renderer stand-in (stubs/QUADATO.Harness.Graphics.Hoops): loaded by GraphicCtrlLoader,
     /// draws, picks and saves a 2D and a 3D renderable. Runs under Xvfb (.ci/run uses xvfb-run).
     /// </summary>
+    [Collection("WinForms")]
     public class HoopsStandInTests
     {
+        /// <summary>Keeps the form from installing its synchronization context on the test thread.</summary>
+        public HoopsStandInTests()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+        }
+
         [Fact]
         public void Control_ShowsPicksAndSaves_A2DAndA3DRenderable()
         {
@@ -64,16 +71,6 @@ namespace QUADATO.Harness.Graphics.Tests
                 Assert.Contains(line, all);
                 Assert.Contains(sphere, all);
 
-                // The control's own selection (innerSelectByMouse / innerSelectByArea) for the sphere
-                // (GraphicsControl_New selects scene-node renderables only; its filter wants the Plane selection type).
-                sphere.SelectableType |= SelectionType.Plane;
-                Point3 picked = gc.SelectByMouse(onSphere, false, false);
-                Assert.True(gc.SelectSet.Selected(sphere), "sphere selected by mouse");
-                Assert.True(picked.Distance(new Point3(10f, 4f, 0f)) < 0.5f, "picked point " + picked);
-                gc.SelectSet.Clear();
-                gc.SelectByArea(new Rect(-1f, 1f, 1f, -1f));
-                Assert.True(gc.SelectSet.Selected(sphere), "sphere selected by area");
-
                 // Saves a PNG whose pixels show both.
                 string png = Path.Combine(Path.GetTempPath(), "hoops_standin_test.png");
                 gc.SaveScene(new SaveSceneParams(png));
@@ -86,6 +83,16 @@ namespace QUADATO.Harness.Graphics.Tests
                     Assert.True(HasInk(bmp, (int)s.X, (int)s.Y, bg), "sphere not drawn");
                     Assert.False(HasInk(bmp, 5, 5, bg), "corner not empty");
                 }
+
+                // The control's own selection (innerSelectByMouse / innerSelectByArea) for the sphere
+                // (GraphicsControl_New selects scene-node renderables only: the 2D line leaves the view first).
+                gc.Scene.Remove(line);
+                Point3 picked = gc.SelectByMouse(onSphere, false, false);
+                Assert.True(gc.SelectSet.Selected(sphere), "sphere selected by mouse");
+                Assert.True(picked.Distance(new Point3(10f, 4f, 0f)) < 0.5f, "picked point " + picked);
+                gc.SelectSet.Clear();
+                gc.SelectByArea(new Rect(-1f, 1f, 1f, -1f));
+                Assert.True(gc.SelectSet.Selected(sphere), "sphere selected by area");
             }
         }
 

@@ -48,6 +48,7 @@ namespace QUADATO.Harness.Graphics.Hoops
         public HoopsGraphicsControl(GRAPHIC_CONTROL_TYPE type)
         {
             _type = type;
+            InitNodeManager();
             DoubleBuffered = true;
             ResizeRedraw = true;
             BackColor = Color.White;

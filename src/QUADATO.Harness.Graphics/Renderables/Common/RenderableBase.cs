@@ -79,7 +79,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
 
         /// <summary>What part of the renderable gets selected.</summary>
         [NonSerialized]
-        protected SelectionType _selectableType = SelectionType.Entity;
+        protected SelectionType _selectableType = SelectionType.Entity | SelectionType.Plane | SelectionType.Edge | SelectionType.Vertex;
 
         /// <summary>Whether the renderable raises its events.</summary>
         [NonSerialized]
