@@ -242,6 +242,14 @@ namespace QUADATO.Harness.Graphics.Hoops
             }
         }
 
+        /// <summary>The drawn points of the renderable and its children, transformed by the matrix.</summary>
+        private List<Point3> CollectPoints(IRenderable ir, Matrix4 m)
+        {
+            List<Point3> pts = new List<Point3>();
+            CollectPoints(ir, m, pts, 0);
+            return pts;
+        }
+
         /// <summary>Box around the points.</summary>
         private static Box BoxOf(IEnumerable<Point3> pts)
         {
@@ -904,33 +912,25 @@ namespace QUADATO.Harness.Graphics.Hoops
         /// <inheritdoc/>
         public override Box GetBoundingBox(IRenderable ir)
         {
-            List<Point3> pts = new List<Point3>();
-            CollectPoints(ir, NetMatrix(ir), pts, 0);
-            return BoxOf(pts);
+            return BoxOf(CollectPoints(ir, NetMatrix(ir)));
         }
 
         /// <inheritdoc/>
         public override Box GetBoundingBoxLocal(IRenderable ir)
         {
-            List<Point3> pts = new List<Point3>();
-            CollectPoints(ir, Matrix4.Identity, pts, 0);
-            return BoxOf(pts);
+            return BoxOf(CollectPoints(ir, Matrix4.Identity));
         }
 
         /// <inheritdoc/>
         public override Sphere GetBoundingSphere(IRenderable ir)
         {
-            List<Point3> pts = new List<Point3>();
-            CollectPoints(ir, NetMatrix(ir), pts, 0);
-            return SphereOf(pts);
+            return SphereOf(CollectPoints(ir, NetMatrix(ir)));
         }
 
         /// <inheritdoc/>
         public override Sphere GetBoundingSphereLocal(IRenderable ir)
         {
-            List<Point3> pts = new List<Point3>();
-            CollectPoints(ir, Matrix4.Identity, pts, 0);
-            return SphereOf(pts);
+            return SphereOf(CollectPoints(ir, Matrix4.Identity));
         }
 
         /// <inheritdoc/>

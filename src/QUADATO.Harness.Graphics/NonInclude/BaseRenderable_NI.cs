@@ -93,12 +93,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         /// <summary>Nesting depth of <see cref="BeginEdit"/>.</summary>
         [NonSerialized]
         private int _editDepth;
-
-        [NonSerialized]
-        private bool _vertexKeyPoints;
-
-        [NonSerialized]
-        private string _originalGuidForLoad;
         #endregion
 
         #region Events
@@ -423,17 +417,11 @@ namespace QUADATO.Harness.Graphics.NonInclude
                 child.Update(false, true, true);
         }
 
-        /// <summary>Performs the pending update of this renderable and its descendants.</summary>
-        public void Update()
-        {
-            Update(false, true, true);
-        }
-
         /// <summary>Performs the pending update.</summary>
         /// <param name="recurse">Update the parents afterwards.</param>
         /// <param name="recurseChildren">Update the descendants too.</param>
         /// <param name="doDirty">Mark the renderable dirty when something was redrawn.</param>
-        public virtual void Update(bool recurse, bool recurseChildren, bool doDirty)
+        public override void Update(bool recurse, bool recurseChildren, bool doDirty)
         {
             if (!Attached || _editDepth > 0)
                 return;
@@ -779,13 +767,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
         #endregion
 
         #region Key points
-        /// <summary>Whether the vertices of the drawing serve as key points.</summary>
-        public virtual bool VertexKeyPoints
-        {
-            get { return _vertexKeyPoints; }
-            set { _vertexKeyPoints = value; }
-        }
-
         /// <summary>Fills <see cref="_KeyPoints"/> (local coordinates); the base takes the drawn vertices if asked to.</summary>
         protected override void CreateKeyPoints()
         {
@@ -869,16 +850,9 @@ namespace QUADATO.Harness.Graphics.NonInclude
             get { return FlexClipboard.Type.NULL; }
         }
 
-        /// <summary>Clones the renderable (with its children) through the persistence.</summary>
-        public IRenderable Clone()
-        {
-            Dictionary<string, string> vocab;
-            return Clone(out vocab);
-        }
-
         /// <summary>Clones the renderable with new IDs.</summary>
         /// <param name="vocab">Old ID to new ID.</param>
-        public IRenderable Clone(out Dictionary<string, string> vocab)
+        public override IRenderable Clone(out Dictionary<string, string> vocab)
         {
             List<BaseRenderable_NI> clones = new CloneRndr<BaseRenderable_NI>().Clone(new List<BaseRenderable_NI> { this }, true, out vocab);
             return clones.Count > 0 ? clones[0] : null;
@@ -887,51 +861,17 @@ namespace QUADATO.Harness.Graphics.NonInclude
 
         #region STEP, BRep and safety data
         /// <summary>Key of the STEP data.</summary>
-        public string StepGUID
+        public override string StepGUID
         {
             get { return _stepGuid; }
             set { _stepGuid = value; }
         }
 
         /// <summary>BRep names.</summary>
-        public List<string> BRepList
+        public override List<string> BRepList
         {
             get { return _brepList; }
             set { _brepList = value; }
-        }
-
-        /// <summary>Whether the renderable has BRep data.</summary>
-        public bool HasBrep()
-        {
-            return _brepList != null && _brepList.Count > 0;
-        }
-
-        /// <summary>The ID the renderable had in the file it was loaded from.</summary>
-        public string OriginalGUIDForLoad
-        {
-            get { return _originalGuidForLoad; }
-            set { _originalGuidForLoad = value; }
-        }
-
-        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/>.</summary>
-        public void LoadStepData(IFlexReader rdr)
-        {
-            if (rdr == null || string.IsNullOrEmpty(_stepGuid))
-                return;
-            byte[] b = rdr.ReadChunk(_stepGuid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
-            if (b != null && b.Length > 0)
-                _stepList = (StringList)FileManager.DeserializeObject(b);
-        }
-
-        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/> from a library storage.</summary>
-        public void LoadStepData(int fid, ILibraryProviderRead std)
-        {
-            if (std == null || string.IsNullOrEmpty(_stepGuid))
-                return;
-            IStorageRead storage = std.StorageRead;
-            byte[] b = storage?.StorageGetDataBuffer(fid, _stepGuid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
-            if (b != null && b.Length > 0)
-                _stepList = (StringList)FileManager.DeserializeObject(b);
         }
 
         /// <summary>The drawing as bytes.</summary>

@@ -58,10 +58,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         [NonSerialized]
         protected string _Name;
 
-        /// <summary>The ID the renderable had in the file it was loaded from.</summary>
-        [NonSerialized]
-        protected string _OriginalGUIDForLoad;
-
         /// <summary>Colour used while there is no node.</summary>
         [NonSerialized]
         protected FlexColor _Color = FlexColor.White;
@@ -84,9 +80,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
 
         [NonSerialized]
         private bool _ignoreNode;
-
-        [NonSerialized]
-        private bool _vertexKeyPoints;
 
         [NonSerialized]
         private List<Geometry1> _hookedGeometries;
@@ -632,17 +625,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 Update(false, false, true);
         }
 
-        /// <summary>Performs the pending update of this renderable and its descendants.</summary>
-        public void Update()
-        {
-            Update(false, true, true);
-        }
-
         /// <summary>
         /// Performs the pending update: geometries are created again, flags written into the node;
         /// the node carries the matrix itself.
         /// </summary>
-        public virtual void Update(bool recurse, bool recurseChildren, bool doDirty)
+        public override void Update(bool recurse, bool recurseChildren, bool doDirty)
         {
             if (_editDepth > 0)
                 return;
@@ -979,13 +966,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         #endregion
 
         #region Key points
-        /// <summary>Whether the vertices of the node's meta geometry serve as key points.</summary>
-        public virtual bool VertexKeyPoints
-        {
-            get { return _vertexKeyPoints; }
-            set { _vertexKeyPoints = value; }
-        }
-
         /// <summary>Fills <see cref="_KeyPoints"/> (node coordinates); the base renderable has the origin.</summary>
         protected override void CreateKeyPoints()
         {
@@ -1067,15 +1047,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             get { return FlexClipboard.Type.R3D; }
         }
 
-        /// <summary>Clones the renderable (with its children) through the persistence.</summary>
-        public IRenderable Clone()
-        {
-            Dictionary<string, string> vocab;
-            return Clone(out vocab);
-        }
-
         /// <summary>Clones the renderable with new IDs.</summary>
-        public IRenderable Clone(out Dictionary<string, string> vocab)
+        public override IRenderable Clone(out Dictionary<string, string> vocab)
         {
             List<BaseRenderable_New> clones = new CloneRndr<BaseRenderable_New>().Clone(new List<BaseRenderable_New> { this }, true, out vocab);
             return clones.Count > 0 ? clones[0] : null;
@@ -1084,51 +1057,17 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
 
         #region STEP, BRep and safety data
         /// <summary>Key of the STEP data.</summary>
-        public string StepGUID
+        public override string StepGUID
         {
             get { return _STEPguid; }
             set { _STEPguid = value; }
         }
 
         /// <summary>BRep names.</summary>
-        public List<string> BRepList
+        public override List<string> BRepList
         {
             get { return _exportList; }
             set { _exportList = value; }
-        }
-
-        /// <summary>Whether the renderable has BRep data.</summary>
-        public bool HasBrep()
-        {
-            return _exportList != null && _exportList.Count > 0;
-        }
-
-        /// <summary>The ID the renderable had in the file it was loaded from.</summary>
-        public string OriginalGUIDForLoad
-        {
-            get { return _OriginalGUIDForLoad; }
-            set { _OriginalGUIDForLoad = value; }
-        }
-
-        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/>.</summary>
-        public void LoadStepData(IFlexReader rdr)
-        {
-            if (rdr == null || string.IsNullOrEmpty(_STEPguid))
-                return;
-            byte[] b = rdr.ReadChunk(_STEPguid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
-            if (b != null && b.Length > 0)
-                _stepList = (StringList)FileManager.DeserializeObject(b);
-        }
-
-        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/> from a library storage.</summary>
-        public void LoadStepData(int fid, ILibraryProviderRead std)
-        {
-            if (std == null || string.IsNullOrEmpty(_STEPguid))
-                return;
-            IStorageRead storage = std.StorageRead;
-            byte[] b = storage?.StorageGetDataBuffer(fid, _STEPguid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
-            if (b != null && b.Length > 0)
-                _stepList = (StringList)FileManager.DeserializeObject(b);
         }
 
         /// <summary>The extra binary data: the serialized node.</summary>

@@ -7,6 +7,7 @@ using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library.Interfaces;
 using QUADATO.Harness.Core.Serialization.FlexStream;
 using QUADATO.Harness.Core.Serialization.Interfaces;
+using QUADATO.Harness.Core.Serialization.Managers;
 using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Graphics.Operators;
 using QUADATO.Harness.MathLib;
@@ -104,6 +105,14 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         /// <summary>Bounding sphere.</summary>
         [NonSerialized]
         private protected Sphere _bs;
+
+        /// <summary>Whether the vertices of the drawing serve as key points.</summary>
+        [NonSerialized]
+        private protected bool _vertexKeyPoints;
+
+        /// <summary>The ID the renderable had in the file it was loaded from.</summary>
+        [NonSerialized]
+        protected string _OriginalGUIDForLoad;
 
         /// <summary>Unsaved changes.</summary>
         [NonSerialized]
@@ -214,6 +223,18 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         #endregion
 
         #region Drawing
+        /// <summary>Performs the pending update of this renderable and its descendants.</summary>
+        public void Update()
+        {
+            Update(false, true, true);
+        }
+
+        /// <summary>Performs the pending update.</summary>
+        /// <param name="recurse">Update the parents afterwards.</param>
+        /// <param name="recurseChildren">Update the descendants too.</param>
+        /// <param name="doDirty">Mark the renderable dirty when something was updated.</param>
+        public abstract void Update(bool recurse, bool recurseChildren, bool doDirty);
+
         /// <summary>Called after the renderable drew or filled its content.</summary>
         protected virtual void AfterCreate()
         {
@@ -436,6 +457,13 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             set { _delayedKeyPoints = value; }
         }
 
+        /// <summary>Whether the vertices of the drawing serve as key points.</summary>
+        public virtual bool VertexKeyPoints
+        {
+            get { return _vertexKeyPoints; }
+            set { _vertexKeyPoints = value; }
+        }
+
         /// <summary>Fills <see cref="_KeyPoints"/> (local coordinates).</summary>
         protected abstract void CreateKeyPoints();
 
@@ -565,6 +593,17 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             set { _clipBoardTag = value; }
         }
 
+        /// <summary>Clones the renderable (with its children) through the persistence.</summary>
+        public IRenderable Clone()
+        {
+            Dictionary<string, string> vocab;
+            return Clone(out vocab);
+        }
+
+        /// <summary>Clones the renderable with new IDs.</summary>
+        /// <param name="vocab">Old ID to new ID.</param>
+        public abstract IRenderable Clone(out Dictionary<string, string> vocab);
+
         /// <summary>Handler of the fields that older files hold and this version reads differently.</summary>
         public IVersionDeserializer RemovedFieldHandler
         {
@@ -585,6 +624,49 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             get { return _stepList; }
             set { _stepList = value; }
+        }
+
+        /// <summary>Key of the STEP data.</summary>
+        public abstract string StepGUID { get; set; }
+
+        /// <summary>BRep names.</summary>
+        public abstract List<string> BRepList { get; set; }
+
+        /// <summary>Whether the renderable has BRep data.</summary>
+        public bool HasBrep()
+        {
+            List<string> breps = BRepList;
+            return breps != null && breps.Count > 0;
+        }
+
+        /// <summary>The ID the renderable had in the file it was loaded from.</summary>
+        public string OriginalGUIDForLoad
+        {
+            get { return _OriginalGUIDForLoad; }
+            set { _OriginalGUIDForLoad = value; }
+        }
+
+        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/>.</summary>
+        public void LoadStepData(IFlexReader rdr)
+        {
+            string stepGuid = StepGUID;
+            if (rdr == null || string.IsNullOrEmpty(stepGuid))
+                return;
+            byte[] b = rdr.ReadChunk(stepGuid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
+            if (b != null && b.Length > 0)
+                _stepList = (StringList)FileManager.DeserializeObject(b);
+        }
+
+        /// <summary>Loads the STEP data stored under <see cref="StepGUID"/> from a library storage.</summary>
+        public void LoadStepData(int fid, ILibraryProviderRead std)
+        {
+            string stepGuid = StepGUID;
+            if (std == null || string.IsNullOrEmpty(stepGuid))
+                return;
+            IStorageRead storage = std.StorageRead;
+            byte[] b = storage?.StorageGetDataBuffer(fid, stepGuid + ControlSceneManager.RENDERABLE_STEP_SUFFIX);
+            if (b != null && b.Length > 0)
+                _stepList = (StringList)FileManager.DeserializeObject(b);
         }
 
         /// <summary>Part GUID and version.</summary>

@@ -16,47 +16,24 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
     /// </summary>
     [Serializable]
     [SerializedClass("r2_wireContour")]
-    public class R2DWireContour : BaseWorkStatic2DRenderable
+    public class R2DWireContour : R2DWireSegmentsRenderable
     {
         /// <summary>Line width of the border.</summary>
         private const float ContourLineWidth = 0.00025f;
 
-        /// <summary>The polygon segments of the wire (computed by the wire, not stored).</summary>
-        [NonSerialized]
-        private List<WirePolygonSegment> _polygonSegments;
-
-        /// <summary>The polygon segments of the wire; setting them redraws the renderable.</summary>
-        public List<WirePolygonSegment> PolygonSegments
-        {
-            get { return _polygonSegments; }
-            set
-            {
-                _polygonSegments = value;
-                _TryUpdate(RenderableUpdateType.Geometry);
-            }
-        }
-
         /// <summary>Creates an unregistered renderable (deserialization).</summary>
         public R2DWireContour()
+            : base(GRAPH_TYPE.LINE)
         {
-            Init();
+            _Color = FlexColor.Black;
         }
 
         /// <summary>Creates the renderable, registering it when <paramref name="register"/> is true.</summary>
         public R2DWireContour(bool register)
+            : this()
         {
-            Init();
             if (register)
                 Register();
-        }
-
-        private void Init()
-        {
-            _ContentType = GRAPH_TYPE.LINE;
-            _Color = FlexColor.Black;
-            _TransferSelectionAct = true;
-            _Highlightable = true;
-            _Selectable = true;
         }
 
         protected override void Create()
@@ -75,10 +52,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 boundary.Add(new Point3(contour.First()));
                 GraphicsLibrary.Instance.InsertPolyline(boundary.ToArray());
             }
-        }
-
-        public override void FlipPoints(FlipMethod flip, Point3 center)
-        {
         }
     }
 }

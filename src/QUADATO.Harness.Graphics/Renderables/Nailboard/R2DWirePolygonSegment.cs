@@ -15,43 +15,20 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
     /// </summary>
     [Serializable]
     [SerializedClass("r2_wirePolygonSegment")]
-    public class R2DWirePolygonSegment : BaseWorkStatic2DRenderable
+    public class R2DWirePolygonSegment : R2DWireSegmentsRenderable
     {
-        /// <summary>The polygon segments of the wire (computed by the wire, not stored).</summary>
-        [NonSerialized]
-        private List<WirePolygonSegment> _polygonSegments;
-
-        /// <summary>The polygon segments of the wire; setting them redraws the renderable.</summary>
-        public List<WirePolygonSegment> PolygonSegments
-        {
-            get { return _polygonSegments; }
-            set
-            {
-                _polygonSegments = value;
-                _TryUpdate(RenderableUpdateType.Geometry);
-            }
-        }
-
         /// <summary>Creates an unregistered renderable (deserialization).</summary>
         public R2DWirePolygonSegment()
+            : base(GRAPH_TYPE.FACE)
         {
-            Init();
         }
 
         /// <summary>Creates the renderable, registering it when <paramref name="register"/> is true.</summary>
         public R2DWirePolygonSegment(bool register)
+            : this()
         {
-            Init();
             if (register)
                 Register();
-        }
-
-        private void Init()
-        {
-            _ContentType = GRAPH_TYPE.FACE;
-            _TransferSelectionAct = true;
-            _Highlightable = true;
-            _Selectable = true;
         }
 
         /// <summary>
@@ -77,10 +54,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 if (contour != null && contour.Length > 2)
                     GraphicsLibrary.Instance.InsertPolygon(contour);
             }
-        }
-
-        public override void FlipPoints(FlipMethod flip, Point3 center)
-        {
         }
     }
 }

@@ -16,44 +16,21 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
     /// </summary>
     [Serializable]
     [SerializedClass("r2_wireStrip")]
-    public class R2DWireStrip : BaseWorkStatic2DRenderable
+    public class R2DWireStrip : R2DWireSegmentsRenderable
     {
-        /// <summary>The polygon segments of the wire (computed by the wire, not stored).</summary>
-        [NonSerialized]
-        private List<WirePolygonSegment> _polygonSegments;
-
-        /// <summary>The polygon segments of the wire; setting them redraws the renderable.</summary>
-        public List<WirePolygonSegment> PolygonSegments
-        {
-            get { return _polygonSegments; }
-            set
-            {
-                _polygonSegments = value;
-                _TryUpdate(RenderableUpdateType.Geometry);
-            }
-        }
-
         /// <summary>Creates an unregistered renderable (deserialization).</summary>
         public R2DWireStrip()
+            : base(GRAPH_TYPE.FACE)
         {
-            Init();
+            _Color = FlexColor.Black;
         }
 
         /// <summary>Creates the renderable, registering it when <paramref name="register"/> is true.</summary>
         public R2DWireStrip(bool register)
+            : this()
         {
-            Init();
             if (register)
                 Register();
-        }
-
-        private void Init()
-        {
-            _ContentType = GRAPH_TYPE.FACE;
-            _Color = FlexColor.Black;
-            _TransferSelectionAct = true;
-            _Highlightable = true;
-            _Selectable = true;
         }
 
         protected override void Create()
@@ -69,10 +46,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 foreach (WireStripItem strip in WirePolygonHelper.CreateStripsFromPoints(segment.Points, Width))
                     GraphicsLibrary.Instance.InsertPolygon(strip.ToPoints());
             }
-        }
-
-        public override void FlipPoints(FlipMethod flip, Point3 center)
-        {
         }
     }
 }
