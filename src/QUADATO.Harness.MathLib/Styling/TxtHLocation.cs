@@ -25,8 +25,6 @@ namespace QUADATO.Harness.MathLib.Styling
         /// <summary>Center.</summary>
         eCenter = Center,
         /// <summary>Right.</summary>
-        RIGHT = Right,
-        /// <summary>Left: for callers that pass the vertical and horizontal values swapped.</summary>
-        Bottom = Left
+        RIGHT = Right
     }
 }

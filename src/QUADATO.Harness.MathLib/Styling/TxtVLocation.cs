@@ -29,8 +29,6 @@ namespace QUADATO.Harness.MathLib.Styling
         /// <summary>Text below the point: the point is at its top.</summary>
         Below = Top,
         /// <summary>Baseline.</summary>
-        eBaseline = Baseline,
-        /// <summary>Bottom: for callers that pass the vertical and horizontal values swapped.</summary>
-        Left = Bottom
+        eBaseline = Baseline
     }
 }

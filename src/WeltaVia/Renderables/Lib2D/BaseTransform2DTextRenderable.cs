@@ -75,7 +75,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         {
             if (texts == null || texts.Count == 0)
                 return;
-            GraphicsLibrary.Instance.SetTextAlignment(TxtHLocation.Bottom, TxtVLocation.Left);
+            GraphicsLibrary.Instance.SetTextAlignment(TxtHLocation.Left, TxtVLocation.Bottom);
             GraphicsLibrary.Instance.InsertText(poss, texts.Select(str => str != null ? str.Replace("\r\n", "\n") : string.Empty), font, true, true);
             if (setPath)
                 GraphicsLibrary.Instance.SetTextPath(this, new Vector3(MathUtils.Cos(_trot), MathUtils.Sin(_trot), 0));
@@ -146,7 +146,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                 return;
             if (!MathUtils.IsZero(_trot))
             {
-                GraphicsLibrary.Instance.SetTextAlignment(TxtHLocation.Bottom, TxtVLocation.Left, balign);
+                GraphicsLibrary.Instance.SetTextAlignment(TxtHLocation.Left, TxtVLocation.Bottom, balign);
                 GraphicsLibrary.Instance.InsertAdjustedText(poss, texts.ConvertAll(new System.Converter<string, string>(str => { string st = str != null ? str.Replace("\r\n", "\n") : string.Empty; str = st; return st; })), font, spacing, _trot, halign, valign, true, true);
             }
             else
