@@ -89,12 +89,6 @@ namespace QUADATO.Harness.MathLib
             get { return (_normal * -_d).ToPoint3(); }
         }
 
-        /// <summary>True when normal and D are valid and the normal is not null.</summary>
-        public bool IsValid()
-        {
-            return _normal.IsValid() && !_normal.IsZero() && !float.IsNaN(_d) && !float.IsInfinity(_d);
-        }
-
         /// <summary>Signed distance of a point from the plane (positive on the normal's side).</summary>
         public float GetDistance(Point3 p)
         {

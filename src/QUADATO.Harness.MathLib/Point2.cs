@@ -25,24 +25,6 @@ namespace QUADATO.Harness.MathLib
             this.y = y;
         }
 
-        /// <summary>Creates a point from double coordinates.</summary>
-        public Point2(double x, double y)
-            : this((float)x, (float)y)
-        {
-        }
-
-        /// <summary>Copies a point.</summary>
-        public Point2(Point2 p)
-            : this(p.x, p.y)
-        {
-        }
-
-        /// <summary>The XY part of a 3D point.</summary>
-        public Point2(Point3 p)
-            : this(p.x, p.y)
-        {
-        }
-
         /// <summary>X coordinate.</summary>
         public float X
         {

@@ -53,18 +53,6 @@ namespace QUADATO.Harness.MathLib
         {
         }
 
-        /// <summary>Creates a point at the end of a position vector.</summary>
-        public Point3(Vector3 v)
-            : this(v.x, v.y, v.z)
-        {
-        }
-
-        /// <summary>Creates a point from a 2D point (z = 0).</summary>
-        public Point3(Point2 p)
-            : this(p.x, p.y, 0f)
-        {
-        }
-
         /// <summary>X coordinate.</summary>
         public float X
         {
@@ -86,31 +74,6 @@ namespace QUADATO.Harness.MathLib
             set { z = value; }
         }
 
-        /// <summary>Coordinate by index (0 = x, 1 = y, 2 = z).</summary>
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-        }
-
         /// <summary>The point itself (as <see cref="IPoint3"/>).</summary>
         public Point3 Coordinates
         {
@@ -127,12 +90,6 @@ namespace QUADATO.Harness.MathLib
         public bool IsValid()
         {
             return !float.IsNaN(x) && !float.IsNaN(y) && !float.IsNaN(z) && !float.IsInfinity(x) && !float.IsInfinity(y) && !float.IsInfinity(z);
-        }
-
-        /// <summary>True when the point is not valid.</summary>
-        public bool IsInvalid()
-        {
-            return !IsValid();
         }
 
         /// <summary>True when all coordinates are exactly zero.</summary>
@@ -200,12 +157,6 @@ namespace QUADATO.Harness.MathLib
         public float Length
         {
             get { return (float)Math.Sqrt(x * x + y * y + z * z); }
-        }
-
-        /// <summary>Squared distance from the origin.</summary>
-        public float LengthSquared
-        {
-            get { return x * x + y * y + z * z; }
         }
 
         /// <summary>Distance to another point.</summary>

@@ -15,9 +15,6 @@ namespace QUADATO.Harness.MathLib
         public float y;
         /// <summary>k part.</summary>
         public float z;
-
-        /// <summary>The identity rotation.</summary>
-        public static readonly Quaternion Identity = new Quaternion(1f, 0f, 0f, 0f);
         /// <summary>A quaternion that stands for "no rotation known" (all parts NaN).</summary>
         public static readonly Quaternion Invalid = new Quaternion(float.NaN, float.NaN, float.NaN, float.NaN);
 
@@ -28,12 +25,6 @@ namespace QUADATO.Harness.MathLib
             this.x = x;
             this.y = y;
             this.z = z;
-        }
-
-        /// <summary>True when no part is NaN.</summary>
-        public bool IsValid()
-        {
-            return !float.IsNaN(w) && !float.IsNaN(x) && !float.IsNaN(y) && !float.IsNaN(z);
         }
     }
 }

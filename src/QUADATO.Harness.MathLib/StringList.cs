@@ -11,11 +11,5 @@ namespace QUADATO.Harness.MathLib
         public StringList()
         {
         }
-
-        /// <summary>Creates a list holding the given strings.</summary>
-        public StringList(IEnumerable<string> items)
-            : base(items)
-        {
-        }
     }
 }

@@ -24,9 +24,6 @@ namespace QUADATO.Harness.MathLib
         public float x;
         /// <summary>Y component.</summary>
         public float y;
-
-        /// <summary>The null vector.</summary>
-        public static readonly Vector2 Zero = new Vector2(0f, 0f);
         /// <summary>A vector that stands for "no vector" (components NaN).</summary>
         public static readonly Vector2 Invalid = new Vector2(float.NaN, float.NaN);
         /// <summary>A vector whose direction is not known (same as <see cref="Invalid"/>).</summary>
@@ -65,12 +62,6 @@ namespace QUADATO.Harness.MathLib
         {
             get { return y; }
             set { y = value; }
-        }
-
-        /// <summary>True when both components are finite numbers.</summary>
-        public bool IsValid()
-        {
-            return !float.IsNaN(x) && !float.IsNaN(y) && !float.IsInfinity(x) && !float.IsInfinity(y);
         }
 
         /// <summary>Euclidean length.</summary>
@@ -152,12 +143,6 @@ namespace QUADATO.Harness.MathLib
         public Vector3 ToVector3()
         {
             return new Vector3(x, y, 0f);
-        }
-
-        /// <summary>The point at the end of this position vector.</summary>
-        public Point2 ToPoint2()
-        {
-            return new Point2(x, y);
         }
 
         /// <summary>Sum of two vectors.</summary>

@@ -43,33 +43,15 @@ namespace QUADATO.Harness.MathLib
             this.z = z;
         }
 
-        /// <summary>Creates a vector in the XY plane.</summary>
-        public Vector3(float x, float y)
-            : this(x, y, 0f)
-        {
-        }
-
         /// <summary>Creates the vector (s, s, s).</summary>
         public Vector3(float s)
             : this(s, s, s)
         {
         }
 
-        /// <summary>Creates a vector from double components.</summary>
-        public Vector3(double x, double y, double z)
-            : this((float)x, (float)y, (float)z)
-        {
-        }
-
         /// <summary>Creates the vector that leads from <paramref name="from"/> to <paramref name="to"/>.</summary>
         public Vector3(Point3 from, Point3 to)
             : this(to.x - from.x, to.y - from.y, to.z - from.z)
-        {
-        }
-
-        /// <summary>Creates the position vector of a point.</summary>
-        public Vector3(Point3 p)
-            : this(p.x, p.y, p.z)
         {
         }
 
@@ -100,41 +82,10 @@ namespace QUADATO.Harness.MathLib
             set { z = value; }
         }
 
-        /// <summary>Component by index (0 = x, 1 = y, 2 = z).</summary>
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-        }
-
         /// <summary>True when all components are finite numbers.</summary>
         public bool IsValid()
         {
             return !float.IsNaN(x) && !float.IsNaN(y) && !float.IsNaN(z) && !float.IsInfinity(x) && !float.IsInfinity(y) && !float.IsInfinity(z);
-        }
-
-        /// <summary>True when the vector is not valid.</summary>
-        public bool IsInvalid()
-        {
-            return !IsValid();
         }
 
         /// <summary>True when the vector is the null vector.</summary>

@@ -14,13 +14,5 @@ namespace QUADATO.Harness.Common.Extensions
         {
             handler?.Invoke(sender, e);
         }
-
-        /// <summary>
-        /// Raises the event when it has handlers.
-        /// </summary>
-        public static void Fire<T>(this EventHandler<T> handler, object sender, T e)
-        {
-            handler?.Invoke(sender, e);
-        }
     }
 }

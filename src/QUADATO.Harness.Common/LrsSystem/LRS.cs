@@ -56,20 +56,6 @@ namespace QUADATO.Harness.Common.LrsSystem
             return ContainsString(string.Empty, key);
         }
 
-        /// <summary>
-        /// Sets the text of <paramref name="key"/> in <paramref name="section"/> (empty for the general section).
-        /// </summary>
-        public void SetString(string section, string key, string text)
-        {
-            Dictionary<string, string> texts;
-            if (!_sections.TryGetValue(section ?? string.Empty, out texts))
-            {
-                texts = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
-                _sections[section ?? string.Empty] = texts;
-            }
-            texts[key] = text;
-        }
-
         private bool TryGet(string section, string key, out string text)
         {
             text = null;

@@ -64,13 +64,5 @@ namespace QUADATO.Harness.Core.Attributes
         /// Options of the edit (read-only, non-zero, units shown, ...).
         /// </summary>
         public EditableOptions Options { get; set; }
-
-        /// <summary>
-        /// True when the value may not be changed, by <see cref="ReadOnly"/> or by the options.
-        /// </summary>
-        public bool IsReadOnly
-        {
-            get { return ReadOnly || (Options & EditableOptions.ReadOnly) != 0; }
-        }
     }
 }

@@ -16,11 +16,6 @@ namespace QUADATO.Harness.Core.Collections
         {
         }
 
-        /// <summary>Creates the collection with the given items.</summary>
-        public ObservableClearableCollection(IEnumerable<T> items) : base(items)
-        {
-        }
-
         /// <summary>The items removed by the last clears, until <see cref="ClearClearedItems"/>.</summary>
         public IEnumerable<T> ClearedItems
         {

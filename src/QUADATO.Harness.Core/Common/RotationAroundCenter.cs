@@ -12,12 +12,5 @@ namespace QUADATO.Harness.Core.Common
 
         /// <summary>The center of the rotation.</summary>
         public Point3 Center;
-
-        /// <summary>Creates a rotation around the given center.</summary>
-        public RotationAroundCenter(Vector3 rotation, Point3 center)
-        {
-            Rotation = rotation;
-            Center = center;
-        }
     }
 }

@@ -12,12 +12,5 @@ namespace QUADATO.Harness.Core.Common
 
         /// <summary>The center of the scaling.</summary>
         public Point3 Center;
-
-        /// <summary>Creates a scale around the given center.</summary>
-        public ScaleAroundCenter(Vector3 scale, Point3 center)
-        {
-            Scale = scale;
-            Center = center;
-        }
     }
 }

@@ -17,16 +17,6 @@ namespace QUADATO.Harness.Core.Common
         {
         }
 
-        /// <summary>
-        /// Creates the triple.
-        /// </summary>
-        public StringBoolStringTriple(string text, bool value, string tag)
-        {
-            Text = text;
-            Value = value;
-            Tag = tag;
-        }
-
         /// <summary>The text.</summary>
         [Serialized("t")]
         public string Text { get; set; }

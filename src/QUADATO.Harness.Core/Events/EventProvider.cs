@@ -85,23 +85,5 @@ namespace QUADATO.Harness.Core.Events
             }
             h?.Invoke(sender, new EPEventArg(data));
         }
-
-        /// <summary>
-        /// Raises the event before its action: calls the "before" handlers with the sender and the data.
-        /// Returns false when a handler cancelled the action.
-        /// </summary>
-        public bool InvokeBefore(NamedEvents name, object sender, object data)
-        {
-            EPCancelableEventHandler h;
-            lock (_lock)
-            {
-                _beforeHandlers.TryGetValue(name, out h);
-            }
-            if (h == null)
-                return true;
-            var e = new EPCancelEventArg(data);
-            h(sender, e);
-            return !e.Cancel;
-        }
     }
 }

@@ -89,60 +89,11 @@ namespace QUADATO.Harness.Core.LibEntities
             set { _name = value; }
         }
 
-        /// <summary>Whether the cavity of the pin is sealed.</summary>
-        public bool IsSealed
-        {
-            get { return _isSealed; }
-            set { _isSealed = value; }
-        }
-
-        /// <summary>Whether the cavity of the pin is plugged.</summary>
-        public bool IsPlugged
-        {
-            get { return _isPlugged; }
-            set { _isPlugged = value; }
-        }
-
-        /// <summary>Whether the pin is a spare one.</summary>
-        public bool IsSpare
-        {
-            get { return _isSpare; }
-            set { _isSpare = value; }
-        }
-
-        /// <summary>Cross section of the wire on the pin.</summary>
-        public float CrossSection
-        {
-            get { return _crossSection; }
-            set { _crossSection = value; }
-        }
-
-        /// <summary>Description of the pin.</summary>
-        public string Description
-        {
-            get { return _description; }
-            set { _description = value; }
-        }
-
         /// <summary>Color of the pin.</summary>
         public FlexColor Color
         {
             get { return _color; }
             set { _color = value; }
-        }
-
-        /// <summary>Smallest wire cross section the pin takes.</summary>
-        public float MinCrossSection
-        {
-            get { return _minCrossSection; }
-            set { _minCrossSection = value; }
-        }
-
-        /// <summary>Largest wire cross section the pin takes.</summary>
-        public float MaxCrossSection
-        {
-            get { return _maxCrossSection; }
-            set { _maxCrossSection = value; }
         }
 
         /// <summary>Kind of the pin.</summary>

@@ -22,12 +22,6 @@ namespace QUADATO.Harness.Core.Library
             _storage = new FolderStorage(folder);
         }
 
-        /// <summary>The materials of the library, by identifier.</summary>
-        public Dictionary<Guid, Material> Materials
-        {
-            get { return _materials; }
-        }
-
         /// <inheritdoc />
         public IStorageRead StorageRead
         {

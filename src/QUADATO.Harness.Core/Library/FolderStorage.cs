@@ -29,12 +29,6 @@ namespace QUADATO.Harness.Core.Library
             Directory.CreateDirectory(rootFolder);
         }
 
-        /// <summary>The folder holding the parts.</summary>
-        public string RootFolder
-        {
-            get { return _rootFolder; }
-        }
-
         /// <inheritdoc />
         public int StorageOpenRead(GUIDVer part)
         {

@@ -53,15 +53,6 @@ namespace QUADATO.Harness.Core.Props
         }
 
         /// <summary>
-        /// Class of units of the value.
-        /// </summary>
-        public UNIT_CLASS UnitClass
-        {
-            get { return _unitClass; }
-            set { _unitClass = value; }
-        }
-
-        /// <summary>
         /// The value of the property.
         /// </summary>
         public ValueHolder ValueHolder

@@ -33,12 +33,6 @@ namespace QUADATO.Harness.Graphics.Textures
             _width = width;
         }
 
-        /// <summary>Width of the stripe, in pixels.</summary>
-        public int StripeWidth
-        {
-            get { return _stripeWidth; }
-        }
-
         /// <summary>Width of the row, in pixels.</summary>
         public int Width
         {

@@ -15,22 +15,10 @@ namespace QUADATO.Harness.MathLib.Extensions
             return new Point3List(points ?? Enumerable.Empty<Point3>());
         }
 
-        /// <summary>The positions of the points as a new <see cref="Point3List"/>.</summary>
-        public static Point3List ToPoint3List<T>(this IEnumerable<T> points) where T : IPoint3
-        {
-            return new Point3List((points ?? Enumerable.Empty<T>()).Select(p => p.Coordinates));
-        }
-
         /// <summary>The XY parts of the points as a new <see cref="Point2List"/>.</summary>
         public static Point2List ToPoint2List(this IEnumerable<Point3> points)
         {
             return new Point2List((points ?? Enumerable.Empty<Point3>()).Select(p => p.ToPoint2()));
-        }
-
-        /// <summary>The points as a new <see cref="Point2List"/>.</summary>
-        public static Point2List ToPoint2List(this IEnumerable<Point2> points)
-        {
-            return new Point2List(points ?? Enumerable.Empty<Point2>());
         }
     }
 }

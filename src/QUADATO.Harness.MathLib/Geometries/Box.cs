@@ -53,12 +53,6 @@ namespace QUADATO.Harness.MathLib.Geometries
             get { return IsValid() ? max.y - min.y : 0f; }
         }
 
-        /// <summary>Size along Z.</summary>
-        public float Depth
-        {
-            get { return IsValid() ? max.z - min.z : 0f; }
-        }
-
         /// <summary>Center of the box.</summary>
         public Point3 Center
         {
@@ -115,15 +109,6 @@ namespace QUADATO.Harness.MathLib.Geometries
         public void Translate(Point3 p)
         {
             Translate(p.ToVector3());
-        }
-
-        /// <summary>True when the point lies in the box (borders included).</summary>
-        public bool Contains(Point3 p)
-        {
-            return IsValid()
-                && p.x >= min.x && p.x <= max.x
-                && p.y >= min.y && p.y <= max.y
-                && p.z >= min.z && p.z <= max.z;
         }
 
         /// <summary>The eight corners of the box.</summary>

@@ -12,12 +12,5 @@ namespace QUADATO.Harness.MathLib.Geometries
         public Point3 Start;
         /// <summary>End point.</summary>
         public Point3 End;
-
-        /// <summary>Creates an edge.</summary>
-        public Edge(Point3 start, Point3 end)
-        {
-            Start = start;
-            End = end;
-        }
     }
 }

@@ -163,9 +163,6 @@ namespace QUADATO.Harness.MathLib.Graph
             /// <summary>Prefers longer paths (graph without cycles).</summary>
             public static readonly Func<double, double, bool> EvaluatorLongest = (candidate, current) => candidate > current;
 
-            /// <summary>Prefers shorter paths.</summary>
-            public static readonly Func<double, double, bool> EvaluatorShortest = (candidate, current) => candidate < current;
-
             private readonly List<NT> _nodes;
             private readonly double[,] _dist;
             private readonly int[,] _next;
@@ -261,12 +258,6 @@ namespace QUADATO.Harness.MathLib.Graph
                 public double First
                 {
                     get { return Item1; }
-                }
-
-                /// <summary>Nodes along the path.</summary>
-                public List<NT> Second
-                {
-                    get { return Item2; }
                 }
             }
         }

@@ -11,17 +11,5 @@ namespace QUADATO.Harness.MathLib.Lists
         public IntList()
         {
         }
-
-        /// <summary>Creates an empty list with the given capacity.</summary>
-        public IntList(int capacity)
-            : base(capacity)
-        {
-        }
-
-        /// <summary>Creates a list holding the given items.</summary>
-        public IntList(IEnumerable<int> items)
-            : base(items)
-        {
-        }
     }
 }

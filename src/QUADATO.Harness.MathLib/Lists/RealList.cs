@@ -12,12 +12,6 @@ namespace QUADATO.Harness.MathLib.Lists
         {
         }
 
-        /// <summary>Creates an empty list with the given capacity.</summary>
-        public RealList(int capacity)
-            : base(capacity)
-        {
-        }
-
         /// <summary>Creates a list holding the given items.</summary>
         public RealList(IEnumerable<float> items)
             : base(items)

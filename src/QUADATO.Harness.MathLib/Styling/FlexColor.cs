@@ -45,12 +45,6 @@ namespace QUADATO.Harness.MathLib.Styling
         {
         }
 
-        /// <summary>Creates an opaque colour from its components (0..255).</summary>
-        public FlexColor(int r, int g, int b)
-            : this(r, g, b, 255)
-        {
-        }
-
         /// <summary>Copies a colour.</summary>
         public FlexColor(FlexColor c)
             : this(c, c._a, c._texture, c._image)

@@ -10,12 +10,6 @@ namespace QUADATO.Harness.MathLib.Styling
     {
         private FlexColor _color;
 
-        /// <summary>Creates a stripe of the given colour.</summary>
-        public StripeParams(FlexColor color)
-        {
-            _color = color;
-        }
-
         /// <summary>Colour of the stripe.</summary>
         public FlexColor Color
         {

@@ -19,14 +19,6 @@ namespace QUADATO.Harness.Core.Props.Collections
         }
 
         /// <summary>
-        /// Creates a list of the given properties.
-        /// </summary>
-        public PropertyList(IEnumerable<Property> properties)
-            : base(properties)
-        {
-        }
-
-        /// <summary>
         /// True when the list holds no property.
         /// </summary>
         public bool IsEmpty()

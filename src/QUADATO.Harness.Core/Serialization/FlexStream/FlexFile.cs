@@ -54,9 +54,6 @@ namespace QUADATO.Harness.Core.Serialization.FlexStream
             }
         }
 
-        /// <summary>The kind of file.</summary>
-        public FlexStreamFileType FileType => _fileType;
-
         /// <summary>True when chunks were written or deleted since the file was opened or saved.</summary>
         public bool IsChanged { get; private set; }
 

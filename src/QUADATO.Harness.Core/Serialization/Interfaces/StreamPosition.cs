@@ -10,13 +10,6 @@ namespace QUADATO.Harness.Core.Serialization.Interfaces
         {
         }
 
-        /// <summary>Creates the position of <paramref name="length"/> bytes at <paramref name="position"/>.</summary>
-        public StreamPosition(long position, long length)
-        {
-            Position = position;
-            Length = length;
-        }
-
         /// <summary>Start of the data.</summary>
         public long Position { get; set; }
 

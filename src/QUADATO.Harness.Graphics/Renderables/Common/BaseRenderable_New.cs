@@ -617,14 +617,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             set { _needUpdateFlags = value; }
         }
 
-        /// <summary>Marks the update as pending and performs it unless an edit is in progress.</summary>
-        protected void _TryUpdate(RenderableUpdateType type)
-        {
-            _needUpdateFlags |= type;
-            if (_editDepth == 0)
-                Update(false, false, true);
-        }
-
         /// <summary>
         /// Performs the pending update: geometries are created again, flags written into the node;
         /// the node carries the matrix itself.

@@ -17,11 +17,5 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         public R3DLeadingClip()
         {
         }
-
-        /// <summary>Creates a clip at <paramref name="center"/> drawn as a sphere of <paramref name="radius"/>.</summary>
-        public R3DLeadingClip(Point3 center, float radius, IRenderableParams param)
-            : base(center, radius, param)
-        {
-        }
     }
 }

@@ -25,14 +25,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
             _Color = FlexColor.Black;
         }
 
-        /// <summary>Creates the renderable, registering it when <paramref name="register"/> is true.</summary>
-        public R2DWireStrip(bool register)
-            : this()
-        {
-            if (register)
-                Register();
-        }
-
         protected override void Create()
         {
             base.Create();
