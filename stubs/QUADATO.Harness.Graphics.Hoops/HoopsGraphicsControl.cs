@@ -59,9 +59,9 @@ namespace QUADATO.Harness.Graphics.Hoops
             }
             CreateCamera();
             HoopsGraphicsLibrary.AddControl(this);
-            if (_sceneNode != null && !Scene.Attached)
+            foreach (IRenderable root in RootRenderables.Where(r => !r.Attached))
             {
-                Scene.Register();
+                root.Register();
             }
         }
 
@@ -432,6 +432,11 @@ namespace QUADATO.Harness.Graphics.Hoops
         /// <inheritdoc/>
         protected override void DoRender(bool fullRender)
         {
+            // What was added, loaded or changed since the last render is built first.
+            foreach (IRenderable root in RootRenderables)
+            {
+                root.Update(false, true, false);
+            }
             Invalidate();
             if (IsHandleCreated)
             {
