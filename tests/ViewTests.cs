@@ -8,10 +8,13 @@ using QUADATO.Harness.Core.Library;
 using QUADATO.Harness.Graphics.App;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Hoops;
+using QUADATO.Harness.Graphics.Renderables;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
+using QUADATO.Harness.Graphics.Renderables.Lib3D;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Lists;
 using Xunit;
 
 namespace QUADATO.Harness.Graphics.Tests
@@ -116,6 +119,74 @@ namespace QUADATO.Harness.Graphics.Tests
                 Assert.Equal(4f, Lib.GetBoundingBox(line).Width, 2);
             }
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>Checks that the stand-in's box of the renderable runs from min to max.</summary>
+        private static void AssertBox(IRenderable r, Point3 min, Point3 max)
+        {
+            Box box = Lib.GetBoundingBox(r);
+            Assert.True(box.IsValid() && box.min.Distance(min) < 0.05f && box.max.Distance(max) < 0.05f,
+                r.GetType().Name + ": " + box.min + " - " + box.max);
+        }
+
+        /// <summary>Adds the renderable to the view's scene and renders.</summary>
+        private static T Show<T>(MainForm form, T r) where T : IRenderable
+        {
+            form.View.Scene.Add(r);
+            form.View.Render();
+            return r;
+        }
+
+        [Fact]
+        public void ParametricSolids_AreDrawnFromTheirParameters()
+        {
+            using (MainForm form = Open(false))
+            {
+                var p = (IRenderableParams)form.View;
+                AssertBox(Show(form, new R3DTorus(new Point3(10f, 0f, 0f), 3f, 1f, Vector3.Zero, false, p)), new Point3(6f, -4f, -1f), new Point3(14f, 4f, 1f));
+                AssertBox(Show(form, new R3DTube(Point3.Zero, 1f, 2f, 5f, Vector3.Zero, p)), new Point3(-2f, -2f, 0f), new Point3(2f, 2f, 5f));
+                AssertBox(Show(form, new R3DWedge(2f, (float)Math.PI / 2f, Vector3.Zero, false, p)), Point3.Zero, new Point3(2f, 2f, 0f));
+                var square = new Point3List { Point3.Zero, new Point3(2f, 0f, 0f), new Point3(2f, 1f, 0f), new Point3(0f, 1f, 0f) };
+                AssertBox(Show(form, new R3DProtrusion(square, 3f, Vector3.Zero, Point3.Zero, p)), Point3.Zero, new Point3(2f, 1f, 3f));
+                var ring = new Point3List { new Point3(1f, 0f, 0f), new Point3(2f, 0f, 0f), new Point3(2f, 0f, 1f), new Point3(1f, 0f, 1f) };
+                AssertBox(Show(form, new R3DRevolvedProtrusion(ring, 0f, (float)Math.PI, new Ray(Point3.Zero, Vector3.UnitZ), Vector3.Zero, p)),
+                    new Point3(-2f, 0f, 0f), new Point3(2f, 2f, 1f));
+            }
+        }
+
+        [Fact]
+        public void CoordinateSystems_WedgesAreDrawn()
+        {
+            using (MainForm form = Open(false))
+            {
+                var cs = Show(form, new R3DCoordinateSystem(1f, Point3.Zero, (IRenderableParams)form.View));
+                var wedges = cs.Children.OfType<R3DCoordinateSystem.CSWedge>().ToList();
+                Assert.Equal(3, wedges.Count);
+                Assert.All(wedges, w => Assert.True(Lib.GetBoundingBox(w).IsValid()));
+            }
+        }
+
+        [Fact]
+        public void WorkingPlanes3DGrids_PlanesAndGridsAreDrawn()
+        {
+            using (MainForm form = Open(false))
+            {
+                var p = (IRenderableParams)form.View;
+                AssertBox(Show(form, new R3DFreePlane(Point3.Zero, new Point3(4f, 0f, 0f), new Point3(4f, 3f, 0f), new Point3(0f, 3f, 0f), p)),
+                    Point3.Zero, new Point3(4f, 3f, 0f));
+                AssertBox(Show(form, new R3DRadialGrid(Point3.Zero, Vector3.Zero, 2.5f, 1f, 8, p)), new Point3(-3f, -3f, 0f), new Point3(3f, 3f, 0f));
+                AssertBox(Show(form, new R3DSupportPlane(new Point3(1f, 1f, 0f), 2f, 2f, Vector3.Zero, p)), Point3.Zero, new Point3(2f, 2f, 0f));
+            }
+        }
+
+        [Fact]
+        public void Measure3D_MeasuredLineIsDrawn()
+        {
+            using (MainForm form = Open(false))
+            {
+                AssertBox(Show(form, new R3DMeasure("m", new Point3(1f, 2f, 0f), new Point3(5f, 2f, 0f), (IRenderableParams)form.View)),
+                    new Point3(1f, 2f, 0f), new Point3(5f, 2f, 0f));
+            }
         }
     }
 }

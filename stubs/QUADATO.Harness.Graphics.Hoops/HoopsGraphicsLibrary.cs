@@ -189,7 +189,7 @@ namespace QUADATO.Harness.Graphics.Hoops
             {
                 foreach (Geometry1 g in brn.Node.Geometries)
                 {
-                    HoopsPrimitive p = HoopsGeometryOutlines.FromGeometry(g);
+                    HoopsPrimitive p = HoopsGeometryOutlines.FromGeometry(g, brn.Node);
                     if (p != null)
                     {
                         result.Add(p);
@@ -373,36 +373,16 @@ namespace QUADATO.Harness.Graphics.Hoops
         /// <inheritdoc/>
         public override void InsertGridRectangular(Point3 origin, Point3 ref1, Point3 ref2, int count1, int count2)
         {
-            Vector3 a = new Vector3(origin, ref1);
-            Vector3 b = new Vector3(origin, ref2);
-            List<Point3[]> lines = new List<Point3[]>();
-            for (int i = 0; i <= count1; i++)
-            {
-                lines.Add(new[] { origin + a * i, origin + a * i + b * count2 });
-            }
-            for (int j = 0; j <= count2; j++)
-            {
-                lines.Add(new[] { origin + b * j, origin + b * j + a * count1 });
-            }
-            Add(PrimitiveKind.Grid, new[] { origin, ref1, ref2 }, false, lines.ToArray());
+            Add(PrimitiveKind.Grid, new[] { origin, ref1, ref2 }, false,
+                HoopsShapes.RectangularGrid(origin, new Vector3(origin, ref1), new Vector3(origin, ref2), count1, count2).ToArray());
         }
 
         /// <inheritdoc/>
         public override void InsertGridRadial(Point3 origin, Point3 ref1, Point3 ref2, int count1, int count2)
         {
             Vector3 a = new Vector3(origin, ref1);
-            Vector3 n = a.CrossProduct(new Vector3(origin, ref2));
-            List<Point3[]> lines = new List<Point3[]>();
-            for (int i = 1; i <= count1; i++)
-            {
-                lines.Add(HoopsShapes.Circle(origin, a.Length * i, n));
-            }
-            for (int j = 0; j < count2; j++)
-            {
-                Matrix4 rot = Matrix4.FromRotation((float)(2 * Math.PI * j / Math.Max(1, count2)), n);
-                lines.Add(new[] { origin, origin + rot * a * count1 });
-            }
-            Add(PrimitiveKind.Grid, new[] { origin, ref1, ref2 }, false, lines.ToArray());
+            Add(PrimitiveKind.Grid, new[] { origin, ref1, ref2 }, false,
+                HoopsShapes.RadialGrid(origin, a, a.CrossProduct(new Vector3(origin, ref2)), count1, count2).ToArray());
         }
 
         /// <inheritdoc/>

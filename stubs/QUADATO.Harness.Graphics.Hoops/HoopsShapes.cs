@@ -152,6 +152,40 @@ namespace QUADATO.Harness.Graphics.Hoops
             };
         }
 
+        /// <summary>Lines of a grid of count1 by count2 cells spanned by a and b from the origin.</summary>
+        public static List<Point3[]> RectangularGrid(Point3 origin, Vector3 a, Vector3 b, int count1, int count2)
+        {
+            List<Point3[]> lines = new List<Point3[]>();
+            for (int i = 0; i <= count1; i++)
+            {
+                lines.Add(new[] { origin + a * i, origin + a * i + b * count2 });
+            }
+            for (int j = 0; j <= count2; j++)
+            {
+                lines.Add(new[] { origin + b * j, origin + b * j + a * count1 });
+            }
+            return lines;
+        }
+
+        /// <summary>
+        /// Lines of a radial grid about the normal: count1 circles at multiples of the length of a, and count2 rays
+        /// from the origin, the first along a.
+        /// </summary>
+        public static List<Point3[]> RadialGrid(Point3 origin, Vector3 a, Vector3 normal, int count1, int count2)
+        {
+            List<Point3[]> lines = new List<Point3[]>();
+            for (int i = 1; i <= count1; i++)
+            {
+                lines.Add(Circle(origin, a.Length * i, normal));
+            }
+            for (int j = 0; j < count2; j++)
+            {
+                Matrix4 rot = Matrix4.FromRotation((float)(2 * Math.PI * j / Math.Max(1, count2)), normal);
+                lines.Add(new[] { origin, origin + rot * a * count1 });
+            }
+            return lines;
+        }
+
         /// <summary>The closed edge loops of the faces of a shell face list (count, indices, ...).</summary>
         public static List<Point3[]> ShellEdges(Point3[] points, int[] faces)
         {
