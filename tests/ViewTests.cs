@@ -6,6 +6,8 @@ using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library;
 using QUADATO.Harness.Graphics.App;
+using QUADATO.Harness.Graphics.Geometrics;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Hoops;
 using QUADATO.Harness.Graphics.Renderables;
@@ -14,7 +16,9 @@ using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Interpolation.Flat;
 using QUADATO.Harness.MathLib.Lists;
+using QUADATO.Harness.MathLib.Styling;
 using Xunit;
 
 namespace QUADATO.Harness.Graphics.Tests
@@ -187,6 +191,56 @@ namespace QUADATO.Harness.Graphics.Tests
                 AssertBox(Show(form, new R3DMeasure("m", new Point3(1f, 2f, 0f), new Point3(5f, 2f, 0f), (IRenderableParams)form.View)),
                     new Point3(1f, 2f, 0f), new Point3(5f, 2f, 0f));
             }
+        }
+
+        [Fact]
+        public void FlatCables_FlatPathIsDrawnAlongItsControlPoints()
+        {
+            using (MainForm form = Open(false))
+            {
+                var cable = new R3DFlatPath(FlexColor.Gray80, FlexColor.Red, (IRenderableParams)form.View);
+                var branch = new BranchInfo("main", 0, 1, 1);
+                foreach (Point3 at in new[] { Point3.Zero, new Point3(10f, 0f, 0f) })
+                {
+                    cable.AddControlPoint(branch, at, FoldType.Plain, Vector3Pair.UnitXZ, Vector3Pair.UnitXZ, 2f, 0.2f);
+                }
+                AssertBox(Show(form, cable), new Point3(0f, -1f, -0.1f), new Point3(10f, 1f, 0.1f));
+            }
+        }
+
+        [Fact]
+        public void ControlPointsWireLabels_FlatLabelIsDrawnOnItsPath()
+        {
+            using (MainForm form = Open(false))
+            {
+                var label = new R3DWireLabelFlat(Point3.Zero, 0.2f, 2f, 4f, Vector3Pair.UnitXZ, (IRenderableParams)form.View);
+                label.PathPoints = new[] { new FlatPoint(Point3.Zero, Vector3Pair.UnitXZ, 2f, 0.2f), new FlatPoint(new Point3(4f, 0f, 0f), Vector3Pair.UnitXZ, 2f, 0.2f) };
+                AssertBox(Show(form, label), new Point3(0f, -1f, -0.1f), new Point3(4f, 1f, 0.1f));
+            }
+        }
+
+        [Fact]
+        public void ImportedGeometry_SharedShellIsDrawnFromItsVerticesAndIndices()
+        {
+            using (MainForm form = Open(false))
+            {
+                // A triangle as the scene deserializer hands it over: vertex and index streams, each with its count first.
+                var shell = new ImportedShellGeometry(Guid.NewGuid());
+                shell.VerticeR = Data(w => { w.Write(9); Array.ForEach(new[] { 0f, 0f, 0f, 3f, 0f, 0f, 0f, 2f, 1f }, w.Write); });
+                shell.IndicesR = Data(w => Array.ForEach(new[] { 4, 3, 0, 1, 2 }, w.Write));
+                SceneNode node = SceneNode.CreateNewNode(form.View.LoadingContext);
+                node.Geometries.Add(new ImportedGeometryReference(shell));
+                AssertBox(Show(form, node.Renderable), Point3.Zero, new Point3(3f, 2f, 1f));
+            }
+        }
+
+        /// <summary>A reader of the data written.</summary>
+        private static BinaryReader Data(Action<BinaryWriter> write)
+        {
+            var ms = new MemoryStream();
+            write(new BinaryWriter(ms));
+            ms.Position = 0;
+            return new BinaryReader(ms);
         }
     }
 }
