@@ -234,6 +234,51 @@ namespace QUADATO.Harness.Graphics.Tests
             }
         }
 
+        [Fact]
+        public void RoundWiresBundles_PathIsInterpolatedOnRender()
+        {
+            using (MainForm form = Open(false))
+            {
+                var wire = new R3DPolycylinderInterpolated(0.5f, PathInterpolationAlg.Rounded, (IRenderableParams)form.View);
+                foreach (Point3 at in new[] { Point3.Zero, new Point3(10f, 0f, 0f), new Point3(10f, 10f, 0f) })
+                {
+                    wire.AddControlPoint(at, 2f, false);
+                }
+                Show(form, wire);
+                Assert.True(wire.InterpolatedPoints.Length > 3, "points " + wire.InterpolatedPoints.Length);
+                Assert.InRange(wire.Length, 16.0, 20.0);
+                AssertBox(wire, Point3.Zero, new Point3(10f, 10f, 0f));
+            }
+        }
+
+        [Fact]
+        public void BendRadiusChecking_TightBendIsFlagged()
+        {
+            using (MainForm form = Open(false))
+            {
+                var wire = new R3DPolycylinderBendChecking(0.1f, PathInterpolationAlg.Rounded, (IRenderableParams)form.View);
+                foreach (Point3 at in new[] { Point3.Zero, new Point3(10f, 0f, 0f), new Point3(10f, 10f, 0f) })
+                {
+                    wire.AddControlPoint(at, 0.5f, false);
+                }
+                wire.MinBendRadiusRequired = 20f;
+                Show(form, wire);
+                Assert.InRange(wire.MinBendRadiusPhysical, 0.1f, 1f);
+            }
+        }
+
+        [Fact]
+        public void WireLabels_LabelFollowsItsPath()
+        {
+            using (MainForm form = Open(false))
+            {
+                var label = Show(form, new R3DWireLabel(Point3.Zero, 0.5f, (IRenderableParams)form.View));
+                label.PathPoints = new[] { new Point3(1f, 0f, 0f), new Point3(4f, 0f, 0f) };
+                form.View.Render();
+                AssertBox(label, new Point3(1f, 0f, 0f), new Point3(4f, 0f, 0f));
+            }
+        }
+
         /// <summary>A reader of the data written.</summary>
         private static BinaryReader Data(Action<BinaryWriter> write)
         {

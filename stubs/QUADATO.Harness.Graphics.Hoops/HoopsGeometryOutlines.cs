@@ -23,6 +23,31 @@ namespace QUADATO.Harness.Graphics.Hoops
         private static readonly ConditionalWeakTable<ImportedShellGeometry, HoopsPrimitive> __imported =
             new ConditionalWeakTable<ImportedShellGeometry, HoopsPrimitive>();
 
+        /// <summary>Polycylinder geometries seen, with whether they changed since they were last built.</summary>
+        private static readonly ConditionalWeakTable<PolycylinderGeometryBase, StrongBox<bool>> __polycylinders =
+            new ConditionalWeakTable<PolycylinderGeometryBase, StrongBox<bool>>();
+
+        /// <summary>
+        /// Builds the polycylinder geometry as the renderer's geometry visitor does, the first time and after its
+        /// properties changed: interpolates its path and raises its AfterUpdate.
+        /// </summary>
+        public static void Build(PolycylinderGeometryBase pg)
+        {
+            if (!__polycylinders.TryGetValue(pg, out StrongBox<bool> changed))
+            {
+                changed = new StrongBox<bool>(true);
+                __polycylinders.Add(pg, changed);
+                pg.PropertyChanged += (s, e) => changed.Value = true;
+            }
+            if (!changed.Value)
+            {
+                return;
+            }
+            changed.Value = false;
+            PolycylinderGeometryBase.InterpolatePolycylinder(pg, PolycylinderInterpolation.GetBreakAngle(Quality.Normal));
+            pg.RaiseAfterUpdate();
+        }
+
         /// <summary>The primitive drawing the geometry of the node; null for geometries without points.</summary>
         public static HoopsPrimitive FromGeometry(Geometry1 g, SceneNode node = null)
         {

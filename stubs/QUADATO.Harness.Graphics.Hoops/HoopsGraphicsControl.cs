@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Graphics.Geometrics;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.Renderables.Common;
@@ -436,6 +437,11 @@ namespace QUADATO.Harness.Graphics.Hoops
             foreach (IRenderable root in RootRenderables)
             {
                 root.Update(false, true, false);
+            }
+            foreach (PolycylinderGeometryBase pg in RootRenderables.OfType<BaseRenderable_New>().Where(r => r.Node != null)
+                .SelectMany(r => r.Node.AllSubNodesWithThis()).SelectMany(n => n.Geometries.OfType<PolycylinderGeometryBase>()).ToList())
+            {
+                HoopsGeometryOutlines.Build(pg);
             }
             Invalidate();
             if (IsHandleCreated)
