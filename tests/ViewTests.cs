@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library;
+using QUADATO.Harness.Core.Serialization.Managers;
 using QUADATO.Harness.Graphics.App;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
@@ -14,6 +15,7 @@ using QUADATO.Harness.Graphics.Renderables;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
+using QUADATO.Harness.Graphics.Renderables.Nailboard;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Interpolation.Flat;
@@ -277,6 +279,44 @@ namespace QUADATO.Harness.Graphics.Tests
                 form.View.Render();
                 AssertBox(label, new Point3(1f, 0f, 0f), new Point3(4f, 0f, 0f));
             }
+        }
+
+        [Fact]
+        public void RasterImageOnASheet_KeepsThePicturesAspectRatio()
+        {
+            using (MainForm form = Open(true))
+            {
+                ImageLibrary images = GraphicsLibrary.Instance.ImageLibrary;
+                images.AddImage(new Image(Png(37, 21)) { Name = "sheet_logo" });
+                Assert.Equal(37, images.GetImageWidth("sheet_logo"));
+                var picture = new ImageBackground2D(false) { ImageName = "sheet_logo" };
+                var image = new R2DImage(picture, true, new Point3(0f, 10f, 0f), new Point3(10f, 10f, 0f), Point3.Zero, new Point3(10f, 0f, 0f), false);
+                Show(form, image).UseAspectRatio = true;
+                float width = image.LeftTop.Distance(image.RightTop), height = image.LeftTop.Distance(image.LeftBottom);
+                Assert.Equal(37f / 21f, width / height, 2);
+            }
+        }
+
+        [Fact]
+        public void PerDocumentCaches_ImageIsSavedWithItsBytes()
+        {
+            Program.StartLibrary();
+            string png = Png(5, 3);
+            var image = new Image(png) { Name = "cached_logo" };
+            GraphicsLibrary.Instance.ImageLibrary.AddImage(image);
+            var loaded = (Image)FileManager.DeserializeObject(FileManager.SerializeObject(image));
+            Assert.Equal(File.ReadAllBytes(png), loaded.Data);
+        }
+
+        /// <summary>A PNG file of the given size.</summary>
+        private static string Png(int width, int height)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "view_" + width + "x" + height + ".png");
+            using (var bmp = new System.Drawing.Bitmap(width, height))
+            {
+                bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            return path;
         }
 
         /// <summary>A reader of the data written.</summary>

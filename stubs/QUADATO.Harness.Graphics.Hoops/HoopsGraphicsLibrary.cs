@@ -38,6 +38,12 @@ namespace QUADATO.Harness.Graphics.Hoops
         /// <summary>Texture definitions by name.</summary>
         private readonly Dictionary<string, byte[]> _textures = new Dictionary<string, byte[]>();
 
+        /// <summary>Images inserted or set, by name, as the bytes of their files.</summary>
+        private readonly Dictionary<string, byte[]> _images = new Dictionary<string, byte[]>();
+
+        /// <summary>The image library, made on first use.</summary>
+        private ImageLibrary _imageLibrary;
+
         /// <summary>Serial data between Begin- and End(De)Serialize, by key.</summary>
         private readonly Dictionary<long, MemoryStream> _serial = new Dictionary<long, MemoryStream>();
 
@@ -59,6 +65,12 @@ namespace QUADATO.Harness.Graphics.Hoops
         public override LibraryType LibraryType
         {
             get { return LibraryType.Hoops; }
+        }
+
+        /// <summary>The one image library of the renderer, registered under the highest key.</summary>
+        public override ImageLibrary ImageLibrary
+        {
+            get { return _imageLibrary ?? (_imageLibrary = new ImageLibrary(long.MaxValue)); }
         }
 
         /// <summary>The segment primitives and attributes go to.</summary>
@@ -398,6 +410,7 @@ namespace QUADATO.Harness.Graphics.Hoops
         {
             HoopsPrimitive p = Add(PrimitiveKind.Image, new[] { center }, false, new[] { center });
             p.Text = name;
+            _images[name] = File.ReadAllBytes(filename);
         }
 
         /// <inheritdoc/>
@@ -1045,6 +1058,44 @@ namespace QUADATO.Harness.Graphics.Hoops
         protected override bool HasGeometry(long key)
         {
             return _segments.TryGetValue(key, out HoopsSegment s) && s.Primitives.Count > 0;
+        }
+
+        /// <inheritdoc/>
+        public override byte[] GetImageData(IRenderable br)
+        {
+            return br.Name != null && _images.TryGetValue(br.Name, out byte[] data) ? data : null;
+        }
+
+        /// <inheritdoc/>
+        public override void SetImageData(IRenderable br, string name, byte[] data)
+        {
+            _images[name] = data;
+        }
+
+        /// <inheritdoc/>
+        public override int GetImageWidth(IRenderable br)
+        {
+            return ImageSize(br).Width;
+        }
+
+        /// <inheritdoc/>
+        public override int GetImageHeight(IRenderable br)
+        {
+            return ImageSize(br).Height;
+        }
+
+        /// <summary>Pixel size of the image renderable's picture; empty when it has none.</summary>
+        private Size ImageSize(IRenderable br)
+        {
+            byte[] data = GetImageData(br);
+            if (data == null)
+            {
+                return Size.Empty;
+            }
+            using (System.Drawing.Image picture = System.Drawing.Image.FromStream(new MemoryStream(data)))
+            {
+                return picture.Size;
+            }
         }
         #endregion Queries
 
