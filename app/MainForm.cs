@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Core.Graphicals;
+using QUADATO.Harness.Core.Lampy;
 using QUADATO.Harness.Core.Serialization.FlexStream;
 using QUADATO.Harness.Core.Serialization.Interfaces;
 using QUADATO.Harness.Core.Serialization.Managers;
@@ -76,6 +77,8 @@ namespace QUADATO.Harness.Graphics.App
             View = Singleton<GraphicCtrlLoader>.Instance.GetNewControl(placeholder,
                 nailboard ? GRAPHIC_CONTROL_TYPE.Type_2D_Nail : GRAPHIC_CONTROL_TYPE.Type_3D_Workspace,
                 DriverType.Default, AntialiasingType.None);
+            // Without a full licence the view shows the watermark (trial or education version).
+            View.DisplayWatermark = Lamparna.Instance.IsTrial() || Lamparna.Instance.IsEDU();
             // The view's context for the styles, geometries and loaders of its scene; what the control put in its own moves over.
             GraphicsControlBase control = (GraphicsControlBase)View;
             LoadingContext context = new LoadingContext(nailboard ? "Nailboard" : "Workspace");

@@ -55,6 +55,26 @@ namespace QUADATO.Harness.Graphics.Tests
         private static bool Drawn(IRenderable r) => Lib.SegmentOf(r)?.Primitives.Count > 0;
 
         [Fact]
+        public void Start_ViewsShowTheTrialWatermark()
+        {
+            using (MainForm form = Open(false))
+            {
+                Assert.True(form.View.DisplayWatermark);
+                string with = Path.Combine(Path.GetTempPath(), "view_watermark.png"), without = Path.Combine(Path.GetTempPath(), "view_plain.png");
+                form.SavePicture(with);
+                form.View.DisplayWatermark = false;
+                form.SavePicture(without);
+                using (var a = new System.Drawing.Bitmap(with))
+                using (var b = new System.Drawing.Bitmap(without))
+                {
+                    // The text lies in the middle of the picture.
+                    int y = a.Height / 2;
+                    Assert.Contains(Enumerable.Range(0, a.Width), x => a.GetPixel(x, y) != b.GetPixel(x, y));
+                }
+            }
+        }
+
+        [Fact]
         public void SetAViewUp_NailboardGridsAreDrawn()
         {
             using (MainForm form = Open(true))

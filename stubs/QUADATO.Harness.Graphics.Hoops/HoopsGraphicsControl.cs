@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Interfaces;
@@ -416,6 +418,33 @@ namespace QUADATO.Harness.Graphics.Hoops
             }
         }
 
+        /// <summary>
+        /// The colour of a WaterMark colour string: its named or (r g b) diffuse text colour, its transmission as
+        /// transparency; inverted when it would not show on the background.
+        /// </summary>
+        private Color WatermarkColor(string spec)
+        {
+            Match rgb = Regex.Match(spec, @"diffuse=\(r=([\d.]+) g=([\d.]+) b=([\d.]+)\)");
+            Match name = Regex.Match(spec, @"(?:text|diffuse)=([a-z]+)");
+            Match transmission = Regex.Match(spec, @"transmission=\(r=([\d.]+)");
+            Func<Group, float> value = group => float.Parse(group.Value, CultureInfo.InvariantCulture);
+            FlexColor c = rgb.Success ? new FlexColor(value(rgb.Groups[1]), value(rgb.Groups[2]), value(rgb.Groups[3]))
+                : (FlexColor)Color.FromName(name.Groups[1].Value);
+            Color shown = Opaque(c);
+            return Color.FromArgb(transmission.Success ? (int)(255 * (1f - value(transmission.Groups[1]))) : 255, shown);
+        }
+
+        /// <summary>Paints the watermark text in the middle of the area, in the colour of the WaterMark colour string.</summary>
+        private void PaintWatermark(System.Drawing.Graphics g, Size area, string colorSpec)
+        {
+            using (Font font = new Font(FlexFont.DefaultFamilyName, Math.Max(8f, area.Height / 10f), FontStyle.Bold, GraphicsUnit.Pixel))
+            using (Brush brush = new SolidBrush(WatermarkColor(colorSpec)))
+            using (StringFormat centred = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+            {
+                g.DrawString(WaterMark.GetText(), font, brush, new RectangleF(0f, 0f, area.Width, area.Height), centred);
+            }
+        }
+
         /// <summary>Draws the renderables (all when rnd is null) into a new bitmap.</summary>
         private Bitmap DrawBitmap(Size size, CameraBase cam, IRenderable rnd)
         {
@@ -425,6 +454,11 @@ namespace QUADATO.Harness.Graphics.Hoops
             using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
             {
                 g.Clear(BackColor);
+                if (DisplayWatermark)
+                {
+                    // Behind the scene (WaterMark.ShowBehind), in the print colour.
+                    PaintWatermark(g, bmp.Size, WaterMark.ColorPrint);
+                }
                 PaintScene(g, new HoopsProjection(cam ?? _camera, w, h), rnd != null ? new[] { rnd } : null);
             }
             return bmp;
@@ -454,6 +488,10 @@ namespace QUADATO.Harness.Graphics.Hoops
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
+            if (DisplayWatermark)
+            {
+                PaintWatermark(e.Graphics, ClientSize, _type == GRAPHIC_CONTROL_TYPE.Type_2D_Nail ? WaterMark.ColorNailboard : WaterMark.Color3D);
+            }
             PaintScene(e.Graphics, View, null);
         }
 
