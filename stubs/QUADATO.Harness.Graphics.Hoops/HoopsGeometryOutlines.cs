@@ -48,8 +48,14 @@ namespace QUADATO.Harness.Graphics.Hoops
             pg.RaiseAfterUpdate();
         }
 
+        /// <summary>The primitive drawing the geometry; null for geometries without points.</summary>
+        public static HoopsPrimitive FromGeometry(Geometry1 g)
+        {
+            return FromGeometry(g, null);
+        }
+
         /// <summary>The primitive drawing the geometry of the node; null for geometries without points.</summary>
-        public static HoopsPrimitive FromGeometry(Geometry1 g, SceneNode node = null)
+        public static HoopsPrimitive FromGeometry(Geometry1 g, SceneNode node)
         {
             switch (g)
             {
