@@ -1382,17 +1382,26 @@ namespace QUADATO.Harness.Graphics.GraphicsControls {
         protected abstract void SetSelSetHighlightSetColors();
 
         public bool _SelectNode(IRenderable node) {
-            SelectNode(((BaseRenderable_New)node).Node);
+            BaseRenderable_New br = node as BaseRenderable_New;
+            if (br?.Node != null) {
+                SelectNode(br.Node);
+            }
             return true;
         }
 
         public bool _DeSelectNode(IRenderable node) {
-            DeSelectNode(((BaseRenderable_New)node).Node);
+            BaseRenderable_New br = node as BaseRenderable_New;
+            if (br?.Node != null) {
+                DeSelectNode(br.Node);
+            }
             return true;
         }
 
         public bool _HighlightNode(IRenderable node) {
-            HighlightNode(((BaseRenderable_New)node).Node);
+            BaseRenderable_New br = node as BaseRenderable_New;
+            if (br?.Node != null) {
+                HighlightNode(br.Node);
+            }
             return true;
         }
 

@@ -85,7 +85,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
 		public IEnumerable<Point3List> ControlPoints
 		{
-			get => Node.Geometries.OfType<PolycylinderGeometry>().Select(pg => pg.ControlPoints.Cast<Point3>().ToPoint3List());
+			get => Node.Geometries.OfType<PolycylinderGeometry>().Select(pg => pg.ControlPoints.Select(cp => cp.Position).ToPoint3List());
 			set
 			{
 				if (value == null)

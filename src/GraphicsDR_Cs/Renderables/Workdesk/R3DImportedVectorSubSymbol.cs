@@ -112,7 +112,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
         #region Methods
 
         internal static R3DImportedVectorSubSymbolDim FromNIRenderable(ImportedVectorSubSymbolDim dimOld, IRenderableParams param) =>
-            new R3DImportedVectorSubSymbolDim(dimOld.SymbolPosition, dimOld.Font, dimOld.Width, param);
+            new R3DImportedVectorSubSymbolDim(dimOld.SymbolPosition, dimOld.Font, dimOld.Direction, param);
 
         #endregion
     }

@@ -55,7 +55,7 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing
 
         List<Point3> ObtainKeyPoints()
         {
-            _KeyPoints.Clear();
+            _KeyPoints = new List<Point3>();
 
             foreach (IRenderable rend in this.ChildrenFlat().Where(rend => !(rend is R2DCSymbol)))
             {
