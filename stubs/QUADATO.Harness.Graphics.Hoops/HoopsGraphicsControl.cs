@@ -24,13 +24,19 @@ namespace QUADATO.Harness.Graphics.Hoops
     /// Graphics control of the stand-in renderer: paints the segments and scene nodes flat with System.Drawing
     /// through an orthographic camera, and picks renderables by their drawn points.
     /// </summary>
-    public class HoopsGraphicsControl : EmptyGraphicsControl
+    public class HoopsGraphicsControl : EmptyGraphicsControl, IGraphicsControlForImport3DPreview
     {
         /// <summary>Pick distance in pixels.</summary>
         private const float PickTolerance = 6f;
 
         /// <summary>Kind of view the control shows.</summary>
         private readonly GRAPHIC_CONTROL_TYPE _type;
+
+        /// <summary>Scene nodes painted in the selection-set colour.</summary>
+        private readonly HashSet<SceneNode> _selected = new HashSet<SceneNode>();
+
+        /// <summary>Scene nodes painted in the highlight-set colour.</summary>
+        private readonly HashSet<SceneNode> _highlighted = new HashSet<SceneNode>();
 
         /// <summary>One primitive to draw, in world coordinates, with its colours.</summary>
         private class DrawItem
@@ -283,6 +289,7 @@ namespace QUADATO.Harness.Graphics.Hoops
             }
             Matrix4 net = parentNet * lib.LocalMatrix(r);
             Color own = r.Color.IsValid() ? Opaque(r.Color) : ForeColor;
+            FlexColor mark = MarkColor(r);
             foreach (HoopsPrimitive p in lib.OwnPrimitives(r))
             {
                 GRAPH_TYPE type = TypeOf(p);
@@ -290,8 +297,8 @@ namespace QUADATO.Harness.Graphics.Hoops
                 {
                     continue;
                 }
-                FlexColor line = seg != null ? seg.GetColor(p.Kind == PrimitiveKind.Text ? GRAPH_TYPE.TEXT : GRAPH_TYPE.LINE) : FlexColor.Invalid;
-                FlexColor face = seg != null ? seg.GetColor(GRAPH_TYPE.FACE) : FlexColor.Invalid;
+                FlexColor line = mark.IsValid() ? mark : seg != null ? seg.GetColor(p.Kind == PrimitiveKind.Text ? GRAPH_TYPE.TEXT : GRAPH_TYPE.LINE) : FlexColor.Invalid;
+                FlexColor face = mark.IsValid() ? mark : seg != null ? seg.GetColor(GRAPH_TYPE.FACE) : FlexColor.Invalid;
                 items.Add(new DrawItem
                 {
                     Renderable = r,
@@ -307,6 +314,26 @@ namespace QUADATO.Harness.Graphics.Hoops
             {
                 Collect(c, net, items, depth + 1);
             }
+        }
+
+        /// <summary>
+        /// The highlight or selection colour of the renderable or of its nearest marked parent; invalid when none is marked.
+        /// </summary>
+        private FlexColor MarkColor(IRenderable r)
+        {
+            for (int depth = 0; r != null && depth < 1000; depth++, r = r.Parent)
+            {
+                SceneNode n = (r as BaseRenderable_New)?.Node;
+                if (n != null && _highlighted.Contains(n))
+                {
+                    return _hlColor;
+                }
+                if (n != null && _selected.Contains(n))
+                {
+                    return _ssColor;
+                }
+            }
+            return FlexColor.Invalid;
         }
 
         /// <summary>
@@ -539,12 +566,13 @@ namespace QUADATO.Harness.Graphics.Hoops
         }
 
         /// <summary>
-        /// Renderables drawn within the pick tolerance of the window point, nearest first; each gets the picked
-        /// sub entity: the nearest drawn point, the plane through it facing the camera and the outline it lies on.
+        /// Renderables drawn within the pick tolerance of the window point (in the view, or the given projection),
+        /// the one drawn on top first, then the nearest; each gets the picked sub entity: the nearest drawn point,
+        /// the plane through it facing the camera and the outline it lies on.
         /// </summary>
-        private List<IRenderable> PickAt(IEnumerable<IRenderable> roots, Point3 winPos)
+        private List<IRenderable> PickAt(IEnumerable<IRenderable> roots, Point3 winPos, HoopsProjection view = null)
         {
-            HoopsProjection view = View;
+            view = view ?? View;
             Point3 px = view.WindowToPixel(winPos);
             PointF at = new PointF(px.x, px.y);
             var hits = new List<Tuple<IRenderable, float, int, Point3, Point3[]>>();
@@ -557,7 +585,7 @@ namespace QUADATO.Harness.Graphics.Hoops
                 }
             }
             List<IRenderable> result = new List<IRenderable>();
-            foreach (var h in hits.OrderBy(h => h.Item2).ThenByDescending(h => h.Item3))
+            foreach (var h in hits.OrderByDescending(h => h.Item3).ThenBy(h => h.Item2))
             {
                 if (result.Contains(h.Item1))
                 {
@@ -596,14 +624,14 @@ namespace QUADATO.Harness.Graphics.Hoops
             rawResult = new RenderableList();
             rawResult.AddRange(hits);
             result = new RenderableList();
-            result.AddRange(hits.Select(SelectionLevel).Where(r => r.Selectable).Distinct());
+            result.AddRange(hits.Select(SelectionLevel).Distinct());
         }
 
         /// <inheritdoc/>
         protected override RenderableList innerSelectByArea(Rect winRect)
         {
             RenderableList result = new RenderableList();
-            result.AddRange(PickIn(null, winRect).Select(SelectionLevel).Where(r => r.Selectable).Distinct());
+            result.AddRange(PickIn(null, winRect).Select(SelectionLevel).Distinct());
             return result;
         }
 
@@ -620,7 +648,90 @@ namespace QUADATO.Harness.Graphics.Hoops
             result.AddRange(PickIn(ir != null ? new[] { ir } : null, winRect));
             return result;
         }
+
+        /// <summary>Picks as the mouse does in the middle of a view looking along the ray from its origin, at the view's scale.</summary>
+        public override IEnumerable<IRenderable> SelectByRay(IRenderable ir, Ray ray)
+        {
+            Camera along = new Camera(this)
+            {
+                Target = ray.Origin,
+                Position = ray.Origin - ray.Direction,
+                Up = _camera.Up,
+                Width = _camera.Width,
+                Height = _camera.Height
+            };
+            return PickAt(ir != null ? new[] { ir } : null, Point3.Zero, new HoopsProjection(along, ClientSize.Width, ClientSize.Height));
+        }
         #endregion Picking
+
+        #region Selection and manipulators
+        /// <summary>Sets the colours selected and highlighted renderables are painted in.</summary>
+        protected override void SetSelSetHighlightSetColors()
+        {
+            _ssColor = FlexColor.Red;
+            _hlColor = FlexColor.Orange;
+        }
+
+        /// <inheritdoc/>
+        protected override void SelectNode(SceneNode n)
+        {
+            _selected.Add(n);
+        }
+
+        /// <inheritdoc/>
+        protected override void DeSelectNode(SceneNode n)
+        {
+            _selected.Remove(n);
+        }
+
+        /// <inheritdoc/>
+        protected override void HighlightNode(SceneNode n)
+        {
+            _highlighted.Add(n);
+        }
+
+        /// <inheritdoc/>
+        protected override void DeHighlightNode(SceneNode n)
+        {
+            _highlighted.Remove(n);
+        }
+
+        /// <summary>Shows the manipulator among the control's manipulators, moved to the translation when given, or hides it.</summary>
+        protected override void ShowManipulator(IManipulator m, Vector3? transl, bool on)
+        {
+            IRenderable r = (IRenderable)m;
+            if (on && r.Parent != Manipulators)
+            {
+                Manipulators.Add(r);
+            }
+            if (transl.HasValue)
+            {
+                r.Translation = transl.Value;
+            }
+            r.Visible = on;
+            Invalidate();
+        }
+        #endregion Selection and manipulators
+
+        #region Preview
+        /// <inheritdoc/>
+        public void SetLoadingContext(LoadingContext loadingContext)
+        {
+            LoadingContext = loadingContext;
+        }
+
+        /// <inheritdoc/>
+        public void Init()
+        {
+            ForceInit();
+        }
+
+        /// <summary>The node alone, fitted into a picture of the given size.</summary>
+        public System.Drawing.Image GetPreviewImage(SceneNode node, int width, int height)
+        {
+            return GetPreviewImage(new Size(width, height), null, node.Renderable);
+        }
+        #endregion Preview
 
         /// <inheritdoc/>
         protected override void Dispose(bool disposing)

@@ -7,11 +7,17 @@ using System.Linq;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Utils;
+using QUADATO.Harness.Common.Structures;
+using QUADATO.Harness.Core.Graphicals;
+using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.GraphicsControls;
+using QUADATO.Harness.Graphics.Interfaces;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.DataHolders;
 using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
 
 namespace QUADATO.Harness.Graphics.Hoops
@@ -20,7 +26,7 @@ namespace QUADATO.Harness.Graphics.Hoops
     /// The stand-in renderer's graphics library: keeps one segment per renderable key in memory,
     /// with the primitives inserted into it and the attributes set on it, and answers the queries from them.
     /// </summary>
-    public class HoopsGraphicsLibrary : GraphicsLibrary
+    public class HoopsGraphicsLibrary : GraphicsLibrary, IGraphicsLibrary
     {
         #region Fields
         /// <summary>Segments by key.</summary>
@@ -1135,6 +1141,70 @@ namespace QUADATO.Harness.Graphics.Hoops
             // Flat drawing shows the full detail only.
         }
         #endregion Tesselation
+
+        #region Scene node queries
+        /// <inheritdoc/>
+        public Box GetBoundingBoxLocal(SceneNode node)
+        {
+            return GetBoundingBoxLocal(node.Renderable);
+        }
+
+        /// <inheritdoc/>
+        public Box GetBoundingBox(SceneNode n)
+        {
+            return GetBoundingBox(n.Renderable);
+        }
+
+        /// <inheritdoc/>
+        public Sphere GetBoundingSphere(SceneNode n)
+        {
+            return GetBoundingSphere(n.Renderable);
+        }
+
+        /// <summary>The points of the geometry's primitive and its face list; null when it draws nothing.</summary>
+        public void GetShellVertices(Geometry1 g, out Point3List vertices, out List<int> indices)
+        {
+            HoopsPrimitive p = HoopsGeometryOutlines.FromGeometry(g);
+            vertices = p != null ? new Point3List(p.Points) : null;
+            indices = p != null ? p.Faces.ToList() : null;
+        }
+
+        /// <summary>
+        /// Nodes of the control's scene whose geometries' box overlaps the box of the geometry placed at the node;
+        /// no collision paths are computed.
+        /// </summary>
+        public IEnumerable<SceneNode> GetCollidingGeometries(IGraphicsControl grControl, SceneNode node, Geometry1 g, out Dictionary<SceneNode, Point3ListList> collisionPaths)
+        {
+            collisionPaths = new Dictionary<SceneNode, Point3ListList>();
+            Box own = GeometryBox(new[] { g }, node.NetMatrix);
+            List<SceneNode> mine = node.AllSubNodesWithThis().ToList();
+            return ((BaseRenderable_New)grControl.Scene).Node.AllSubNodes()
+                .Where(n => !mine.Contains(n) && Overlap(own, GeometryBox(n.Geometries, n.NetMatrix))).ToList();
+        }
+
+        /// <summary>Box around the drawn points of the geometries, transformed by the matrix.</summary>
+        private static Box GeometryBox(IEnumerable<Geometry1> geometries, Matrix4 m)
+        {
+            return BoxOf(geometries.Select(HoopsGeometryOutlines.FromGeometry).Where(p => p != null).SelectMany(p => p.DrawnPoints).Select(q => m * q));
+        }
+
+        /// <summary>Whether the two valid boxes overlap.</summary>
+        private static bool Overlap(Box a, Box b)
+        {
+            return a.IsValid() && b.IsValid() && a.min.x <= b.max.x && b.min.x <= a.max.x
+                && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z;
+        }
+
+        /// <summary>Draws the renderable as its control shows it, into the paper less its margins.</summary>
+        public void Print(IRenderable rnd, System.Drawing.Graphics graphics, IGraphicsControl graphicsControl, CameraBase cam, MarginsF margins, SizeF paperSize, bool print3d)
+        {
+            Size size = new Size((int)(paperSize.Width - margins.Left - margins.Right), (int)(paperSize.Height - margins.Top - margins.Bottom));
+            using (System.Drawing.Image image = graphicsControl.GetPreviewImage(size, cam, rnd))
+            {
+                graphics.DrawImage(image, margins.Left, margins.Top, size.Width, size.Height);
+            }
+        }
+        #endregion Scene node queries
 
         #region Serialization
         /// <inheritdoc/>

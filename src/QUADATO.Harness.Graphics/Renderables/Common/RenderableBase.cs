@@ -304,29 +304,25 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         /// <summary>Called when the renderable got selected.</summary>
         public virtual void OnSelect()
         {
-            if (__raiseevents)
-                Selected?.Invoke(this, EventArgs.Empty);
+            Selected?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Called when the renderable got deselected.</summary>
         public virtual void OnDeselect()
         {
-            if (__raiseevents)
-                DeSelected?.Invoke(this, EventArgs.Empty);
+            DeSelected?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Called when the renderable got highlighted.</summary>
         public virtual void OnHighlight()
         {
-            if (__raiseevents)
-                Highlighted?.Invoke(this, EventArgs.Empty);
+            Highlighted?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Called when the highlight was removed.</summary>
         public virtual void OnDeHighlight()
         {
-            if (__raiseevents)
-                DeHighlighted?.Invoke(this, EventArgs.Empty);
+            DeHighlighted?.Invoke(this, EventArgs.Empty);
         }
         #endregion
 
