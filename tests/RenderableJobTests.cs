@@ -19,8 +19,7 @@ using Xunit;
 namespace QUADATO.Harness.Graphics.Tests
 {
     /// <summary>
-    /// Jobs of first-commit renderables run in a view of the program: selecting a 2D renderable by click,
-    /// bend highlights, imported vector symbols in 3D, key points of a connector symbol on a cable drawing.
+    /// Jobs of first-commit renderables run in a view of the program: bend highlights, imported vector symbols in 3D, key points of a connector symbol on a cable drawing.
     /// </summary>
     [Collection("WinForms")]
     public class RenderableJobTests
@@ -29,23 +28,6 @@ namespace QUADATO.Harness.Graphics.Tests
         public RenderableJobTests()
         {
             WindowsFormsSynchronizationContext.AutoInstall = false;
-        }
-
-        [Fact]
-        public void ClickOnA2DLine_InANailboardView_SelectsIt()
-        {
-            Program.StartLibrary();
-            using (var form = new MainForm(true, null))
-            {
-                form.Show();
-                IGraphicsControl view = form.View;
-                var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(0.1f, 0f, 0f), false);
-                view.Scene.Add(line);
-                line.Update();
-                view.Fit();
-                view.SelectByMouse(view.WorldToWindow(new Point3(0.05f, 0f, 0f)), false, true);
-                Assert.True(view.SelectSet.Selected(line));
-            }
         }
 
         [Fact]

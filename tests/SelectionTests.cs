@@ -87,6 +87,23 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
+        public void ClickOnA2DLine_InANailboardView_SelectsAndPaintsIt()
+        {
+            using (MainForm form = NewForm(true))
+            {
+                IGraphicsControl view = form.View;
+                var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(0.1f, 0f, 0f), false);
+                view.Scene.Add(line);
+                line.Update();
+                view.Fit();
+                Point3 middle = new Point3(0.05f, 0f, 0f);
+                view.SelectByMouse(view.WorldToWindow(middle), false, true);
+                Assert.True(view.SelectSet.Selected(line));
+                Assert.True(Painted(form, middle, Color.Red), "selected line in the selection colour");
+            }
+        }
+
+        [Fact]
         public void TranslateManipulator_ShownAtThePlace_KnowsItsHoveredArrow()
         {
             using (MainForm form = NewForm(false))

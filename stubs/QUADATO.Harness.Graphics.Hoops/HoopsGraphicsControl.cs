@@ -317,18 +317,19 @@ namespace QUADATO.Harness.Graphics.Hoops
         }
 
         /// <summary>
-        /// The highlight or selection colour of the renderable or of its nearest marked parent; invalid when none is marked.
+        /// The highlight or selection colour of the renderable or of its nearest marked parent (a 3D one by its marked
+        /// node, a 2D one by the sets); invalid when none is marked.
         /// </summary>
         private FlexColor MarkColor(IRenderable r)
         {
             for (int depth = 0; r != null && depth < 1000; depth++, r = r.Parent)
             {
                 SceneNode n = (r as BaseRenderable_New)?.Node;
-                if (n != null && _highlighted.Contains(n))
+                if (n != null ? _highlighted.Contains(n) : HighLightSet.Selected(r))
                 {
                     return _hlColor;
                 }
-                if (n != null && _selected.Contains(n))
+                if (n != null ? _selected.Contains(n) : SelectSet.Selected(r))
                 {
                     return _ssColor;
                 }
