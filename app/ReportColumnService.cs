@@ -1,18 +1,26 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using QUADATO.Harness.Core.Interfaces;
 
 namespace QUADATO.Harness.Graphics.App
 {
     /// <summary>
     /// The report columns of the nail-board tables, which the program provides to the library.
-    /// The program has no reports: a table keeps the columns it holds, in their order.
+    /// The program has no reports: a table's default columns are the column names its column class declares.
     /// </summary>
     public class ReportColumnService : IReportColumnServiceForNailboard
     {
-        /// <summary>No report columns to add.</summary>
+        /// <summary>Adds, visible, each column name that the column class declares as a string constant.</summary>
         public void GetColumns(ITableColumns columns)
         {
+            foreach (FieldInfo field in columns.GetType().GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy))
+            {
+                if (field.IsLiteral && field.FieldType == typeof(string))
+                {
+                    columns.Add((string)field.GetRawConstantValue(), true);
+                }
+            }
         }
 
         /// <summary>No custom properties to add as columns.</summary>

@@ -5,10 +5,10 @@ namespace QUADATO.Harness.Core
     /// </summary>
     public enum AnnotationFrameType
     {
-        /// <summary>No frame.</summary>
+        /// <summary>A plain rectangle (no special shape); whether it shows is set apart.</summary>
         None = 0,
-        /// <summary>A rectangle.</summary>
-        Rectangle,
+        /// <summary>A rectangle: the same frame as <see cref="None"/>.</summary>
+        Rectangle = None,
         /// <summary>A rectangle with rounded corners.</summary>
         RoundedRectangle,
         /// <summary>An ellipse.</summary>

@@ -16,11 +16,11 @@ namespace QUADATO.Harness.Core.Common
         Twist = 2,
         /// <summary>A twisted rim (newer name).</summary>
         Twisted = Twist,
-        /// <summary>Rim of a cable.</summary>
-        CABLE = 3,
-        /// <summary>Rim of a workplace bundle.</summary>
-        WORKPLACE = 4,
-        /// <summary>Rectangular flaps along each side.</summary>
-        RectangularFlaps = 5
+        /// <summary>Rim of a cable: a line along each side.</summary>
+        CABLE = Line,
+        /// <summary>Rim of a workplace bundle: a line along each side.</summary>
+        WORKPLACE = Line,
+        /// <summary>Rectangular flaps along each side: the twisted rim.</summary>
+        RectangularFlaps = Twist
     }
 }

@@ -42,8 +42,8 @@ namespace QUADATO.Harness.Graphics.Textures
         [NonSerialized]
         private BitmapImage _image;
 
-        /// <summary>Generator of the image, for generated textures.</summary>
-        [NonSerialized]
+        /// <summary>Generator of the image, for generated textures (saved: their image is not).</summary>
+        [Serialized("data")]
         public ITextureData Data;
 
         /// <summary>Whether the texture is shared by all loading contexts.</summary>
@@ -73,7 +73,7 @@ namespace QUADATO.Harness.Graphics.Textures
         {
             get
             {
-                if (_image == null && _imageId.HasValue && LoadingContext != null)
+                if (_image == null && (_imageId.HasValue || Data != null) && LoadingContext != null)
                     InitializeImage(null, LoadingContext.ImageCache);
                 return _image;
             }
@@ -119,11 +119,16 @@ namespace QUADATO.Harness.Graphics.Textures
             set { _modulation = value; }
         }
 
-        /// <summary>Finds the image of a loaded texture in the image cache, reading it with the serializer if needed.</summary>
+        /// <summary>
+        /// Finds the image of a loaded texture in the image cache, reading it with the serializer if needed;
+        /// a generated texture whose image is not there generates it again.
+        /// </summary>
         internal void InitializeImage(ISceneNodeDeSerializer ser, BitmapImageManager imageCache)
         {
             if (_image == null && _imageId.HasValue && imageCache != null)
                 _image = imageCache.Find(_imageId, () => ser);
+            if (_image == null && Data != null && imageCache != null)
+                Image = imageCache.GetImageByFilename(Data.Name) ?? Data.GetImage(imageCache);
         }
 
         private static Texture CreateDummyBumpTexture()

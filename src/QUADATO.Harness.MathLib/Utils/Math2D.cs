@@ -246,29 +246,24 @@ namespace QUADATO.Harness.MathLib.Utils
         }
 
         /// <summary>
-        /// Intersection of the line through <paramref name="p1"/> with direction <paramref name="v1"/> and the line through
-        /// <paramref name="p2"/> with direction <paramref name="v2"/>; <see cref="Point3.Invalid"/> when they are parallel.
+        /// Intersection of the line through <paramref name="p1"/> with normal <paramref name="n1"/> and the line through
+        /// <paramref name="p2"/> with normal <paramref name="n2"/> (in XY); <see cref="Point3.Invalid"/> when they are parallel.
         /// </summary>
-        public static Point3 GetCrossLinesPoint(Point3 p1, Vector3 v1, Point3 p2, Vector3 v2)
+        public static Point3 GetCrossLinesPoint(Point3 p1, Vector3 n1, Point3 p2, Vector3 n2)
         {
-            float t;
-            if (!LineParam(p1, v1, p2, v2, out t))
-            {
-                return Point3.Invalid;
-            }
-            return new Point3(p1.x + t * v1.x, p1.y + t * v1.y, p1.z + t * v1.z);
+            return CrossLines(p1, new Vector3(-n1.y, n1.x, 0f), p2, new Vector3(-n2.y, n2.x, 0f));
         }
 
-        /// <summary>Intersection of the line through <paramref name="a1"/>, <paramref name="a2"/> and the line through <paramref name="b1"/>, <paramref name="b2"/>.</summary>
+        /// <summary>Crossing of the segments a1-a2 and b1-b2; <see cref="Point3.Invalid"/> when they do not cross.</summary>
         public static Point3 GetCrossLinesPoint(Point3 a1, Point3 a2, Point3 b1, Point3 b2)
         {
-            return GetCrossLinesPoint(a1, new Vector3(a1, a2), b1, new Vector3(b1, b2));
+            return GetCrossSectionsPoint(a1, a2, b1, b2);
         }
 
         /// <summary>Intersection of the line through <paramref name="a1"/>, <paramref name="a2"/> and the line through <paramref name="b1"/>, <paramref name="b2"/>.</summary>
         public static Point3 GetLineLineIntersection(Point3 a1, Point3 a2, Point3 b1, Point3 b2)
         {
-            return GetCrossLinesPoint(a1, a2, b1, b2);
+            return CrossLines(a1, new Vector3(a1, a2), b1, new Vector3(b1, b2));
         }
 
         /// <summary>Intersection of the segments a1-a2 and b1-b2; <see cref="Point3.Invalid"/> when they do not cross.</summary>
@@ -392,6 +387,17 @@ namespace QUADATO.Harness.MathLib.Utils
                 pts[i] = GetRelativePoint(center, radius, a);
             }
             return pts;
+        }
+
+        /// <summary>Intersection of the line p1 + t·v1 with the line p2 + s·v2 (in XY); <see cref="Point3.Invalid"/> when parallel.</summary>
+        private static Point3 CrossLines(Point3 p1, Vector3 v1, Point3 p2, Vector3 v2)
+        {
+            float t;
+            if (!LineParam(p1, v1, p2, v2, out t))
+            {
+                return Point3.Invalid;
+            }
+            return new Point3(p1.x + t * v1.x, p1.y + t * v1.y, p1.z + t * v1.z);
         }
 
         /// <summary>Parameter t of the crossing of line p1 + t·v1 with line p2 + s·v2 (in XY); false when parallel.</summary>

@@ -245,10 +245,10 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                     topLeft = new Vector3(-width / 2f - width * MARGIN_X, textSize.Y / 2f + height * MARGIN_Y, 0.0f);
                     topRight = new Vector3(width / 2f + width * MARGIN_X, textSize.Y / 2f + height * MARGIN_Y, 0.0f);
                     bottomRight = new Vector3(width / 2f + width * MARGIN_X, -textSize.Y / 2f - height * MARGIN_Y, 0.0f);
-                    bottomLeft = matrix4 * bottomLeft.Rotate2D(_trot);
-                    topLeft = matrix4 * topLeft.Rotate2D(_trot);
-                    topRight = matrix4 * topRight.Rotate2D(_trot);
-                    bottomRight = matrix4 * bottomRight.Rotate2D(_trot);
+                    bottomLeft = (Vector3)(matrix4 * (Point3)bottomLeft.Rotate2D(_trot));
+                    topLeft = (Vector3)(matrix4 * (Point3)topLeft.Rotate2D(_trot));
+                    topRight = (Vector3)(matrix4 * (Point3)topRight.Rotate2D(_trot));
+                    bottomRight = (Vector3)(matrix4 * (Point3)bottomRight.Rotate2D(_trot));
                     if (FrameVisible)
                     {
                         GraphicsLibrary.Instance.InsertLine((Point3)bottomLeft, (Point3)topLeft);
@@ -274,10 +274,10 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                     topLeft = new Vector3(-width / 2f - width * MARGIN_X, textSize.Y / 2f + height * MARGIN_Y, 0.0f);
                     topRight = new Vector3(width / 2f + width * MARGIN_X, textSize.Y / 2f + height * MARGIN_Y, 0.0f);
                     bottomRight = new Vector3(width / 2f + width * MARGIN_X, -textSize.Y / 2f - height * MARGIN_Y, 0.0f);
-                    bottomLeft = matrix4 * bottomLeft.Rotate2D(_trot);
-                    topLeft = matrix4 * topLeft.Rotate2D(_trot);
-                    topRight = matrix4 * topRight.Rotate2D(_trot);
-                    bottomRight = matrix4 * bottomRight.Rotate2D(_trot);
+                    bottomLeft = (Vector3)(matrix4 * (Point3)bottomLeft.Rotate2D(_trot));
+                    topLeft = (Vector3)(matrix4 * (Point3)topLeft.Rotate2D(_trot));
+                    topRight = (Vector3)(matrix4 * (Point3)topRight.Rotate2D(_trot));
+                    bottomRight = (Vector3)(matrix4 * (Point3)bottomRight.Rotate2D(_trot));
                     Vector3 horizontal = (bottomRight - bottomLeft).ToNormalized();
                     Vector3 vertical = (topLeft - bottomLeft).ToNormalized();
                     if (FrameVisible)
@@ -305,7 +305,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                     major = major.Rotate2D(_trot);
                     minor = minor.Rotate2D(_trot);
                     if (FrameVisible)
-                        GraphicsLibrary.Instance.InsertEllipticalArc(position, (Point3)(matrix4 * major), (Point3)(matrix4 * minor), 0.0f, 1f);
+                        GraphicsLibrary.Instance.InsertEllipticalArc(position, matrix4 * (Point3)major, matrix4 * (Point3)minor, 0.0f, 1f);
                     pt = GetEndMarkPoint(major, minor);
                     _frameBBox = EllipseBoundingBox(position, majorRadius, minorRadius, _trot);
                     break;
@@ -314,8 +314,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                     height = textSize.Y;
                     bottomLeft = new Vector3(-width / 2f - width * MARGIN_X, -textSize.Y / 2f - height * MARGIN_Y, 0.0f);
                     bottomRight = new Vector3(width / 2f + width * MARGIN_X, -textSize.Y / 2f - height * MARGIN_Y, 0.0f);
-                    bottomLeft = matrix4 * bottomLeft.Rotate2D(_trot);
-                    bottomRight = matrix4 * bottomRight.Rotate2D(_trot);
+                    bottomLeft = (Vector3)(matrix4 * (Point3)bottomLeft.Rotate2D(_trot));
+                    bottomRight = (Vector3)(matrix4 * (Point3)bottomRight.Rotate2D(_trot));
                     if (FrameVisible)
                         GraphicsLibrary.Instance.InsertLine((Point3)bottomRight, (Point3)bottomLeft);
                     pt = (Point3)bottomLeft;
