@@ -6,6 +6,7 @@ using QUADATO.Harness.Graphics.Renderables.Nailboard.Helpers;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
 using QUADATO.Harness.MathLib.Interpolation;
+using QUADATO.Harness.MathLib.Utils;
 using Xunit;
 using Lib2DUtils = QUADATO.Harness.Graphics.Renderables.Lib2D.Utils;
 
@@ -125,6 +126,20 @@ namespace QUADATO.Harness.Graphics.Tests
             Point3[] pts = Interpolation.InterpolateCatmullRomEnh(p0, p1, p2, p3, 5, 0.6f);
             Assert.Equal(5, pts.Length);
             Near(new Point3(1.26875f, -0.028125f, 0f), pts[1]);
+        }
+
+        [Fact]
+        public void CrossLines_ByNormals_BySegments_AndByLines()
+        {
+            Point3 leftBottom = new Point3(0f, 0f, 0f), rightTop = new Point3(2f, 1f, 0f);
+
+            // the lines through the points with the given normals: the bottom side and the right side meet at the right-bottom corner
+            Near(new Point3(2f, 0f, 0f), Math2D.GetCrossLinesPoint(leftBottom, new Vector3(0f, 1f, 0f), rightTop, new Vector3(1f, 0f, 0f)));
+            Assert.False(Math2D.GetCrossLinesPoint(leftBottom, new Vector3(0f, 1f, 0f), rightTop, new Vector3(0f, -2f, 0f)).IsValid());
+            // through two points each: segments that must cross, lines that may cross beyond them
+            Near(new Point3(1f, 0.5f, 0f), Math2D.GetCrossLinesPoint(leftBottom, rightTop, new Point3(0f, 1f, 0f), new Point3(2f, 0f, 0f)));
+            Assert.False(Math2D.GetCrossLinesPoint(leftBottom, new Point3(1f, 0f, 0f), new Point3(2f, -1f, 0f), new Point3(2f, 1f, 0f)).IsValid());
+            Near(new Point3(2f, 0f, 0f), Math2D.GetLineLineIntersection(leftBottom, new Point3(1f, 0f, 0f), new Point3(2f, -1f, 0f), new Point3(2f, -0.5f, 0f)));
         }
     }
 }
