@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using QUADATO.Harness.Core;
+using QUADATO.Harness.Graphics.App;
+using QUADATO.Harness.Graphics.Hoops;
+using QUADATO.Harness.Graphics.Renderables.CableDrawing;
+using QUADATO.Harness.Graphics.Renderables.Common;
+using QUADATO.Harness.Graphics.Renderables.Lib2D;
+using QUADATO.Harness.Graphics.Renderables.Lib2D.Support;
+using QUADATO.Harness.Graphics.Renderables.Nailboard;
+using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.DataHolders;
+using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Styling;
+using QUADATO.Harness.MathLib.Utils;
+using Xunit;
+
+namespace QUADATO.Harness.Graphics.Tests
+{
+    /// <summary>
+    /// Nail-board jobs in the program's 2D view: point markers, a cable-drawing bundle, and exploding an
+    /// imported vector symbol, read back from what the stand-in renderer holds.
+    /// </summary>
+    [Collection("WinForms")]
+    public class NailboardTests
+    {
+        /// <summary>Keeps the forms from installing their synchronization context on the test thread (see AppTests).</summary>
+        public NailboardTests()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+        }
+
+        /// <summary>The program's window with a nail-board view, shown.</summary>
+        private static MainForm NailboardForm()
+        {
+            Program.StartLibrary();
+            MainForm form = new MainForm(true, null);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>Adds the renderables to the view's scene and builds it.</summary>
+        private static void Show(MainForm form, params IRenderable[] renderables)
+        {
+            foreach (IRenderable r in renderables)
+            {
+                form.View.Scene.Add(r);
+            }
+            form.View.Scene.Update();
+        }
+
+        /// <summary>The box around what the renderer holds for the renderable, in world coordinates.</summary>
+        private static Box Drawn(IRenderable r)
+        {
+            return GraphicsLibrary.Instance.GetBoundingBox(r);
+        }
+
+        /// <summary>The primitives of the given kind in the renderable's segment.</summary>
+        private static List<HoopsPrimitive> Drawn(IRenderable r, PrimitiveKind kind)
+        {
+            HoopsSegment s = ((HoopsGraphicsLibrary)GraphicsLibrary.Instance).SegmentOf(r);
+            return s == null ? new List<HoopsPrimitive>() : s.Primitives.Where(p => p.Kind == kind).ToList();
+        }
+
+        /// <summary>Asserts the box corners (to the tolerance).</summary>
+        private static void AssertBox(Point3 min, Point3 max, Box b, float tolerance = 1e-3f)
+        {
+            Assert.True(b.min.Distance(min) < tolerance && b.max.Distance(max) < tolerance, "drawn " + b);
+        }
+
+        [Fact]
+        public void PointMarkers_AreDrawnAtTheirPoints_AndASpiderWithTooFewTextsHasNoLegs()
+        {
+            using (MainForm form = NailboardForm())
+            {
+                var point = new R2DControlPoint(new Point3(10f, 20f, 0f), 2f, false);
+                var tie = new R2DTie(new Point3(30f, 20f, 0f), 2f, true, 3f, FlexColor.Red, false);
+                var label = new R2DLabel(new Point3(50f, 20f, 0f), 2f, true, 3f, new Point3(50f, 25f, 0f), "L1",
+                    FlexFont.Default, FlexColor.Blue, 5f, 0f, 1f, false);
+                var splice = new R2DNSplice(new Point3(70f, 20f, 0f), 2f, 0f, true, 3f, FlexColor.Green, false);
+                float[] legs = { 0f, MathUtils.HalfPI };
+                var spider = new R2DSpliceSpider(new Point3(90f, 20f, 0f), legs, new[] { "a", "b" }, 5f, new SpliceSpiderCols(true), FlexFont.Default, false);
+                var bare = new R2DSpliceSpider(new Point3(110f, 20f, 0f), legs, new[] { "a" }, 5f, new SpliceSpiderCols(true), FlexFont.Default, false);
+                Show(form, point, tie, label, splice, spider, bare);
+
+                // Crosses and circles centred on their points, as large as the size of their view.
+                AssertBox(new Point3(8f, 18f, 0f), new Point3(12f, 22f, 0f), Drawn(point));
+                AssertBox(new Point3(27f, 17f, 0f), new Point3(33f, 23f, 0f), Drawn(tie));
+                AssertBox(new Point3(67f, 17f, 0f), new Point3(73f, 23f, 0f), Drawn(splice));
+                Assert.True(Drawn(label).min.Distance(new Point3(47f, 17f, 0f)) < 1e-3f, "label " + Drawn(label));
+                HoopsPrimitive text = Assert.Single(Drawn(label, PrimitiveKind.Text));
+                Assert.Equal("L1", text.Text);
+                Assert.True(text.Points[0].Distance(new Point3(50f, 25f, 0f)) < 1e-3f, "label text at " + text.Points[0]);
+
+                // A leg (and its text) for each angle from the centre; none when a leg has no text.
+                Assert.Equal(2, Drawn(spider, PrimitiveKind.Line).Count);
+                AssertBox(new Point3(90f, 20f, 0f), new Point3(95f, 25f, 0f), Drawn(spider), 0.01f);
+                Assert.Empty(Drawn(bare, PrimitiveKind.Line));
+                Assert.Empty(Drawn(bare, PrimitiveKind.Text));
+            }
+        }
+
+        [Fact]
+        public void ControlPathBundle_WithABendRadius_HasARoundedMiddleCorner_AndAZeroLengthOneIsNotDrawn()
+        {
+            using (MainForm form = NailboardForm())
+            {
+                var path = new R2DCControlPath();
+                var bundle = new R2DCBundle { Obesity = 0.01f, BendingRadius = 0.02f };
+                var empty = new R2DCBundle { Obesity = 0.01f };
+                path.Add(bundle);
+                path.Add(empty);
+                Show(form, path);
+                bundle.SetPoints(new Point2(0f, 0f), new Point2(0.2f, 0.08f), new[] { new Point2(0.1f, 0f) });
+                empty.SetPoints(new Point2(0.3f, 0f), new Point2(0.3f, 0f), null);
+
+                // Both sides rounded at the middle point (within the bend radius of it), joined by lines.
+                List<HoopsPrimitive> arcs = Drawn(bundle, PrimitiveKind.Arc);
+                Assert.Equal(2, arcs.Count);
+                Assert.All(arcs.SelectMany(a => a.Points), p => Assert.True(p.Distance(new Point3(0.1f, 0f, 0f)) < 0.02f, "arc point " + p));
+                Assert.True(Drawn(bundle, PrimitiveKind.Line).Count >= 4, "sides drawn");
+                // From end to end of its path, no further out than its thickness.
+                Box box = Drawn(bundle);
+                Assert.True(box.min.X > -0.01f && box.min.Y > -0.01f && box.max.X < 0.21f && box.max.Y < 0.09f, "drawn " + box);
+                Assert.True(box.min.X < 0.01f && box.max.X > 0.19f && box.max.Y > 0.07f, "drawn " + box);
+
+                Assert.False(empty.ValidToRender);
+                Assert.Empty(Drawn(empty, PrimitiveKind.Line));
+            }
+        }
+
+        [Fact]
+        public void ImportedSymbol_ExplodesIntoAGroupOfItsEntities_InPlace_WithTheirColourAndWidth()
+        {
+            using (MainForm form = NailboardForm())
+            {
+                var symbol = new R2DImportedSymbol(true);
+                var graphics = new ImportedVectorSubSymbolGraphics(Point3.Zero, 0.0005f, LPattern.Dashed, FlexColor.Red);
+                graphics.Add(new EntLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f)));
+                graphics.Add(new EntLine(new Point3(0f, 0f, 0f), new Point3(0f, 10f, 0f)));
+                graphics.Add(new EntPolyLine(new[] { new Point3(0f, 0f, 0f), new Point3(5f, 5f, 0f), new Point3(10f, 0f, 0f) }));
+                graphics.Add(new EntEllipticalArc(new ElArcVals { Center = new Point3(20f, 0f, 0f), Major = new Point3(22f, 0f, 0f), Minor = new Point3(20f, 2f, 0f), End = 0.25f }));
+                var text = new ImportedVectorSubSymbolText(Point3.Zero, FlexFont.Default, FlexColor.Blue);
+                text.Add(new EntText(new Point3(5f, 8f, 0f), "T1", FlexFont.Default, TxtVLocation.Middle, TxtHLocation.Center));
+                var dim = new ImportedVectorSubSymbolDim(Point3.Zero, FlexFont.Default, 0f);
+                dim.Add(new EntDimLine(new Point3(0f, -2f, 0f), new Point3(10f, -2f, 0f), new Point3(5f, -4f, 0f), "10", DimOrientation.HORIZONTAL, FlexFont.Default));
+                foreach (ImportedVectorSubSymbol sub in new ImportedVectorSubSymbol[] { graphics, text, dim })
+                {
+                    sub.SubEntities.ForEach(e => e.Visible = true);
+                    symbol.Add(sub);
+                }
+                Show(form, symbol);
+                symbol.TranslateBy(new Vector3(100f, 50f, 0f));
+                Box before = Drawn(symbol);
+                AssertBox(new Point3(100f, 46f, 0f), new Point3(122f, 60f, 0f), before, 0.01f);
+
+                R2DGroup group = new R2DCreator().R2DGroupFromR2DImportedSymbol(symbol, form.View.SceneManager);
+                Show(form, group);
+                Assert.Equal(new[] { "R2DCircularArc", "R2DDimension", "R2DLine", "R2DLine", "R2DPolyline", "R2DText" },
+                    group.Children.Select(c => c.GetType().Name).OrderBy(n => n));
+                AssertBox(before.min, before.max, Drawn(group), 0.01f);
+
+                var lib = (HoopsGraphicsLibrary)GraphicsLibrary.Instance;
+                foreach (IRenderable shape in group.Children.Where(c => !(c is R2DText) && !(c is R2DDimension)))
+                {
+                    HoopsSegment s = lib.SegmentOf(shape);
+                    Assert.Equal(FlexColor.Red, s.GetColor(GRAPH_TYPE.LINE));
+                    Assert.Equal(0.0005f, s.LineWidth, 6);
+                    Assert.Equal(LPattern.Dashed, s.LinePattern);
+                }
+                R2DText t = group.Children.OfType<R2DText>().Single();
+                Assert.Equal(FlexColor.Blue, lib.SegmentOf(t).GetColor(GRAPH_TYPE.TEXT));
+                Assert.Equal("T1", Assert.Single(Drawn(t, PrimitiveKind.Text)).Text);
+                R2DDimension d = group.Children.OfType<R2DDimension>().Single();
+                Assert.Equal(dim.Color, lib.SegmentOf(d).GetColor(GRAPH_TYPE.LINE));
+                Assert.Contains("10", Assert.Single(Drawn(d, PrimitiveKind.Text)).Text);
+            }
+        }
+    }
+}
