@@ -108,7 +108,8 @@ namespace QUADATO.Harness.Graphics.Tests
             using (MainForm form = NailboardForm())
             {
                 var path = new R2DCControlPath();
-                var bundle = new R2DCBundle { Obesity = 0.01f, BendingRadius = 0.02f };
+                // 10 mm thick, with 20 mm bends; its ends may be up to 20 mm high.
+                var bundle = new R2DCBundle { Obesity = 0.01f, BendingRadius = 0.02f, MaxRenderHeightStartPoint = 0.02f, MaxRenderHeightEndPoint = 0.02f };
                 var empty = new R2DCBundle { Obesity = 0.01f };
                 path.Add(bundle);
                 path.Add(empty);
@@ -121,10 +122,10 @@ namespace QUADATO.Harness.Graphics.Tests
                 Assert.Equal(2, arcs.Count);
                 Assert.All(arcs.SelectMany(a => a.Points), p => Assert.True(p.Distance(new Point3(0.1f, 0f, 0f)) < 0.02f, "arc point " + p));
                 Assert.True(Drawn(bundle, PrimitiveKind.Line).Count >= 4, "sides drawn");
-                // From end to end of its path, no further out than its thickness.
+                // From end to end of its path, half its thickness to each side.
                 Box box = Drawn(bundle);
-                Assert.True(box.min.X > -0.01f && box.min.Y > -0.01f && box.max.X < 0.21f && box.max.Y < 0.09f, "drawn " + box);
-                Assert.True(box.min.X < 0.01f && box.max.X > 0.19f && box.max.Y > 0.07f, "drawn " + box);
+                Assert.True(box.min.Distance(new Point3(0f, -0.005f, 0f)) < 1e-4f && System.Math.Abs(box.max.X - 0.2f) < 1e-4f
+                    && box.max.Y > 0.085f && box.max.Y < 0.09f, "drawn " + box);
 
                 Assert.False(empty.ValidToRender);
                 Assert.Empty(Drawn(empty, PrimitiveKind.Line));
@@ -144,7 +145,7 @@ namespace QUADATO.Harness.Graphics.Tests
                 graphics.Add(new EntEllipticalArc(new ElArcVals { Center = new Point3(20f, 0f, 0f), Major = new Point3(22f, 0f, 0f), Minor = new Point3(20f, 2f, 0f), End = 0.25f }));
                 var text = new ImportedVectorSubSymbolText(Point3.Zero, FlexFont.Default, FlexColor.Blue);
                 text.Add(new EntText(new Point3(5f, 8f, 0f), "T1", FlexFont.Default, TxtVLocation.Middle, TxtHLocation.Center));
-                var dim = new ImportedVectorSubSymbolDim(Point3.Zero, FlexFont.Default, 0f);
+                var dim = new ImportedVectorSubSymbolDim(Point3.Zero, FlexFont.Default, 0f) { Color = FlexColor.Green };
                 dim.Add(new EntDimLine(new Point3(0f, -2f, 0f), new Point3(10f, -2f, 0f), new Point3(5f, -4f, 0f), "10", DimOrientation.HORIZONTAL, FlexFont.Default));
                 foreach (ImportedVectorSubSymbol sub in new ImportedVectorSubSymbol[] { graphics, text, dim })
                 {
@@ -174,7 +175,7 @@ namespace QUADATO.Harness.Graphics.Tests
                 Assert.Equal(FlexColor.Blue, lib.SegmentOf(t).GetColor(GRAPH_TYPE.TEXT));
                 Assert.Equal("T1", Assert.Single(Drawn(t, PrimitiveKind.Text)).Text);
                 R2DDimension d = group.Children.OfType<R2DDimension>().Single();
-                Assert.Equal(dim.Color, lib.SegmentOf(d).GetColor(GRAPH_TYPE.LINE));
+                Assert.Equal(FlexColor.Green, lib.SegmentOf(d).GetColor(GRAPH_TYPE.LINE));
                 Assert.Contains("10", Assert.Single(Drawn(d, PrimitiveKind.Text)).Text);
             }
         }
