@@ -34,7 +34,7 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         /// <summary>A shown program window with a 3D workspace or a 2D nail-board view.</summary>
-        private static MainForm NewForm(bool nailboard)
+        internal static MainForm NewForm(bool nailboard)
         {
             Program.StartLibrary();
             var form = new MainForm(nailboard, null);

@@ -41,23 +41,13 @@ namespace QUADATO.Harness.Graphics.Tests
         /// <summary>The stand-in library.</summary>
         private static HoopsGraphicsLibrary Lib => (HoopsGraphicsLibrary)GraphicsLibrary.Instance;
 
-        /// <summary>A shown program window with a nail-board or workspace view.</summary>
-        private static MainForm Open(bool nailboard)
-        {
-            Program.StartLibrary();
-            MainForm form = new MainForm(nailboard, null);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         /// <summary>Whether the stand-in drew the renderable: its segment holds primitives.</summary>
         private static bool Drawn(IRenderable r) => Lib.SegmentOf(r)?.Primitives.Count > 0;
 
         [Fact]
         public void Start_ViewsShowTheTrialWatermark()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 Assert.True(form.View.DisplayWatermark);
                 string with = Path.Combine(Path.GetTempPath(), "view_watermark.png"), without = Path.Combine(Path.GetTempPath(), "view_plain.png");
@@ -77,7 +67,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void SetAViewUp_NailboardGridsAreDrawn()
         {
-            using (MainForm form = Open(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var grids = ((IParentOf<IRenderable>)form.View.EnvironmentObjects).Children.ToList();
                 Assert.Equal(3, grids.Count);
@@ -88,7 +78,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void SheetEnvironment_BackgroundIsDrawn()
         {
-            using (MainForm form = Open(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 new GraphicsControl2DLib(form.View).SetUpSupportsObjects();
                 form.View.Render();
@@ -100,7 +90,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void OperatorsAndManipulators_RotateManipulatorHasItsParts()
         {
-            using (MainForm form = Open(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var rot = new R2DRotateManipulator();
                 form.View.Manipulators.Add(rot);
@@ -113,7 +103,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void Basic2DShapes_AddedShapeIsDrawnOnRender()
         {
-            using (MainForm form = Open(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var circle = new R2DCircle(new Point3(5f, 5f, 0f), 2f, false);
                 form.View.Scene.Add(circle);
@@ -129,14 +119,14 @@ namespace QUADATO.Harness.Graphics.Tests
             string dir = Path.Combine(Path.GetTempPath(), "view_" + Guid.NewGuid().ToString("N"));
             var part = new GUIDVer(Guid.NewGuid(), 1);
             var provider = new FolderLibraryProvider(dir);
-            using (MainForm form = Open(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(4f, 0f, 0f), false);
                 form.View.Scene.Add(line);
                 line.Dirty = true;
                 new ControlSceneManager(form.View.Scene, false).Save(provider.GetStorageReadWrite().StorageOpenWrite(part), "Win", false, null, null, provider);
             }
-            using (MainForm form = Open(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 IStorageRead storage = new FolderLibraryProvider(dir).StorageRead;
                 new ControlSceneManager(form.View.Scene, false).LoadEntityGraphics(storage.StorageOpenRead(part), storage, form.View.Scene, "Win", false, false, out _, null);
@@ -166,7 +156,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void ParametricSolids_AreDrawnFromTheirParameters()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var p = (IRenderableParams)form.View;
                 AssertBox(Show(form, new R3DTorus(new Point3(10f, 0f, 0f), 3f, 1f, Vector3.Zero, false, p)), new Point3(6f, -4f, -1f), new Point3(14f, 4f, 1f));
@@ -183,7 +173,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void CoordinateSystems_WedgesAreDrawn()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var cs = Show(form, new R3DCoordinateSystem(1f, Point3.Zero, (IRenderableParams)form.View));
                 var wedges = cs.Children.OfType<R3DCoordinateSystem.CSWedge>().ToList();
@@ -195,7 +185,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void WorkingPlanes3DGrids_PlanesAndGridsAreDrawn()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var p = (IRenderableParams)form.View;
                 AssertBox(Show(form, new R3DFreePlane(Point3.Zero, new Point3(4f, 0f, 0f), new Point3(4f, 3f, 0f), new Point3(0f, 3f, 0f), p)),
@@ -208,7 +198,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void Measure3D_MeasuredLineIsDrawn()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 AssertBox(Show(form, new R3DMeasure("m", new Point3(1f, 2f, 0f), new Point3(5f, 2f, 0f), (IRenderableParams)form.View)),
                     new Point3(1f, 2f, 0f), new Point3(5f, 2f, 0f));
@@ -218,7 +208,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void FlatCables_FlatPathIsDrawnAlongItsControlPoints()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var cable = new R3DFlatPath(FlexColor.Gray80, FlexColor.Red, (IRenderableParams)form.View);
                 var branch = new BranchInfo("main", 0, 1, 1);
@@ -233,7 +223,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void ControlPointsWireLabels_FlatLabelIsDrawnOnItsPath()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var label = new R3DWireLabelFlat(Point3.Zero, 0.2f, 2f, 4f, Vector3Pair.UnitXZ, (IRenderableParams)form.View);
                 label.PathPoints = new[] { new FlatPoint(Point3.Zero, Vector3Pair.UnitXZ, 2f, 0.2f), new FlatPoint(new Point3(4f, 0f, 0f), Vector3Pair.UnitXZ, 2f, 0.2f) };
@@ -244,7 +234,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void ImportedGeometry_SharedShellIsDrawnFromItsVerticesAndIndices()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 // A triangle as the scene deserializer hands it over: vertex and index streams, each with its count first.
                 var shell = new ImportedShellGeometry(Guid.NewGuid());
@@ -259,7 +249,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void RoundWiresBundles_PathIsInterpolatedOnRender()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var wire = new R3DPolycylinderInterpolated(0.5f, PathInterpolationAlg.Rounded, (IRenderableParams)form.View);
                 foreach (Point3 at in new[] { Point3.Zero, new Point3(10f, 0f, 0f), new Point3(10f, 10f, 0f) })
@@ -276,7 +266,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void BendRadiusChecking_TightBendIsFlagged()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var wire = new R3DPolycylinderBendChecking(0.1f, PathInterpolationAlg.Rounded, (IRenderableParams)form.View);
                 foreach (Point3 at in new[] { Point3.Zero, new Point3(10f, 0f, 0f), new Point3(10f, 10f, 0f) })
@@ -292,7 +282,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void WireLabels_LabelFollowsItsPath()
         {
-            using (MainForm form = Open(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 var label = Show(form, new R3DWireLabel(Point3.Zero, 0.5f, (IRenderableParams)form.View));
                 label.PathPoints = new[] { new Point3(1f, 0f, 0f), new Point3(4f, 0f, 0f) };
@@ -304,7 +294,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void RasterImageOnASheet_KeepsThePicturesAspectRatio()
         {
-            using (MainForm form = Open(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 ImageLibrary images = GraphicsLibrary.Instance.ImageLibrary;
                 images.AddImage(new Image(Png(37, 21)) { Name = "sheet_logo" });
