@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Common;
@@ -8,6 +10,7 @@ using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Library;
 using QUADATO.Harness.Core.Serialization.Managers;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.App;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Hoops;
 using QUADATO.Harness.Graphics.LoadContext;
@@ -162,6 +165,78 @@ namespace QUADATO.Harness.Graphics.Tests
             box._needUpdate = RenderableUpdateType.Geometry;
             box.Update();
             Assert.IsType<BoxGeometry>(box.Node.Geometries.Single());
+        }
+    }
+
+    /// <summary>
+    /// Jobs of the base renderables in the program's window: 2D shapes, groups and grips added to a view,
+    /// drawing order, and renderables saved and opened again.
+    /// </summary>
+    [Collection("WinForms")]
+    public class RenderableJobTests
+    {
+        /// <summary>Keeps the forms from installing their synchronization context (see AppTests).</summary>
+        public RenderableJobTests()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+        }
+
+        /// <summary>A nail-board or workspace window of the program, shown.</summary>
+        private static MainForm NewForm(bool nailboard, string path = null)
+        {
+            Program.StartLibrary();
+            var form = new MainForm(nailboard, path);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>Asserts that the renderer holds the renderable with the given box (to 0.001).</summary>
+        private static void AssertDrawn(Point3 min, Point3 max, IRenderable r)
+        {
+            Box b = GraphicsLibrary.Instance.GetBoundingBox(r);
+            Assert.True(b.IsValid() && b.min.Distance(min) < 1e-3f && b.max.Distance(max) < 1e-3f, r.GetType().Name + " drawn " + b);
+        }
+
+        [Fact]
+        public void BasicShapes_AddedToTheScene_AreDrawn_AlsoWhenAddedAgain()
+        {
+            using (MainForm form = NewForm(true))
+            {
+                var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 5f, 0f), false);
+                form.View.Scene.Add(line);
+                AssertDrawn(new Point3(0f, 0f, 0f), new Point3(10f, 5f, 0f), line);
+                form.View.Scene.Remove(line);
+                form.View.Scene.Add(line);
+                AssertDrawn(new Point3(0f, 0f, 0f), new Point3(10f, 5f, 0f), line);
+            }
+        }
+
+        [Fact]
+        public void Groups_AddedToTheScene_DrawTheirMembers()
+        {
+            using (MainForm form = NewForm(true))
+            {
+                var group = new R2DGroup();
+                var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), false);
+                group.Add(line);
+                form.View.Scene.Add(group);
+                AssertDrawn(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), line);
+            }
+        }
+
+        [Fact]
+        public void Grips_ShownInTheScene_AreDrawn()
+        {
+            using (MainForm form = NewForm(true))
+            {
+                var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), false);
+                form.View.Scene.Add(line);
+                line.ShowGripPoints(form.View.Scene);
+                List<IRenderable> grips = form.View.Scene.Children.Where(c => c != line).SelectMany(c => c.Children).ToList();
+                Assert.NotEmpty(grips);
+                Assert.All(grips, g => Assert.True(GraphicsLibrary.Instance.GetBoundingBox(g).IsValid(), "grip drawn"));
+            }
         }
     }
 

@@ -430,9 +430,19 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             {
                 node.Register();
                 node.ForEach(c => c.Register());
+                MarkForDrawing(node);
+                node.ForEach(MarkForDrawing);
+                node.Update(false, true, false);
             }
             MakeDirty();
             return true;
+        }
+
+        /// <summary>Marks a renderable drawn into its segment (not by a node) for a complete redraw.</summary>
+        private static void MarkForDrawing(IRenderable r)
+        {
+            if (!(r is BaseRenderable_New))
+                r._needUpdate = RenderableUpdateType.All;
         }
 
         /// <summary>Adds a child to the tree only.</summary>
