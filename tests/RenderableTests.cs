@@ -15,6 +15,7 @@ using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Hoops;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.NonInclude;
+using QUADATO.Harness.Graphics.Operators;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
@@ -236,6 +237,28 @@ namespace QUADATO.Harness.Graphics.Tests
                 List<IRenderable> grips = form.View.Scene.Children.Where(c => c != line).SelectMany(c => c.Children).ToList();
                 Assert.NotEmpty(grips);
                 Assert.All(grips, g => Assert.True(GraphicsLibrary.Instance.GetBoundingBox(g).IsValid(), "grip drawn"));
+            }
+        }
+
+        [Fact]
+        public void DrawingOrder_GivesAddedShapesAndGridsTheirPlace()
+        {
+            using (MainForm form = NewForm(true))
+            {
+                var order = new ZOrderManager(form.View, true);
+                try
+                {
+                    var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), false);
+                    var grid = new R2DGlobalGrid(10f, 10f);
+                    form.View.Scene.Add(line);
+                    form.View.EnvironmentObjects.Add(grid);
+                    Assert.True(line.RenderPriority > 100000, "line priority " + line.RenderPriority);
+                    Assert.Equal(100001, grid.RenderPriority);
+                }
+                finally
+                {
+                    order.Dispose();
+                }
             }
         }
     }

@@ -13,6 +13,14 @@ namespace QUADATO.Harness.Core.Events
         }
 
         /// <summary>
+        /// Creates arguments with data.
+        /// </summary>
+        public EPCancelEventArg(object data)
+            : base(data)
+        {
+        }
+
+        /// <summary>
         /// True to cancel the action.
         /// </summary>
         public bool Cancel { get; set; }

@@ -85,5 +85,21 @@ namespace QUADATO.Harness.Core.Events
             }
             h?.Invoke(sender, new EPEventArg(data));
         }
+
+        /// <summary>
+        /// Raises the event before its action: calls its before handlers with the sender and the data.
+        /// </summary>
+        /// <returns>True when a handler cancelled the action.</returns>
+        public bool InvokeBefore(NamedEvents name, object sender, object data)
+        {
+            EPCancelableEventHandler h;
+            lock (_lock)
+            {
+                _beforeHandlers.TryGetValue(name, out h);
+            }
+            EPCancelEventArg e = new EPCancelEventArg(data);
+            h?.Invoke(sender, e);
+            return e.Cancel;
+        }
     }
 }

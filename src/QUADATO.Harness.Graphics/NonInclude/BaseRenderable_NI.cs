@@ -200,6 +200,8 @@ namespace QUADATO.Harness.Graphics.NonInclude
         {
             if (node == null || node == this || _children.Contains(node))
                 return false;
+            if (AddingCancelled(node))
+                return false;
             if (node.Parent != null)
                 node.Parent.Remove(node);
             if (RenderableConfig.Generate_names && string.IsNullOrEmpty(node.Name))

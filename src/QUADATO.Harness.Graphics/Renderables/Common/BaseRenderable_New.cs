@@ -420,6 +420,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             if (node == null || node == this || Contains(node))
                 return false;
+            if (AddingCancelled(node))
+                return false;
             IRenderable old = node.Parent;
             if (old != null)
                 old.Remove(node);

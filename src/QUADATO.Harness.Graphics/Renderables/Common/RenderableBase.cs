@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using QUADATO.Harness.Common;
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Core;
+using QUADATO.Harness.Core.Events;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library.Interfaces;
 using QUADATO.Harness.Core.Serialization.FlexStream;
@@ -219,6 +221,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         public void SetParent(IRenderable parent)
         {
             _parent = parent;
+        }
+
+        /// <summary>Raises <see cref="NamedEvents.CONTAINEROBJECTADDED"/> before the child is added; true when a handler cancelled it.</summary>
+        protected bool AddingCancelled(IRenderable child)
+        {
+            return Singleton<EventProvider>.Instance.InvokeBefore(NamedEvents.CONTAINEROBJECTADDED, this, new object[] { child });
         }
         #endregion
 
