@@ -123,10 +123,15 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             get { return RENDERABLE_TYPE.BaseRenderable; }
         }
 
-        /// <summary>Creation parameters.</summary>
+        /// <summary>Creation parameters; for a loaded renderable the loading context of its node.</summary>
         public IRenderableParams RenderableParams
         {
-            get { return _renderableParams; }
+            get
+            {
+                if (_renderableParams == null && _SceneNode?.LoadingContext != null)
+                    _renderableParams = new LoadingContextParams(_SceneNode.LoadingContext);
+                return _renderableParams;
+            }
         }
 
         /// <summary>The node holding geometries, matrix and style.</summary>
