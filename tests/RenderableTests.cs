@@ -16,6 +16,7 @@ using QUADATO.Harness.Graphics.Hoops;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.NonInclude;
 using QUADATO.Harness.Graphics.Operators;
+using QUADATO.Harness.Graphics.Renderables;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
@@ -259,6 +260,45 @@ namespace QUADATO.Harness.Graphics.Tests
                 {
                     order.Dispose();
                 }
+            }
+        }
+
+        /// <summary>Saves a workspace scene holding the renderable and opens the file in a new workspace window.</summary>
+        private static MainForm SaveAndOpen(Func<IRenderableParams, IRenderable> create)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "rt_" + Guid.NewGuid().ToString("N") + ".scene");
+            using (MainForm form = NewForm(false))
+            {
+                form.View.Scene.Add(create((IRenderableParams)form.View));
+                form.SaveScene(path);
+            }
+            return NewForm(false, path);
+        }
+
+        [Fact]
+        public void CoordinateSystems_SavedAndOpened_ComeBackWithTheirAxes()
+        {
+            using (MainForm form = SaveAndOpen(p => new R3DCoordinateSystem(10f, new Point3(5f, 0f, 0f), p)))
+            {
+                var cs = Assert.IsType<R3DCoordinateSystem>(form.View.Scene.Children.Single());
+                Assert.Equal(6, cs.ChildCount);
+                Assert.True(GraphicsLibrary.Instance.GetBoundingBox(cs).IsValid(), "axes drawn");
+            }
+        }
+
+        [Fact]
+        public void HandlesAndMountingPoints_SavedAndOpened_ComeBackWithTheirGeometry()
+        {
+            using (MainForm form = SaveAndOpen(p => new R3DHandle(new Point3(5f, 0f, 0f), p, HandleGridPosition.Center, false)))
+            {
+                var handle = Assert.IsType<R3DHandle>(form.View.Scene.Children.Single());
+                Assert.IsType<BoxCenteredGeometry>(handle.Node.Geometries.Single());
+                Assert.True(GraphicsLibrary.Instance.GetBoundingBox(handle).IsValid(), "handle drawn");
+            }
+            using (MainForm form = SaveAndOpen(p => new R3DMountingPoint(new Point3(5f, 0f, 0f), p, false, "m")))
+            {
+                var point = Assert.IsType<R3DMountingPoint>(form.View.Scene.Children.Single());
+                Assert.True(GraphicsLibrary.Instance.GetBoundingBox(point).IsValid(), "mounting point drawn");
             }
         }
     }

@@ -290,7 +290,7 @@ namespace QUADATO.Harness.Graphics.Serializers
             //Create geometries collection
             var toSerialize = new LinkedList<SceneNode>();
             foreach (var rootNode in nodes)
-                rootNode.FillAllSubNodes(toSerialize, n => n.IsBreakingSerialization);
+                rootNode.FillAllSubNodes(toSerialize, n => n != rootNode && n.Parent.IsBreakingSerialization);
             GeometryCollection geoms = new GeometryCollection(toSerialize.SelectMany(n => n.Geometries));
             if (serializeSharedGeoms)
                 SaveSharedGeometriesInternal(toSerialize, fullSave, changeGeomSaveState, disposeLoaders);
