@@ -20,6 +20,7 @@ using QUADATO.Harness.Graphics.Renderables;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Lib3D;
+using QUADATO.Harness.Graphics.Renderables.Nailboard;
 using QUADATO.Harness.Graphics.Serializers;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.Geometries;
@@ -299,6 +300,41 @@ namespace QUADATO.Harness.Graphics.Tests
             {
                 var point = Assert.IsType<R3DMountingPoint>(form.View.Scene.Children.Single());
                 Assert.True(GraphicsLibrary.Instance.GetBoundingBox(point).IsValid(), "mounting point drawn");
+            }
+        }
+
+        [Fact]
+        public void SheetEnvironment_DrawsTheBackgroundAndTheInnerGridWithinTheMargin()
+        {
+            using (MainForm form = NewForm(true))
+            {
+                var background = new R2DBackground(200f, 100f);
+                form.View.EnvironmentObjects.Add(background);
+                AssertDrawn(new Point3(0f, 0f, 0f), new Point3(200f, 100f, 0f), background);
+
+                var frame = new R2DPrintFrame("A4");
+                form.View.EnvironmentObjects.Add(frame);
+                frame.SetScale(1f);
+                frame.SetSize(100f, 50f);
+                frame.SetMargin(10f);
+                frame.SetMultipage(2, 1);
+                frame.SetMultipage(true);
+                // two pages of 80 x 30 inside the margin: the grid line between them
+                AssertDrawn(new Point3(90f, 10f, 0f), new Point3(90f, 40f, 0f), frame.Children.OfType<R2DInnerGrid>().Single());
+            }
+        }
+
+        [Fact]
+        public void RasterImage_KeepingTheAspectRatio_StaysInItsPlace()
+        {
+            using (MainForm form = NewForm(true))
+            {
+                var image = new R2DImage(new ImageBackground2D { ImageName = "photo.png" }, true, new Point3(100f, 140f, 0f), new Point3(140f, 140f, 0f),
+                    new Point3(140f, 100f, 0f), new Point3(100f, 100f, 0f), false);
+                form.View.Scene.Add(image);
+                AssertDrawn(new Point3(100f, 100f, 0f), new Point3(140f, 140f, 0f), image);
+                image.UseAspectRatio = true;
+                AssertDrawn(new Point3(100f, 100f, 0f), new Point3(140f, 140f, 0f), image);
             }
         }
     }

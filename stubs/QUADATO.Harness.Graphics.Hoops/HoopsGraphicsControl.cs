@@ -59,9 +59,10 @@ namespace QUADATO.Harness.Graphics.Hoops
             }
             CreateCamera();
             HoopsGraphicsLibrary.AddControl(this);
-            if (_sceneNode != null && !Scene.Attached)
+            // the renderer holds the control's root nodes: 2D renderables added to them are drawn
+            foreach (IRenderable root in RootRenderables.Where(r => !r.Attached))
             {
-                Scene.Register();
+                root.Register();
             }
         }
 

@@ -13,5 +13,15 @@ namespace QUADATO.Harness.Core.Common
             : base(parentNet, changed)
         {
         }
+
+        /// <summary>Where geometry built in place has the origin of the frame: the translation last given to <see cref="Init(Matrix4)"/>.</summary>
+        public Vector3 GeometryOrigin { get; private set; }
+
+        /// <summary>Sets the frame of geometry built in place (its origin is taken out when drawing).</summary>
+        public override void Init(Matrix4 m)
+        {
+            GeometryOrigin = m.Translation;
+            base.Init(m);
+        }
     }
 }

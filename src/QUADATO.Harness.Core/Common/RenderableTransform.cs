@@ -66,11 +66,11 @@ namespace QUADATO.Harness.Core.Common
         /// <summary>Resets the matrix to identity.</summary>
         public void Init()
         {
-            Matrix = Matrix4.Identity;
+            Init(Matrix4.Identity);
         }
 
         /// <summary>Sets the matrix.</summary>
-        public void Init(Matrix4 m)
+        public virtual void Init(Matrix4 m)
         {
             Matrix = m;
         }

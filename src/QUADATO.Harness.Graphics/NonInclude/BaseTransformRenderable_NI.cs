@@ -99,10 +99,10 @@ namespace QUADATO.Harness.Graphics.NonInclude
             set { _pTransform.Translation = value; }
         }
 
-        /// <summary>Origin of the renderable in the parent's coordinates.</summary>
+        /// <summary>Origin of the renderable in the parent's coordinates: the origin of the construction frame, placed.</summary>
         public virtual Point3 Origin
         {
-            get { return _pTransform.Matrix * Point3.Zero; }
+            get { return TransformLocal * Point3.Zero; }
         }
 
         /// <summary>Origin of the renderable in world coordinates.</summary>
@@ -171,8 +171,8 @@ namespace QUADATO.Harness.Graphics.NonInclude
         /// <summary>Sets the own matrix of the open segment.</summary>
         protected override void ApplyMatrix(GraphicsLibrary lib)
         {
-            // geometry is built in place: the construction's rotation and scale turn it about the construction origin
-            lib.SetMatrix(this, TransformLocal * Matrix4.FromTranslation(-_cTransform.Translation));
+            // geometry built in place (Construction.Init) is turned about its construction origin; a frame set otherwise moves it
+            lib.SetMatrix(this, TransformLocal * Matrix4.FromTranslation(-_cTransform.GeometryOrigin));
         }
 
         /// <summary>Redraws the matrix too when the geometry is redrawn.</summary>
@@ -209,7 +209,7 @@ namespace QUADATO.Harness.Graphics.NonInclude
             if (_positionMatrix.IsValid())
                 _pTransform.Init(_positionMatrix);
             if (_constructionMatrix.IsValid())
-                _cTransform.Init(_constructionMatrix);
+                _cTransform.Matrix = _constructionMatrix;
         }
         #endregion
     }
