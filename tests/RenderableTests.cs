@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using QUADATO.Harness.Common;
 using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Graphicals;
+using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library;
 using QUADATO.Harness.Core.Serialization.Managers;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
@@ -336,6 +338,34 @@ namespace QUADATO.Harness.Graphics.Tests
                 image.UseAspectRatio = true;
                 AssertDrawn(new Point3(100f, 100f, 0f), new Point3(140f, 140f, 0f), image);
             }
+        }
+
+        [Fact]
+        public void LibraryPartGraphics_ShellSavedByTheSceneManager_ComesBackInPlace()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rtlib_" + Guid.NewGuid().ToString("N"));
+            var part = new GUIDVer(Guid.NewGuid(), 1);
+            using (MainForm form = NewForm(false))
+            {
+                var p = (IRenderableParams)form.View;
+                // importers make shells through the protected constructor
+                var shell = (R3DShell)Activator.CreateInstance(typeof(R3DShell), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                    new object[] { new Point3[0], new int[0], null, null, p }, null);
+                var root = new R3DEmpty(false, p);
+                root.Add(shell);
+                shell.TranslateBy(new Vector3(5f, 0f, 0f));
+                var provider = new FolderLibraryProvider(dir);
+                new ControlSceneManager(root, false).Save(provider.GetStorageReadWrite().StorageOpenWrite(part), "MainStruct", false, null, null, provider);
+
+                var target = new R3DEmpty(false, p);
+                form.View.Scene.Add(target);
+                IStorageRead storage = provider.StorageRead;
+                LibPartLoader.LoadEntityGraphics3D(null, form.View.LoadingContext, storage.StorageOpenRead(part), storage, target, false, out _, part);
+                var back = Assert.IsType<R3DShell>(target.Children.Single());
+                Assert.Equal(shell.ID, back.ID);
+                Assert.Equal(new Vector3(5f, 0f, 0f), back.Node.Translation);
+            }
+            Directory.Delete(dir, true);
         }
     }
 

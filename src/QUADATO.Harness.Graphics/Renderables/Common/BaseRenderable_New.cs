@@ -1048,6 +1048,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             _selectableType = SelectionType.Entity;
             if (string.IsNullOrEmpty(_ID))
                 _ID = Guid.NewGuid().ToString();
+            // files written before the node held the data: the loader names the context of the new node
+            if (_SceneNode == null && LoadingContext.GetLoadingContextFunc != null)
+                CreateNode(LoadingContext.GetLoadingContextFunc());
         }
 
         /// <summary>Kind of object on the clipboard.</summary>

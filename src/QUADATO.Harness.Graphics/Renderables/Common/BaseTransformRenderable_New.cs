@@ -14,7 +14,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
     [SerializedClass("r_basetransform")]
     public class BaseTransformRenderable_New : BaseRenderable_New, ITransformRenderable
     {
-        /// <summary>Placement of files written before the node held the matrix (null unless an old file set it; not written).</summary>
+        /// <summary>Placement as written with the renderable (files that do not hold the node).</summary>
+        [Serialized("pmat")]
+        private Matrix4 _positionMatrix = Matrix4.Identity;
+
+        /// <summary>Placement read with the renderable (null unless the renderable was read).</summary>
         [NonSerialized]
         protected PositionTransform _pTransform;
 
@@ -140,6 +144,25 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 return;
             _SceneNode.ScaleBy(s, c);
             MakeDirty();
+        }
+        #endregion
+
+        #region Serialization
+        /// <summary>Stores the placement of the node.</summary>
+        public override void BeforeSerialize()
+        {
+            base.BeforeSerialize();
+            _positionMatrix = _SceneNode != null ? _SceneNode.Matrix : Matrix4.Identity;
+        }
+
+        /// <summary>Restores the placement, into the node when there is one.</summary>
+        public override void AfterDeserialize()
+        {
+            base.AfterDeserialize();
+            _pTransform = new PositionTransform(() => ParentNetMatrix, null);
+            if (_positionMatrix.IsValid())
+                _pTransform.Init(_positionMatrix);
+            SetNodeMatrix(_pTransform.Matrix);
         }
         #endregion
 
