@@ -12,6 +12,7 @@ using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library;
 using QUADATO.Harness.Core.Serialization.Managers;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.App;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Hoops;
@@ -340,32 +341,58 @@ namespace QUADATO.Harness.Graphics.Tests
             }
         }
 
+        /// <summary>The imported shell geometry of a shell renderable.</summary>
+        private static ImportedShellGeometry ShellOf(R3DShell shell)
+        {
+            return (ImportedShellGeometry)shell.Node.Geometries.OfType<IGeometryReference>().Single().GetSharedGeometry(shell.Node);
+        }
+
         [Fact]
-        public void LibraryPartGraphics_ShellSavedByTheSceneManager_ComesBackInPlace()
+        public void LibraryPartGraphics_ShellSavedByTheSceneManager_ComesBackInPlaceWithItsVertices()
         {
             string dir = Path.Combine(Path.GetTempPath(), "rtlib_" + Guid.NewGuid().ToString("N"));
             var part = new GUIDVer(Guid.NewGuid(), 1);
+            float[] vertices = { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 1f, 0f };
             using (MainForm form = NewForm(false))
             {
-                var p = (IRenderableParams)form.View;
-                // importers make shells through the protected constructor
+                // an imported shell (importers use the protected constructor and fill the geometry's data)
+                var imported = new LoadingContextParams(new LoadingContext("import"));
                 var shell = (R3DShell)Activator.CreateInstance(typeof(R3DShell), BindingFlags.NonPublic | BindingFlags.Instance, null,
-                    new object[] { new Point3[0], new int[0], null, null, p }, null);
-                var root = new R3DEmpty(false, p);
+                    new object[] { new Point3[0], new int[0], null, null, imported }, null);
+                ImportedShellGeometry data = ShellOf(shell);
+                data.VerticeR = Numbers(w => { w.Write(vertices.Length); Array.ForEach(vertices, w.Write); });
+                data.IndicesR = Numbers(w => { w.Write(4); Array.ForEach(new[] { 3, 0, 1, 2 }, w.Write); });
+                var root = new R3DEmpty(false, imported);
                 root.Add(shell);
                 shell.TranslateBy(new Vector3(5f, 0f, 0f));
                 var provider = new FolderLibraryProvider(dir);
                 new ControlSceneManager(root, false).Save(provider.GetStorageReadWrite().StorageOpenWrite(part), "MainStruct", false, null, null, provider);
 
-                var target = new R3DEmpty(false, p);
+                var target = new R3DEmpty(false, (IRenderableParams)form.View);
                 form.View.Scene.Add(target);
                 IStorageRead storage = provider.StorageRead;
                 LibPartLoader.LoadEntityGraphics3D(null, form.View.LoadingContext, storage.StorageOpenRead(part), storage, target, false, out _, part);
                 var back = Assert.IsType<R3DShell>(target.Children.Single());
                 Assert.Equal(shell.ID, back.ID);
                 Assert.Equal(new Vector3(5f, 0f, 0f), back.Node.Translation);
+                ImportedShellGeometry loaded = ShellOf(back);
+                Assert.True(loaded.Activate(back.Node), "shell data read back");
+                BinaryReader r = loaded.VerticeR;
+                Assert.Equal(vertices.Length, r.ReadInt32());
+                Assert.Equal(vertices, Enumerable.Range(0, vertices.Length).Select(i => r.ReadSingle()));
             }
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>A reader of the numbers that the action writes.</summary>
+        private static BinaryReader Numbers(Action<BinaryWriter> write)
+        {
+            var ms = new MemoryStream();
+            var w = new BinaryWriter(ms);
+            write(w);
+            w.Flush();
+            ms.Position = 0;
+            return new BinaryReader(ms);
         }
     }
 

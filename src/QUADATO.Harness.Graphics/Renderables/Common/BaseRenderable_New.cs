@@ -14,6 +14,7 @@ using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Core.Utils;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.Operators;
 using QUADATO.Harness.MathLib;
@@ -1082,10 +1083,48 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             set { _exportList = value; }
         }
 
-        /// <summary>The extra binary data: the serialized node.</summary>
+        /// <summary>The extra binary data: the imported shell of the node as the shell loader reads it back (a leading 0 when there is none).</summary>
         public override byte[] FillSafetyData()
         {
-            return _SceneNode != null ? FileManager.SerializeObject(_SceneNode) : new byte[0];
+            using (MemoryStream ms = new MemoryStream())
+            using (BinaryWriter w = new BinaryWriter(ms))
+            {
+                ImportedShellGeometry shell = ImportedShell();
+                w.Write(shell != null ? 1 : 0);
+                if (shell != null)
+                {
+                    CopyShellArray(shell.VerticeR, w, 3);
+                    CopyShellArray(shell.IndicesR, w, 1);
+                    CopyShellArray(shell.NormalsR, w, 3);
+                    CopyShellArray(shell.TexCoordsR, w, 3);
+                    shell.DisposeReaders();
+                }
+                w.Flush();
+                return ms.ToArray();
+            }
+        }
+
+        /// <summary>The imported shell of the node with its data ready to read, or null.</summary>
+        private ImportedShellGeometry ImportedShell()
+        {
+            if (_SceneNode == null)
+                return null;
+            foreach (IGeometryReference gr in _SceneNode.Geometries.OfType<IGeometryReference>())
+            {
+                if (gr.GetSharedGeometry(_SceneNode) is ImportedShellGeometry shell
+                    && (shell.VerticeR != null || (_SceneNode.Loader != null && shell.Activate(_SceneNode))))
+                    return shell;
+            }
+            return null;
+        }
+
+        /// <summary>Copies an array of a shell geometry (its count of numbers, then the numbers) as its count of items of the given size and the numbers.</summary>
+        private static void CopyShellArray(BinaryReader r, BinaryWriter w, int itemSize)
+        {
+            int n = r != null ? r.ReadInt32() : 0;
+            w.Write(n / itemSize);
+            if (n > 0)
+                w.Write(r.ReadBytes(4 * n));
         }
 
         /// <summary>Writes the extra binary data to a stream.</summary>
