@@ -347,39 +347,72 @@ namespace QUADATO.Harness.Graphics.Tests
             return (ImportedShellGeometry)shell.Node.Geometries.OfType<IGeometryReference>().Single().GetSharedGeometry(shell.Node);
         }
 
+        /// <summary>The vertices of the imported shell that <see cref="SaveImportedShell"/> saves.</summary>
+        private static readonly float[] ShellVertices = { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 1f, 0f };
+
+        /// <summary>
+        /// Saves an imported shell moved to (5,0,0) with <see cref="ShellVertices"/> into the part storage, as the scene manager
+        /// saves a window (the format before the node held the data); returns the shell's ID.
+        /// </summary>
+        private static string SaveImportedShell(FolderLibraryProvider provider, GUIDVer part)
+        {
+            // importers use the protected constructor and fill the geometry's data
+            var imported = new LoadingContextParams(new LoadingContext("import"));
+            var shell = (R3DShell)Activator.CreateInstance(typeof(R3DShell), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new object[] { new Point3[0], new int[0], null, null, imported }, null);
+            ImportedShellGeometry data = ShellOf(shell);
+            data.VerticeR = Numbers(w => { w.Write(ShellVertices.Length); Array.ForEach(ShellVertices, w.Write); });
+            data.IndicesR = Numbers(w => { w.Write(4); Array.ForEach(new[] { 3, 0, 1, 2 }, w.Write); });
+            var root = new R3DEmpty(false, imported);
+            root.Add(shell);
+            shell.TranslateBy(new Vector3(5f, 0f, 0f));
+            new ControlSceneManager(root, false).Save(provider.GetStorageReadWrite().StorageOpenWrite(part), "MainStruct", false, null, null, provider);
+            return shell.ID;
+        }
+
+        /// <summary>Asserts that the loaded renderable is the saved shell, in its place, with its vertices.</summary>
+        private static void AssertShellBack(string id, IRenderable loaded)
+        {
+            var back = Assert.IsType<R3DShell>(loaded);
+            Assert.Equal(id, back.ID);
+            Assert.Equal(new Vector3(5f, 0f, 0f), back.Node.Translation);
+            ImportedShellGeometry g = ShellOf(back);
+            Assert.True(g.Activate(back.Node), "shell data read back");
+            Assert.Equal(ShellVertices.Length, g.VerticeR.ReadInt32());
+            Assert.Equal(ShellVertices, ShellVertices.Select(v => g.VerticeR.ReadSingle()));
+        }
+
         [Fact]
         public void LibraryPartGraphics_ShellSavedByTheSceneManager_ComesBackInPlaceWithItsVertices()
         {
             string dir = Path.Combine(Path.GetTempPath(), "rtlib_" + Guid.NewGuid().ToString("N"));
             var part = new GUIDVer(Guid.NewGuid(), 1);
-            float[] vertices = { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 1f, 0f };
+            var provider = new FolderLibraryProvider(dir);
+            string id = SaveImportedShell(provider, part);
             using (MainForm form = NewForm(false))
             {
-                // an imported shell (importers use the protected constructor and fill the geometry's data)
-                var imported = new LoadingContextParams(new LoadingContext("import"));
-                var shell = (R3DShell)Activator.CreateInstance(typeof(R3DShell), BindingFlags.NonPublic | BindingFlags.Instance, null,
-                    new object[] { new Point3[0], new int[0], null, null, imported }, null);
-                ImportedShellGeometry data = ShellOf(shell);
-                data.VerticeR = Numbers(w => { w.Write(vertices.Length); Array.ForEach(vertices, w.Write); });
-                data.IndicesR = Numbers(w => { w.Write(4); Array.ForEach(new[] { 3, 0, 1, 2 }, w.Write); });
-                var root = new R3DEmpty(false, imported);
-                root.Add(shell);
-                shell.TranslateBy(new Vector3(5f, 0f, 0f));
-                var provider = new FolderLibraryProvider(dir);
-                new ControlSceneManager(root, false).Save(provider.GetStorageReadWrite().StorageOpenWrite(part), "MainStruct", false, null, null, provider);
-
                 var target = new R3DEmpty(false, (IRenderableParams)form.View);
                 form.View.Scene.Add(target);
                 IStorageRead storage = provider.StorageRead;
                 LibPartLoader.LoadEntityGraphics3D(null, form.View.LoadingContext, storage.StorageOpenRead(part), storage, target, false, out _, part);
-                var back = Assert.IsType<R3DShell>(target.Children.Single());
-                Assert.Equal(shell.ID, back.ID);
-                Assert.Equal(new Vector3(5f, 0f, 0f), back.Node.Translation);
-                ImportedShellGeometry loaded = ShellOf(back);
-                Assert.True(loaded.Activate(back.Node), "shell data read back");
-                BinaryReader r = loaded.VerticeR;
-                Assert.Equal(vertices.Length, r.ReadInt32());
-                Assert.Equal(vertices, Enumerable.Range(0, vertices.Length).Select(i => r.ReadSingle()));
+                AssertShellBack(id, target.Children.Single());
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void ImportedGeometry_OldSceneOfAShell_OpensInTheViewWithItsVertices()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rtimp_" + Guid.NewGuid().ToString("N"));
+            var part = new GUIDVer(Guid.NewGuid(), 1);
+            var provider = new FolderLibraryProvider(dir);
+            string id = SaveImportedShell(provider, part);
+            using (MainForm form = NewForm(false))
+            using (var loader = new SceneLoaderStd(provider.StorageRead, "MainStruct", provider.StorageRead.StorageOpenRead(part)))
+            {
+                loader.LoadData(SerializerLifetime.OnRequest, true, form.View.LoadingContext);
+                loader.AddToScene(form.View.Scene, form.View);
+                AssertShellBack(id, form.View.Scene.Children.Single());
             }
             Directory.Delete(dir, true);
         }
