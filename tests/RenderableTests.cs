@@ -370,51 +370,53 @@ namespace QUADATO.Harness.Graphics.Tests
             return shell.ID;
         }
 
-        /// <summary>Asserts that the loaded renderable is the saved shell, in its place, with its vertices.</summary>
-        private static void AssertShellBack(string id, IRenderable loaded)
+        /// <summary>
+        /// Saves the imported shell into a new part storage, loads it in a workspace window by the given call (form, storage,
+        /// file ID, part), and asserts that the result is the saved shell, in its place, with its vertices.
+        /// </summary>
+        private static void AssertSavedShellComesBack(Func<MainForm, IStorageRead, int, GUIDVer, IRenderable> load)
         {
-            var back = Assert.IsType<R3DShell>(loaded);
-            Assert.Equal(id, back.ID);
-            Assert.Equal(new Vector3(5f, 0f, 0f), back.Node.Translation);
-            ImportedShellGeometry g = ShellOf(back);
-            Assert.True(g.Activate(back.Node), "shell data read back");
-            Assert.Equal(ShellVertices.Length, g.VerticeR.ReadInt32());
-            Assert.Equal(ShellVertices, ShellVertices.Select(v => g.VerticeR.ReadSingle()));
+            string dir = Path.Combine(Path.GetTempPath(), "rtshell_" + Guid.NewGuid().ToString("N"));
+            var part = new GUIDVer(Guid.NewGuid(), 1);
+            var provider = new FolderLibraryProvider(dir);
+            string id = SaveImportedShell(provider, part);
+            using (MainForm form = NewForm(false))
+            {
+                IStorageRead storage = provider.StorageRead;
+                var back = Assert.IsType<R3DShell>(load(form, storage, storage.StorageOpenRead(part), part));
+                Assert.Equal(id, back.ID);
+                Assert.Equal(new Vector3(5f, 0f, 0f), back.Node.Translation);
+                ImportedShellGeometry g = ShellOf(back);
+                Assert.True(g.Activate(back.Node), "shell data read back");
+                Assert.Equal(ShellVertices.Length, g.VerticeR.ReadInt32());
+                Assert.Equal(ShellVertices, ShellVertices.Select(v => g.VerticeR.ReadSingle()));
+            }
+            Directory.Delete(dir, true);
         }
 
         [Fact]
         public void LibraryPartGraphics_ShellSavedByTheSceneManager_ComesBackInPlaceWithItsVertices()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "rtlib_" + Guid.NewGuid().ToString("N"));
-            var part = new GUIDVer(Guid.NewGuid(), 1);
-            var provider = new FolderLibraryProvider(dir);
-            string id = SaveImportedShell(provider, part);
-            using (MainForm form = NewForm(false))
+            AssertSavedShellComesBack((form, storage, fid, part) =>
             {
                 var target = new R3DEmpty(false, (IRenderableParams)form.View);
                 form.View.Scene.Add(target);
-                IStorageRead storage = provider.StorageRead;
-                LibPartLoader.LoadEntityGraphics3D(null, form.View.LoadingContext, storage.StorageOpenRead(part), storage, target, false, out _, part);
-                AssertShellBack(id, target.Children.Single());
-            }
-            Directory.Delete(dir, true);
+                LibPartLoader.LoadEntityGraphics3D(null, form.View.LoadingContext, fid, storage, target, false, out _, part);
+                return target.Children.Single();
+            });
         }
 
         [Fact]
         public void ImportedGeometry_OldSceneOfAShell_OpensInTheViewWithItsVertices()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "rtimp_" + Guid.NewGuid().ToString("N"));
-            var part = new GUIDVer(Guid.NewGuid(), 1);
-            var provider = new FolderLibraryProvider(dir);
-            string id = SaveImportedShell(provider, part);
-            using (MainForm form = NewForm(false))
-            using (var loader = new SceneLoaderStd(provider.StorageRead, "MainStruct", provider.StorageRead.StorageOpenRead(part)))
+            AssertSavedShellComesBack((form, storage, fid, part) =>
             {
-                loader.LoadData(SerializerLifetime.OnRequest, true, form.View.LoadingContext);
+                // the view's context keeps the loader until its next update, as the program's window does
+                var loader = new SceneLoaderStd(storage, "MainStruct", fid);
+                loader.LoadData(SerializerLifetime.NextUpdate, true, form.View.LoadingContext);
                 loader.AddToScene(form.View.Scene, form.View);
-                AssertShellBack(id, form.View.Scene.Children.Single());
-            }
-            Directory.Delete(dir, true);
+                return form.View.Scene.Children.Single();
+            });
         }
 
         /// <summary>A reader of the numbers that the action writes.</summary>
