@@ -179,10 +179,10 @@ namespace QUADATO.Harness.Graphics.Tests
     /// drawing order, and renderables saved and opened again.
     /// </summary>
     [Collection("WinForms")]
-    public class RenderableJobTests
+    public class BaseRenderableJobTests
     {
         /// <summary>Keeps the forms from installing their synchronization context (see AppTests).</summary>
-        public RenderableJobTests()
+        public BaseRenderableJobTests()
         {
             WindowsFormsSynchronizationContext.AutoInstall = false;
         }

@@ -1134,13 +1134,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             where.Write(b, 0, b.Length);
         }
 
-        /// <summary>Restores the node from the extra data written by <see cref="FillSafetyData()"/>.</summary>
+        /// <summary>Nothing to restore: the loader of the node reads the data written by <see cref="FillSafetyData()"/>.</summary>
         public virtual void LoadFromSafetyData(byte[] userdata)
         {
-            if (userdata == null || userdata.Length == 0)
-                return;
-            if (FileManager.DeserializeObject(userdata) is SceneNode node)
-                Node = node;
         }
 
         /// <summary>Writes the renderable with its children to a file.</summary>
