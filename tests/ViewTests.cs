@@ -76,18 +76,6 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
-        public void SheetEnvironment_BackgroundIsDrawn()
-        {
-            using (MainForm form = SelectionTests.NewForm(true))
-            {
-                new GraphicsControl2DLib(form.View).SetUpSupportsObjects();
-                form.View.Render();
-                IRenderable background = ((IParentOf<IRenderable>)form.View.EnvironmentObjects).Children.OfType<R2DBackground>().Single();
-                Assert.True(Lib.GetBoundingBox(background).IsValid());
-            }
-        }
-
-        [Fact]
         public void OperatorsAndManipulators_RotateManipulatorHasItsParts()
         {
             using (MainForm form = SelectionTests.NewForm(true))

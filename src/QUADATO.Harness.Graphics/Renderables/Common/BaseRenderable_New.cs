@@ -14,6 +14,7 @@ using QUADATO.Harness.Core.Settings;
 using QUADATO.Harness.Core.Utils;
 using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
+using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.LoadContext;
 using QUADATO.Harness.Graphics.Operators;
 using QUADATO.Harness.MathLib;
@@ -123,10 +124,15 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             get { return RENDERABLE_TYPE.BaseRenderable; }
         }
 
-        /// <summary>Creation parameters.</summary>
+        /// <summary>Creation parameters; for a loaded renderable the loading context of its node.</summary>
         public IRenderableParams RenderableParams
         {
-            get { return _renderableParams; }
+            get
+            {
+                if (_renderableParams == null && _SceneNode?.LoadingContext != null)
+                    _renderableParams = new LoadingContextParams(_SceneNode.LoadingContext);
+                return _renderableParams;
+            }
         }
 
         /// <summary>The node holding geometries, matrix and style.</summary>
@@ -420,6 +426,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             if (node == null || node == this || Contains(node))
                 return false;
+            if (AddingCancelled(node))
+                return false;
             IRenderable old = node.Parent;
             if (old != null)
                 old.Remove(node);
@@ -430,9 +438,19 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             {
                 node.Register();
                 node.ForEach(c => c.Register());
+                MarkForDrawing(node);
+                node.ForEach(MarkForDrawing);
+                node.Update(false, true, false);
             }
             MakeDirty();
             return true;
+        }
+
+        /// <summary>Marks a renderable drawn into its segment (not by a node) for a complete redraw.</summary>
+        private static void MarkForDrawing(IRenderable r)
+        {
+            if (!(r is BaseRenderable_New))
+                r._needUpdate = RenderableUpdateType.All;
         }
 
         /// <summary>Adds a child to the tree only.</summary>
@@ -1031,6 +1049,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             _selectableType = SelectionType.Entity;
             if (string.IsNullOrEmpty(_ID))
                 _ID = Guid.NewGuid().ToString();
+            // files written before the node held the data: the loader names the context of the new node
+            if (_SceneNode == null && LoadingContext.GetLoadingContextFunc != null)
+                CreateNode(LoadingContext.GetLoadingContextFunc());
         }
 
         /// <summary>Kind of object on the clipboard.</summary>
@@ -1062,10 +1083,48 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             set { _exportList = value; }
         }
 
-        /// <summary>The extra binary data: the serialized node.</summary>
+        /// <summary>The extra binary data: the imported shell of the node as the shell loader reads it back (a leading 0 when there is none).</summary>
         public override byte[] FillSafetyData()
         {
-            return _SceneNode != null ? FileManager.SerializeObject(_SceneNode) : new byte[0];
+            using (MemoryStream ms = new MemoryStream())
+            using (BinaryWriter w = new BinaryWriter(ms))
+            {
+                ImportedShellGeometry shell = ImportedShell();
+                w.Write(shell != null ? 1 : 0);
+                if (shell != null)
+                {
+                    CopyShellArray(shell.VerticeR, w, 3);
+                    CopyShellArray(shell.IndicesR, w, 1);
+                    CopyShellArray(shell.NormalsR, w, 3);
+                    CopyShellArray(shell.TexCoordsR, w, 3);
+                    shell.DisposeReaders();
+                }
+                w.Flush();
+                return ms.ToArray();
+            }
+        }
+
+        /// <summary>The imported shell of the node with its data ready to read, or null.</summary>
+        private ImportedShellGeometry ImportedShell()
+        {
+            if (_SceneNode == null)
+                return null;
+            foreach (IGeometryReference gr in _SceneNode.Geometries.OfType<IGeometryReference>())
+            {
+                if (gr.GetSharedGeometry(_SceneNode) is ImportedShellGeometry shell
+                    && (shell.VerticeR != null || (_SceneNode.Loader != null && shell.Activate(_SceneNode))))
+                    return shell;
+            }
+            return null;
+        }
+
+        /// <summary>Copies an array of a shell geometry (its count of numbers, then the numbers) as its count of items of the given size and the numbers.</summary>
+        private static void CopyShellArray(BinaryReader r, BinaryWriter w, int itemSize)
+        {
+            int n = r != null ? r.ReadInt32() : 0;
+            w.Write(n / itemSize);
+            if (n > 0)
+                w.Write(r.ReadBytes(4 * n));
         }
 
         /// <summary>Writes the extra binary data to a stream.</summary>
@@ -1075,13 +1134,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             where.Write(b, 0, b.Length);
         }
 
-        /// <summary>Restores the node from the extra data written by <see cref="FillSafetyData()"/>.</summary>
+        /// <summary>Nothing to restore: the loader of the node reads the data written by <see cref="FillSafetyData()"/>.</summary>
         public virtual void LoadFromSafetyData(byte[] userdata)
         {
-            if (userdata == null || userdata.Length == 0)
-                return;
-            if (FileManager.DeserializeObject(userdata) is SceneNode node)
-                Node = node;
         }
 
         /// <summary>Writes the renderable with its children to a file.</summary>
