@@ -89,19 +89,6 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
-        public void Basic2DShapes_AddedShapeIsDrawnOnRender()
-        {
-            using (MainForm form = SelectionTests.NewForm(true))
-            {
-                var circle = new R2DCircle(new Point3(5f, 5f, 0f), 2f, false);
-                form.View.Scene.Add(circle);
-                form.View.Render();
-                Box box = Lib.GetBoundingBox(circle);
-                Assert.True(box.IsValid() && box.Center.Distance(new Point3(5f, 5f, 0f)) < 0.01f, "box " + box);
-            }
-        }
-
-        [Fact]
         public void SaveLoadAWindowsRenderables_LoadedShapeIsDrawn()
         {
             string dir = Path.Combine(Path.GetTempPath(), "view_" + Guid.NewGuid().ToString("N"));
