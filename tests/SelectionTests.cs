@@ -74,9 +74,10 @@ namespace QUADATO.Harness.Graphics.Tests
                 view.Scene.Add(far);
                 view.Fit();
 
-                var picked = view.SelectByRay(view.Scene, new Ray(new Point3(10f, 0f, 50f), new Vector3(0f, 0f, -1f))).ToList();
-                Assert.Contains(far, picked);
-                Assert.DoesNotContain(near, picked);
+                // Along the ray the nearest first; a ray is a half-line: nothing behind its origin.
+                Assert.Equal(new IRenderable[] { far }, view.SelectByRay(view.Scene, new Ray(new Point3(10f, 0f, 50f), new Vector3(0f, 0f, -1f))));
+                Assert.Equal(new IRenderable[] { far, near }, view.SelectByRay(view.Scene, new Ray(new Point3(50f, 0f, 0f), new Vector3(-1f, 0f, 0f))));
+                Assert.Empty(view.SelectByRay(view.Scene, new Ray(new Point3(10f, 0f, -50f), new Vector3(0f, 0f, -1f))));
 
                 Point3 top = new Point3(10f, 3f, 0f);
                 view.SelectByMouse(view.WorldToWindow(top), false, false);

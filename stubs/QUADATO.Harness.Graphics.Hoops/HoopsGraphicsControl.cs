@@ -617,8 +617,8 @@ namespace QUADATO.Harness.Graphics.Hoops
 
         /// <summary>
         /// Renderables drawn within the pick tolerance of the window point (in the view, or the given projection),
-        /// the one drawn on top first, then the nearest; each gets the picked sub entity: the nearest drawn point,
-        /// the plane through it facing the camera and the outline it lies on.
+        /// the one drawn on top first, then the nearest, then the one in front; each gets the picked sub entity:
+        /// the nearest drawn point, the plane through it facing the camera and the outline it lies on.
         /// </summary>
         private List<IRenderable> PickAt(IEnumerable<IRenderable> roots, Point3 winPos, HoopsProjection view = null)
         {
@@ -635,7 +635,7 @@ namespace QUADATO.Harness.Graphics.Hoops
                 }
             }
             List<IRenderable> result = new List<IRenderable>();
-            foreach (var h in hits.OrderByDescending(h => h.Item3).ThenBy(h => h.Item2))
+            foreach (var h in hits.OrderByDescending(h => h.Item3).ThenBy(h => h.Item2).ThenBy(h => view.WorldToPixel(h.Item4).z))
             {
                 if (result.Contains(h.Item1))
                 {
@@ -699,7 +699,10 @@ namespace QUADATO.Harness.Graphics.Hoops
             return result;
         }
 
-        /// <summary>Picks as the mouse does in the middle of a view looking along the ray from its origin, at the view's scale.</summary>
+        /// <summary>
+        /// Picks as the mouse does in the middle of a view looking along the ray from its origin, at the view's scale;
+        /// renderables drawn wholly behind the origin are left out.
+        /// </summary>
         public override IEnumerable<IRenderable> SelectByRay(IRenderable ir, Ray ray)
         {
             Camera along = new Camera(this)
@@ -710,7 +713,11 @@ namespace QUADATO.Harness.Graphics.Hoops
                 Width = _camera.Width,
                 Height = _camera.Height
             };
-            return PickAt(ir != null ? new[] { ir } : null, Point3.Zero, new HoopsProjection(along, ClientSize.Width, ClientSize.Height));
+            HoopsProjection view = new HoopsProjection(along, ClientSize.Width, ClientSize.Height);
+            IEnumerable<IRenderable> roots = ir != null ? new[] { ir } : null;
+            HashSet<IRenderable> ahead = new HashSet<IRenderable>(Collect(roots)
+                .Where(i => i.Primitive.DrawnPoints.Any(q => q.IsValid() && view.WorldToPixel(q).z >= 0f)).Select(i => i.Renderable));
+            return PickAt(roots, Point3.Zero, view).Where(ahead.Contains).ToList();
         }
         #endregion Picking
 
