@@ -336,8 +336,9 @@ namespace QUADATO.Harness.Graphics.Tests
                     new Point3(140f, 100f, 0f), new Point3(100f, 100f, 0f), false);
                 form.View.Scene.Add(image);
                 AssertDrawn(new Point3(100f, 100f, 0f), new Point3(140f, 140f, 0f), image);
+                image.TranslateBy(new Vector3(10f, 20f, 0f));
                 image.UseAspectRatio = true;
-                AssertDrawn(new Point3(100f, 100f, 0f), new Point3(140f, 140f, 0f), image);
+                AssertDrawn(new Point3(110f, 120f, 0f), new Point3(150f, 160f, 0f), image);
             }
         }
 

@@ -8,6 +8,9 @@ namespace QUADATO.Harness.Core.Common
     /// </summary>
     public class ConstructionTransform : RenderableTransform
     {
+        /// <summary>Whether the frame was set by <see cref="Init(Matrix4)"/> (geometry built in place).</summary>
+        private bool _inPlace;
+
         /// <summary>Creates an identity frame.</summary>
         public ConstructionTransform(Func<Matrix4> parentNet, Action changed)
             : base(parentNet, changed)
@@ -21,7 +24,15 @@ namespace QUADATO.Harness.Core.Common
         public override void Init(Matrix4 m)
         {
             GeometryOrigin = m.Translation;
+            _inPlace = true;
             base.Init(m);
+        }
+
+        /// <summary>Moves the frame of geometry built in place to where the given placement, taken into its points, put it.</summary>
+        public void TakePlacement(Matrix4 placement)
+        {
+            if (_inPlace)
+                Init(Matrix4.FromTranslation((placement * Matrix).Translation));
         }
     }
 }

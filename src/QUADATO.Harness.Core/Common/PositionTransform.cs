@@ -13,5 +13,16 @@ namespace QUADATO.Harness.Core.Common
             : base(parentNet, changed)
         {
         }
+
+        /// <summary>Called with the placement before it is reset to identity (the owner took it into its points).</summary>
+        public Action<Matrix4> BeforeReset;
+
+        /// <summary>Sets the matrix; a reset to identity calls <see cref="BeforeReset"/> first.</summary>
+        public override void Init(Matrix4 m)
+        {
+            if (m.IsIdentity() && !Matrix.IsIdentity())
+                BeforeReset?.Invoke(Matrix);
+            base.Init(m);
+        }
     }
 }

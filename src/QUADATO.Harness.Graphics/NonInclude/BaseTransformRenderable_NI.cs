@@ -51,6 +51,7 @@ namespace QUADATO.Harness.Graphics.NonInclude
         {
             _pTransform = new PositionTransform(() => ParentNetMatrix, OnMatrixChanged);
             _cTransform = new ConstructionTransform(() => ParentNetMatrix * _pTransform.Matrix, OnMatrixChanged);
+            _pTransform.BeforeReset = _cTransform.TakePlacement;
         }
 
         private void OnMatrixChanged()
