@@ -72,6 +72,20 @@ namespace QUADATO.Harness.Graphics.Tests
                 var grids = ((IParentOf<IRenderable>)form.View.EnvironmentObjects).Children.ToList();
                 Assert.Equal(3, grids.Count);
                 Assert.All(grids, g => Assert.True(Drawn(g), g.GetType().Name + " not drawn"));
+                // The global grid, once shown, covers the zoomed-in view with its lines (the renderer's grid without a cell count).
+                while (form.View.Camera.Width > 1f)
+                {
+                    form.View.ZoomToPoint(-120, new System.Drawing.Point(400, 300));
+                }
+                string without = Path.Combine(Path.GetTempPath(), "view_nogrid.png"), with = Path.Combine(Path.GetTempPath(), "view_grid.png");
+                form.SavePicture(without);
+                grids.OfType<R2DGlobalGrid>().Single().Visible = true;
+                form.SavePicture(with);
+                using (var a = new System.Drawing.Bitmap(with))
+                using (var b = new System.Drawing.Bitmap(without))
+                {
+                    Assert.Contains(Enumerable.Range(0, a.Width), x => a.GetPixel(x, 5) != b.GetPixel(x, 5));
+                }
             }
         }
 

@@ -406,7 +406,7 @@ namespace QUADATO.Harness.Graphics.Hoops
                         }
                         continue;
                     }
-                    foreach (Point3[] outline in p.Outlines)
+                    foreach (Point3[] outline in p.Kind == PrimitiveKind.Grid && p.Radii.Contains(0f) ? UnboundedGrid(g, view, p) : p.Outlines)
                     {
                         PointF[] pts = outline.Where(q => q.IsValid()).Select(q => ToPixel(view, q)).ToArray();
                         if (pts.Length == 1)
@@ -426,6 +426,31 @@ namespace QUADATO.Harness.Graphics.Hoops
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Lines of a rectangular grid (origin and the ends of its two cell sides, counts as radii) that is unbounded
+        /// where its count is 0, across the picture; none when its cells would be less than two pixels wide.
+        /// </summary>
+        private static List<Point3[]> UnboundedGrid(System.Drawing.Graphics g, HoopsProjection view, HoopsPrimitive p)
+        {
+            Point3 o = p.Points[0];
+            Vector3 a = new Vector3(o, p.Points[1]), b = new Vector3(o, p.Points[2]), n = a.CrossProduct(b);
+            RectangleF area = g.VisibleClipBounds;
+            // The picture's corners on the grid's plane, in cell sides: d = s * a + t * b.
+            List<Vector3> corners = new[] { new Point3(area.Left, area.Top, 0f), new Point3(area.Right, area.Top, 0f),
+                new Point3(area.Left, area.Bottom, 0f), new Point3(area.Right, area.Bottom, 0f) }
+                .Select(px => new Vector3(o, view.PixelToWorld(px, new Plane(o, n)))).ToList();
+            float nn = n.DotProduct(n);
+            List<float> s = corners.Select(d => d.CrossProduct(b).DotProduct(n) / nn).ToList();
+            List<float> t = corners.Select(d => a.CrossProduct(d).DotProduct(n) / nn).ToList();
+            int i0 = p.Radii[0] > 0f ? 0 : (int)Math.Floor(s.Min()), i1 = p.Radii[0] > 0f ? (int)p.Radii[0] : (int)Math.Ceiling(s.Max());
+            int j0 = p.Radii[1] > 0f ? 0 : (int)Math.Floor(t.Min()), j1 = p.Radii[1] > 0f ? (int)p.Radii[1] : (int)Math.Ceiling(t.Max());
+            if (nn < 1e-20f || s.Concat(t).Any(v => float.IsNaN(v) || float.IsInfinity(v)) || (long)(i1 - i0) + (j1 - j0) > (area.Width + area.Height) / 2f)
+            {
+                return new List<Point3[]>();
+            }
+            return HoopsShapes.RectangularGrid(o + a * i0 + b * j0, a, b, i1 - i0, j1 - j0);
         }
 
         /// <summary>Dash style of a line pattern.</summary>

@@ -391,8 +391,10 @@ namespace QUADATO.Harness.Graphics.Hoops
         /// <inheritdoc/>
         public override void InsertGridRectangular(Point3 origin, Point3 ref1, Point3 ref2, int count1, int count2)
         {
+            // A count of 0 leaves the grid unbounded that way; the view draws it across the picture.
             Add(PrimitiveKind.Grid, new[] { origin, ref1, ref2 }, false,
-                HoopsShapes.RectangularGrid(origin, new Vector3(origin, ref1), new Vector3(origin, ref2), count1, count2).ToArray());
+                HoopsShapes.RectangularGrid(origin, new Vector3(origin, ref1), new Vector3(origin, ref2), count1, count2).ToArray())
+                .Radii = new float[] { count1, count2 };
         }
 
         /// <inheritdoc/>
