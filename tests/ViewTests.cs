@@ -289,7 +289,7 @@ namespace QUADATO.Harness.Graphics.Tests
                 images.AddImage(new Image(Png(37, 21)) { Name = "sheet_logo" });
                 Assert.Equal(37, images.GetImageWidth("sheet_logo"));
                 var picture = new ImageBackground2D(false) { ImageName = "sheet_logo" };
-                var image = new R2DImage(picture, true, new Point3(0f, 10f, 0f), new Point3(10f, 10f, 0f), Point3.Zero, new Point3(10f, 0f, 0f), false);
+                var image = new R2DImage(picture, true, new Point3(0f, 10f, 0f), new Point3(10f, 10f, 0f), new Point3(10f, 0f, 0f), Point3.Zero, false);
                 Show(form, image).UseAspectRatio = true;
                 float width = image.LeftTop.Distance(image.RightTop), height = image.LeftTop.Distance(image.LeftBottom);
                 Assert.Equal(37f / 21f, width / height, 2);
