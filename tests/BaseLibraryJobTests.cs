@@ -141,6 +141,21 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         [Fact]
+        public void Text_FittedInTheView_IsInTheMiddleOfIt()
+        {
+            Program.StartLibrary();
+            using (var form = new MainForm(true, null))
+            {
+                var text = new R2DText(new Point3(10f, 5f, 0f), 0f, "Text", TextBrackets.None, FlexFont.Default, FlexLocation.Default, false);
+                form.View.Scene.Add(text);
+                text.Update();
+
+                form.View.Fit(new List<IRenderable> { text });
+                Assert.True(form.View.WorldToWindow(new Point3(10f, 5f, 0f)).Distance(Point3.Zero) < 0.01f, "box " + text.BoundingBox);
+            }
+        }
+
+        [Fact]
         public void SurfaceProtectionTable_WithDefaultColumns_FillsThePatternCell()
         {
             Program.StartLibrary();

@@ -336,7 +336,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
                 foreach (Point2 pnt2d in transform)
                 {
-                    bbox.Add((netTransform * pnt2d.ToVector3()));
+                    bbox.Add((netTransform * pnt2d.ToPoint3()));
                 }
 
                 return bbox;
