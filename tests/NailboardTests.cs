@@ -95,7 +95,7 @@ namespace QUADATO.Harness.Graphics.Tests
                 Assert.True(text.Points[0].Distance(new Point3(50f, 25f, 0f)) < 1e-3f, "label text at " + text.Points[0]);
 
                 // A leg (and its text) for each angle from the centre; none when a leg has no text.
-                Assert.Equal(2, Drawn(spider, PrimitiveKind.Line).Count);
+                Assert.Equal(new[] { 5.0, 5.0 }, Drawn(spider, PrimitiveKind.Line).Select(l => System.Math.Round(l.Points[0].Distance(l.Points[1]), 3)));
                 AssertBox(new Point3(90f, 20f, 0f), new Point3(95f, 25f, 0f), Drawn(spider), 0.01f);
                 Assert.Empty(Drawn(bare, PrimitiveKind.Line));
                 Assert.Empty(Drawn(bare, PrimitiveKind.Text));
@@ -117,11 +117,11 @@ namespace QUADATO.Harness.Graphics.Tests
                 bundle.SetPoints(new Point2(0f, 0f), new Point2(0.2f, 0.08f), new[] { new Point2(0.1f, 0f) });
                 empty.SetPoints(new Point2(0.3f, 0f), new Point2(0.3f, 0f), null);
 
-                // Both sides rounded at the middle point (within the bend radius of it), joined by lines.
-                List<HoopsPrimitive> arcs = Drawn(bundle, PrimitiveKind.Arc);
-                Assert.Equal(2, arcs.Count);
-                Assert.All(arcs.SelectMany(a => a.Points), p => Assert.True(p.Distance(new Point3(0.1f, 0f, 0f)) < 0.02f, "arc point " + p));
-                Assert.True(Drawn(bundle, PrimitiveKind.Line).Count >= 4, "sides drawn");
+                // Both sides rounded at the middle point about the bend's centre (the bend radius less and more half the thickness), joined by lines.
+                List<HoopsPrimitive> arcs = Drawn(bundle, PrimitiveKind.Arc), lines = Drawn(bundle, PrimitiveKind.Line);
+                Point3 centre = new Point3(0.1f - 0.02f * (float)System.Math.Tan(System.Math.Atan2(0.08, 0.1) / 2), 0.02f, 0f);
+                Assert.Equal(new[] { 0.015, 0.015, 0.015, 0.025, 0.025, 0.025 }, arcs.SelectMany(a => a.Points).Select(p => System.Math.Round(p.Distance(centre), 4)).OrderBy(r => r));
+                Assert.All(arcs, a => Assert.True(lines.Any(l => l.Points[1].Distance(a.Points[0]) < 1e-5f) && lines.Any(l => l.Points[0].Distance(a.Points[2]) < 1e-5f), "sides join the arc"));
                 // From end to end of its path, half its thickness to each side.
                 Box box = Drawn(bundle);
                 Assert.True(box.min.Distance(new Point3(0f, -0.005f, 0f)) < 1e-4f && System.Math.Abs(box.max.X - 0.2f) < 1e-4f
