@@ -31,16 +31,6 @@ namespace QUADATO.Harness.Graphics.Tests
             WindowsFormsSynchronizationContext.AutoInstall = false;
         }
 
-        /// <summary>The program's window with a nail-board view, shown.</summary>
-        private static MainForm NailboardForm()
-        {
-            Program.StartLibrary();
-            MainForm form = new MainForm(true, null);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         /// <summary>Adds the renderables to the view's scene and builds it.</summary>
         private static void Show(MainForm form, params IRenderable[] renderables)
         {
@@ -51,12 +41,6 @@ namespace QUADATO.Harness.Graphics.Tests
             form.View.Scene.Update();
         }
 
-        /// <summary>The box around what the renderer holds for the renderable, in world coordinates.</summary>
-        private static Box Drawn(IRenderable r)
-        {
-            return GraphicsLibrary.Instance.GetBoundingBox(r);
-        }
-
         /// <summary>The primitives of the given kind in the renderable's segment.</summary>
         private static List<HoopsPrimitive> Drawn(IRenderable r, PrimitiveKind kind)
         {
@@ -64,16 +48,10 @@ namespace QUADATO.Harness.Graphics.Tests
             return s == null ? new List<HoopsPrimitive>() : s.Primitives.Where(p => p.Kind == kind).ToList();
         }
 
-        /// <summary>Asserts the box corners (to the tolerance).</summary>
-        private static void AssertBox(Point3 min, Point3 max, Box b, float tolerance = 1e-3f)
-        {
-            Assert.True(b.min.Distance(min) < tolerance && b.max.Distance(max) < tolerance, "drawn " + b);
-        }
-
         [Fact]
         public void PointMarkers_AreDrawnAtTheirPoints_AndASpiderWithTooFewTextsHasNoLegs()
         {
-            using (MainForm form = NailboardForm())
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var point = new R2DControlPoint(new Point3(10f, 20f, 0f), 2f, false);
                 var tie = new R2DTie(new Point3(30f, 20f, 0f), 2f, true, 3f, FlexColor.Red, false);
@@ -86,17 +64,17 @@ namespace QUADATO.Harness.Graphics.Tests
                 Show(form, point, tie, label, splice, spider, bare);
 
                 // Crosses and circles centred on their points, as large as the size of their view.
-                AssertBox(new Point3(8f, 18f, 0f), new Point3(12f, 22f, 0f), Drawn(point));
-                AssertBox(new Point3(27f, 17f, 0f), new Point3(33f, 23f, 0f), Drawn(tie));
-                AssertBox(new Point3(67f, 17f, 0f), new Point3(73f, 23f, 0f), Drawn(splice));
-                Assert.True(Drawn(label).min.Distance(new Point3(47f, 17f, 0f)) < 1e-3f, "label " + Drawn(label));
+                RenderableTests.AssertBox(new Point3(8f, 18f, 0f), new Point3(12f, 22f, 0f), RenderableTests.Drawn(point));
+                RenderableTests.AssertBox(new Point3(27f, 17f, 0f), new Point3(33f, 23f, 0f), RenderableTests.Drawn(tie));
+                RenderableTests.AssertBox(new Point3(67f, 17f, 0f), new Point3(73f, 23f, 0f), RenderableTests.Drawn(splice));
+                Assert.True(RenderableTests.Drawn(label).min.Distance(new Point3(47f, 17f, 0f)) < 1e-3f, "label " + RenderableTests.Drawn(label));
                 HoopsPrimitive text = Assert.Single(Drawn(label, PrimitiveKind.Text));
                 Assert.Equal("L1", text.Text);
                 Assert.True(text.Points[0].Distance(new Point3(50f, 25f, 0f)) < 1e-3f, "label text at " + text.Points[0]);
 
                 // A leg (and its text) for each angle from the centre; none when a leg has no text.
                 Assert.Equal(new[] { 5.0, 5.0 }, Drawn(spider, PrimitiveKind.Line).Select(l => System.Math.Round(l.Points[0].Distance(l.Points[1]), 3)));
-                AssertBox(new Point3(90f, 20f, 0f), new Point3(95f, 25f, 0f), Drawn(spider), 0.01f);
+                RenderableTests.AssertBox(new Point3(90f, 20f, 0f), new Point3(95f, 25f, 0f), RenderableTests.Drawn(spider), 0.01f);
                 Assert.Empty(Drawn(bare, PrimitiveKind.Line));
                 Assert.Empty(Drawn(bare, PrimitiveKind.Text));
             }
@@ -105,7 +83,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void ControlPathBundle_WithABendRadius_HasARoundedMiddleCorner_AndAZeroLengthOneIsNotDrawn()
         {
-            using (MainForm form = NailboardForm())
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var path = new R2DCControlPath();
                 // 10 mm thick, with 20 mm bends; its ends may be up to 20 mm high.
@@ -123,7 +101,7 @@ namespace QUADATO.Harness.Graphics.Tests
                 Assert.Equal(new[] { 0.015, 0.015, 0.015, 0.025, 0.025, 0.025 }, arcs.SelectMany(a => a.Points).Select(p => System.Math.Round(p.Distance(centre), 4)).OrderBy(r => r));
                 Assert.All(arcs, a => Assert.True(lines.Any(l => l.Points[1].Distance(a.Points[0]) < 1e-5f) && lines.Any(l => l.Points[0].Distance(a.Points[2]) < 1e-5f), "sides join the arc"));
                 // From end to end of its path, half its thickness to each side.
-                Box box = Drawn(bundle);
+                Box box = RenderableTests.Drawn(bundle);
                 Assert.True(box.min.Distance(new Point3(0f, -0.005f, 0f)) < 1e-4f && System.Math.Abs(box.max.X - 0.2f) < 1e-4f
                     && box.max.Y > 0.085f && box.max.Y < 0.09f, "drawn " + box);
 
@@ -135,7 +113,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void ImportedSymbol_ExplodesIntoAGroupOfItsEntities_InPlace_WithTheirColourAndWidth()
         {
-            using (MainForm form = NailboardForm())
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var symbol = new R2DImportedSymbol(true);
                 var graphics = new ImportedVectorSubSymbolGraphics(Point3.Zero, 0.0005f, LPattern.Dashed, FlexColor.Red);
@@ -154,14 +132,14 @@ namespace QUADATO.Harness.Graphics.Tests
                 }
                 Show(form, symbol);
                 symbol.TranslateBy(new Vector3(100f, 50f, 0f));
-                Box before = Drawn(symbol);
-                AssertBox(new Point3(100f, 46f, 0f), new Point3(122f, 60f, 0f), before, 0.01f);
+                Box before = RenderableTests.Drawn(symbol);
+                RenderableTests.AssertBox(new Point3(100f, 46f, 0f), new Point3(122f, 60f, 0f), before, 0.01f);
 
                 R2DGroup group = new R2DCreator().R2DGroupFromR2DImportedSymbol(symbol, form.View.SceneManager);
                 Show(form, group);
                 Assert.Equal(new[] { "R2DCircularArc", "R2DDimension", "R2DLine", "R2DLine", "R2DPolyline", "R2DText" },
                     group.Children.Select(c => c.GetType().Name).OrderBy(n => n));
-                AssertBox(before.min, before.max, Drawn(group), 0.01f);
+                RenderableTests.AssertBox(before.min, before.max, RenderableTests.Drawn(group), 0.01f);
 
                 var lib = (HoopsGraphicsLibrary)GraphicsLibrary.Instance;
                 foreach (IRenderable shape in group.Children.Where(c => !(c is R2DText) && !(c is R2DDimension)))

@@ -47,15 +47,15 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         /// <summary>The box around what the renderer holds for the renderable, in world coordinates.</summary>
-        private static Box Drawn(IRenderable r)
+        internal static Box Drawn(IRenderable r)
         {
             return GraphicsLibrary.Instance.GetBoundingBox(r);
         }
 
-        /// <summary>Asserts the box corners (to 0.001).</summary>
-        private static void AssertBox(Point3 min, Point3 max, Box b)
+        /// <summary>Asserts the box corners (to the tolerance).</summary>
+        internal static void AssertBox(Point3 min, Point3 max, Box b, float tolerance = 1e-3f)
         {
-            Assert.True(b.min.Distance(min) < 1e-3f && b.max.Distance(max) < 1e-3f, "drawn " + b);
+            Assert.True(b.min.Distance(min) < tolerance && b.max.Distance(max) < tolerance, "drawn " + b);
         }
 
         [Fact]
@@ -187,16 +187,6 @@ namespace QUADATO.Harness.Graphics.Tests
             WindowsFormsSynchronizationContext.AutoInstall = false;
         }
 
-        /// <summary>A nail-board or workspace window of the program, shown.</summary>
-        private static MainForm NewForm(bool nailboard, string path = null)
-        {
-            Program.StartLibrary();
-            var form = new MainForm(nailboard, path);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
-
         /// <summary>Asserts that the renderer holds the renderable with the given box (to 0.001).</summary>
         private static void AssertDrawn(Point3 min, Point3 max, IRenderable r)
         {
@@ -207,7 +197,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void BasicShapes_AddedToTheScene_AreDrawn_AlsoWhenAddedAgain()
         {
-            using (MainForm form = NewForm(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 5f, 0f), false);
                 form.View.Scene.Add(line);
@@ -221,7 +211,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void Groups_AddedToTheScene_DrawTheirMembers()
         {
-            using (MainForm form = NewForm(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var group = new R2DGroup();
                 var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), false);
@@ -234,7 +224,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void Grips_ShownInTheScene_AreDrawn()
         {
-            using (MainForm form = NewForm(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var line = new R2DLine(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), false);
                 form.View.Scene.Add(line);
@@ -248,7 +238,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void DrawingOrder_GivesAddedShapesAndGridsTheirPlace()
         {
-            using (MainForm form = NewForm(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var order = new ZOrderManager(form.View, true);
                 try
@@ -271,12 +261,12 @@ namespace QUADATO.Harness.Graphics.Tests
         private static MainForm SaveAndOpen(Func<IRenderableParams, IRenderable> create)
         {
             string path = Path.Combine(Path.GetTempPath(), "rt_" + Guid.NewGuid().ToString("N") + ".scene");
-            using (MainForm form = NewForm(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 form.View.Scene.Add(create((IRenderableParams)form.View));
                 form.SaveScene(path);
             }
-            return NewForm(false, path);
+            return SelectionTests.NewForm(false, path);
         }
 
         [Fact]
@@ -309,7 +299,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void SheetEnvironment_DrawsTheBackgroundAndTheInnerGridWithinTheMargin()
         {
-            using (MainForm form = NewForm(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var background = new R2DBackground(200f, 100f);
                 form.View.EnvironmentObjects.Add(background);
@@ -330,7 +320,7 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void RasterImage_KeepingTheAspectRatio_StaysInItsPlace()
         {
-            using (MainForm form = NewForm(true))
+            using (MainForm form = SelectionTests.NewForm(true))
             {
                 var image = new R2DImage(new ImageBackground2D { ImageName = "photo.png" }, true, new Point3(100f, 140f, 0f), new Point3(140f, 140f, 0f),
                     new Point3(140f, 100f, 0f), new Point3(100f, 100f, 0f), false);
@@ -381,7 +371,7 @@ namespace QUADATO.Harness.Graphics.Tests
             var part = new GUIDVer(Guid.NewGuid(), 1);
             var provider = new FolderLibraryProvider(dir);
             string id = SaveImportedShell(provider, part);
-            using (MainForm form = NewForm(false))
+            using (MainForm form = SelectionTests.NewForm(false))
             {
                 IStorageRead storage = provider.StorageRead;
                 var back = Assert.IsType<R3DShell>(load(form, storage, storage.StorageOpenRead(part), part));
@@ -421,7 +411,7 @@ namespace QUADATO.Harness.Graphics.Tests
         }
 
         /// <summary>A reader of the numbers that the action writes.</summary>
-        private static BinaryReader Numbers(Action<BinaryWriter> write)
+        internal static BinaryReader Numbers(Action<BinaryWriter> write)
         {
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);

@@ -33,11 +33,11 @@ namespace QUADATO.Harness.Graphics.Tests
             WindowsFormsSynchronizationContext.AutoInstall = false;
         }
 
-        /// <summary>A shown program window with a 3D workspace or a 2D nail-board view.</summary>
-        internal static MainForm NewForm(bool nailboard)
+        /// <summary>A shown program window with a 3D workspace or a 2D nail-board view, showing the scene file when given.</summary>
+        internal static MainForm NewForm(bool nailboard, string path = null)
         {
             Program.StartLibrary();
-            var form = new MainForm(nailboard, null);
+            var form = new MainForm(nailboard, path);
             form.Show();
             Application.DoEvents();
             return form;

@@ -227,8 +227,8 @@ namespace QUADATO.Harness.Graphics.Tests
             {
                 // A triangle as the scene deserializer hands it over: vertex and index streams, each with its count first.
                 var shell = new ImportedShellGeometry(Guid.NewGuid());
-                shell.VerticeR = Data(w => { w.Write(9); Array.ForEach(new[] { 0f, 0f, 0f, 3f, 0f, 0f, 0f, 2f, 1f }, w.Write); });
-                shell.IndicesR = Data(w => Array.ForEach(new[] { 4, 3, 0, 1, 2 }, w.Write));
+                shell.VerticeR = BaseRenderableJobTests.Numbers(w => { w.Write(9); Array.ForEach(new[] { 0f, 0f, 0f, 3f, 0f, 0f, 0f, 2f, 1f }, w.Write); });
+                shell.IndicesR = BaseRenderableJobTests.Numbers(w => Array.ForEach(new[] { 4, 3, 0, 1, 2 }, w.Write));
                 SceneNode node = SceneNode.CreateNewNode(form.View.LoadingContext);
                 node.Geometries.Add(new ImportedGeometryReference(shell));
                 AssertBox(Show(form, node.Renderable), Point3.Zero, new Point3(3f, 2f, 1f));
@@ -316,15 +316,6 @@ namespace QUADATO.Harness.Graphics.Tests
                 bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png);
             }
             return path;
-        }
-
-        /// <summary>A reader of the data written.</summary>
-        private static BinaryReader Data(Action<BinaryWriter> write)
-        {
-            var ms = new MemoryStream();
-            write(new BinaryWriter(ms));
-            ms.Position = 0;
-            return new BinaryReader(ms);
         }
     }
 }
