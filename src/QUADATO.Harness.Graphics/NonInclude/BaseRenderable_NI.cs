@@ -169,7 +169,7 @@ namespace QUADATO.Harness.Graphics.NonInclude
         }
 
         /// <summary>Direct children.</summary>
-        public IEnumerable<IRenderable> Children
+        public override IEnumerable<IRenderable> Children
         {
             get { return _children; }
         }
@@ -257,12 +257,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
                 Remove(c);
         }
 
-        /// <summary>Whether the renderable is a direct child.</summary>
-        public bool Contains(IRenderable node)
-        {
-            return _children.Contains(node);
-        }
-
         /// <summary>Removes all children and their drawings.</summary>
         public void ClearChildren()
         {
@@ -296,7 +290,7 @@ namespace QUADATO.Harness.Graphics.NonInclude
         }
 
         /// <summary>Runs the action on all descendants (depth first, this renderable excluded).</summary>
-        public void ForEach(Action<IRenderable> action)
+        public override void ForEach(Action<IRenderable> action)
         {
             foreach (IRenderable c in _children.ToList())
             {
@@ -320,43 +314,6 @@ namespace QUADATO.Harness.Graphics.NonInclude
                 if (action(c))
                     c.ForEach_Ex(action);
             }
-        }
-
-        /// <summary>All descendants matching the predicate.</summary>
-        public List<IRenderable> FindAll(Predicate<IRenderable> match)
-        {
-            var result = new List<IRenderable>();
-            ForEach(r =>
-            {
-                if (match(r))
-                    result.Add(r);
-            });
-            return result;
-        }
-
-        /// <summary>Whether any descendant matches.</summary>
-        public bool Exists(Predicate<IRenderable> match)
-        {
-            foreach (IRenderable c in _children)
-            {
-                if (match(c) || c.Exists(match))
-                    return true;
-            }
-            return false;
-        }
-
-        /// <summary>Whether all descendants match.</summary>
-        public bool TrueForAll(Predicate<IRenderable> match)
-        {
-            return !Exists(r => !match(r));
-        }
-
-        /// <summary>Collects this renderable and all descendants with their IDs.</summary>
-        public void GetAllRenderables(Dictionary<IRenderable, string> rndrs)
-        {
-            rndrs[this] = _ID;
-            foreach (IRenderable c in _children)
-                c.GetAllRenderables(rndrs);
         }
         #endregion
 

@@ -389,7 +389,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         }
 
         /// <summary>Renderables of the sub nodes and the children without node.</summary>
-        public IEnumerable<IRenderable> Children
+        public override IEnumerable<IRenderable> Children
         {
             get
             {
@@ -497,12 +497,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 Remove(c);
         }
 
-        /// <summary>Whether the renderable is a direct child.</summary>
-        public bool Contains(IRenderable node)
-        {
-            return Children.Contains(node);
-        }
-
         /// <summary>Removes all children.</summary>
         public void ClearChildren()
         {
@@ -541,7 +535,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         }
 
         /// <summary>Runs the action on all descendants (depth first, this renderable excluded).</summary>
-        public void ForEach(Action<IRenderable> action)
+        public override void ForEach(Action<IRenderable> action)
         {
             foreach (IRenderable c in Children)
             {
@@ -565,43 +559,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 if (action(c))
                     c.ForEach_Ex(action);
             }
-        }
-
-        /// <summary>All descendants matching the predicate.</summary>
-        public List<IRenderable> FindAll(Predicate<IRenderable> match)
-        {
-            var result = new List<IRenderable>();
-            ForEach(r =>
-            {
-                if (match(r))
-                    result.Add(r);
-            });
-            return result;
-        }
-
-        /// <summary>Whether any descendant matches.</summary>
-        public bool Exists(Predicate<IRenderable> match)
-        {
-            foreach (IRenderable c in Children)
-            {
-                if (match(c) || c.Exists(match))
-                    return true;
-            }
-            return false;
-        }
-
-        /// <summary>Whether all descendants match.</summary>
-        public bool TrueForAll(Predicate<IRenderable> match)
-        {
-            return !Exists(r => !match(r));
-        }
-
-        /// <summary>Collects this renderable and all descendants with their IDs.</summary>
-        public void GetAllRenderables(Dictionary<IRenderable, string> rndrs)
-        {
-            rndrs[this] = _ID;
-            foreach (IRenderable c in Children)
-                c.GetAllRenderables(rndrs);
         }
         #endregion
 

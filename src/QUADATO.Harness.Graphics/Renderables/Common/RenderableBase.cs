@@ -228,6 +228,55 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             return Singleton<EventProvider>.Instance.InvokeBefore(NamedEvents.CONTAINEROBJECTADDED, this, new object[] { child });
         }
+
+        /// <summary>The direct children.</summary>
+        public abstract IEnumerable<IRenderable> Children { get; }
+
+        /// <summary>Whether the renderable is a direct child.</summary>
+        public bool Contains(IRenderable node)
+        {
+            return Children.Contains(node);
+        }
+
+        /// <summary>Runs the action on all descendants (depth first, this renderable excluded).</summary>
+        public abstract void ForEach(Action<IRenderable> action);
+
+        /// <summary>All descendants matching the predicate.</summary>
+        public List<IRenderable> FindAll(Predicate<IRenderable> match)
+        {
+            var result = new List<IRenderable>();
+            ForEach(r =>
+            {
+                if (match(r))
+                    result.Add(r);
+            });
+            return result;
+        }
+
+        /// <summary>Whether any descendant matches.</summary>
+        public bool Exists(Predicate<IRenderable> match)
+        {
+            foreach (IRenderable c in Children)
+            {
+                if (match(c) || c.Exists(match))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>Whether all descendants match.</summary>
+        public bool TrueForAll(Predicate<IRenderable> match)
+        {
+            return !Exists(r => !match(r));
+        }
+
+        /// <summary>Collects this renderable and all descendants with their IDs.</summary>
+        public void GetAllRenderables(Dictionary<IRenderable, string> rndrs)
+        {
+            rndrs[(IRenderable)this] = _ID;
+            foreach (IRenderable c in Children)
+                c.GetAllRenderables(rndrs);
+        }
         #endregion
 
         #region Drawing
