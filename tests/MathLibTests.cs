@@ -41,6 +41,9 @@ namespace QUADATO.Harness.Graphics.Tests
             Assert.Equal(2f, Lib2DUtils.GetScale(m), 4);
             Assert.Equal(HalfPi, Lib2DUtils.Get2DRotation(m), 4);
             Assert.Equal(0.5f, Lib2DUtils.TransformArcAngle(0.25f, m), 4);
+            // Angles turned into a matrix (about Z first, X last) read back as the same angles.
+            Vector3 angles = new Vector3(0.3f, -0.7f, 1.1f);
+            Near(angles.ToPoint3(), Matrix4.FromTransform(Vector3.Zero, angles, new Vector3(2f, 0.5f, 4f)).Rotation.ToPoint3());
         }
 
         [Fact]

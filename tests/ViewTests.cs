@@ -164,10 +164,16 @@ namespace QUADATO.Harness.Graphics.Tests
         {
             using (MainForm form = SelectionTests.NewForm(false))
             {
-                var cs = Show(form, new R3DCoordinateSystem(1f, Point3.Zero, (IRenderableParams)form.View));
+                var cs = Show(form, new R3DCoordinateSystem(2f, new Point3(5f, 0f, 0f), (IRenderableParams)form.View));
                 var wedges = cs.Children.OfType<R3DCoordinateSystem.CSWedge>().ToList();
                 Assert.Equal(3, wedges.Count);
-                Assert.All(wedges, w => Assert.True(Lib.GetBoundingBox(w).IsValid()));
+                // Each quarter circle of radius 1.5 lies in the positive quarter of the plane its colour names.
+                foreach (var w in wedges)
+                {
+                    Point3 max = new Point3(w.Color.R > 0 || w.Color.B > 0 ? 6.5f : 5f, w.Color.B > 0 ? 0f : 1.5f, w.Color.R > 0 ? 0f : 1.5f);
+                    AssertBox(w, new Point3(5f, 0f, 0f), max);
+                }
+                AssertBox(cs, new Point3(4.86f, -0.14f, -0.14f), new Point3(7.42f, 2.42f, 2.42f));
             }
         }
 

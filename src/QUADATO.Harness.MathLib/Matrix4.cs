@@ -138,7 +138,7 @@ namespace QUADATO.Harness.MathLib
         }
 
         /// <summary>
-        /// The rotation part as Euler angles in radians (rotation about X, then Y, then Z;
+        /// The rotation part as Euler angles in radians (rotation about Z, then Y, then X;
         /// see <see cref="FromRotation(Vector3)"/>), with the scale removed.
         /// </summary>
         public Vector3 Rotation
@@ -149,22 +149,22 @@ namespace QUADATO.Harness.MathLib
                 float sx = s.x == 0f ? 1f : s.x;
                 float sy = s.y == 0f ? 1f : s.y;
                 float sz = s.z == 0f ? 1f : s.z;
-                float r00 = _m00 / sx, r10 = _m10 / sx, r20 = _m20 / sx;
+                float r00 = _m00 / sx;
                 float r11 = _m11 / sy, r21 = _m21 / sy, r01 = _m01 / sy;
-                float r22 = _m22 / sz, r12 = _m12 / sz;
-                r20 = Math.Max(-1f, Math.Min(1f, r20));
-                float ry = (float)Math.Asin(-r20);
+                float r22 = _m22 / sz, r12 = _m12 / sz, r02 = _m02 / sz;
+                r02 = Math.Max(-1f, Math.Min(1f, r02));
+                float ry = (float)Math.Asin(r02);
                 float rx, rz;
-                if (Math.Abs(r20) < 0.99999f)
+                if (Math.Abs(r02) < 0.99999f)
                 {
-                    rx = (float)Math.Atan2(r21, r22);
-                    rz = (float)Math.Atan2(r10, r00);
+                    rx = (float)Math.Atan2(-r12, r22);
+                    rz = (float)Math.Atan2(-r01, r00);
                 }
                 else
                 {
                     // gimbal lock: put the whole rotation about Z into X
                     rz = 0f;
-                    rx = (float)Math.Atan2(-r12, r11);
+                    rx = (float)Math.Atan2(r21, r11);
                 }
                 return new Vector3(rx, ry, rz);
             }
@@ -217,7 +217,7 @@ namespace QUADATO.Harness.MathLib
         }
 
         /// <summary>
-        /// Rotation from Euler angles in radians: about X by r.x, then about Y by r.y, then about Z by r.z.
+        /// Rotation from Euler angles in radians: about Z by r.z, then about Y by r.y, then about X by r.x.
         /// </summary>
         public static Matrix4 FromRotation(Vector3 r)
         {
@@ -225,9 +225,9 @@ namespace QUADATO.Harness.MathLib
             float cb = (float)Math.Cos(r.y), sb = (float)Math.Sin(r.y);
             float cc = (float)Math.Cos(r.z), sc = (float)Math.Sin(r.z);
             return new Matrix4(
-                cb * cc, sa * sb * cc - ca * sc, ca * sb * cc + sa * sc, 0f,
-                cb * sc, sa * sb * sc + ca * cc, ca * sb * sc - sa * cc, 0f,
-                -sb, sa * cb, ca * cb, 0f,
+                cb * cc, -cb * sc, sb, 0f,
+                ca * sc + sa * sb * cc, ca * cc - sa * sb * sc, -sa * cb, 0f,
+                sa * sc - ca * sb * cc, sa * cc + ca * sb * sc, ca * cb, 0f,
                 0f, 0f, 0f, 1f);
         }
 
