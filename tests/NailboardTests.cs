@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using QUADATO.Harness.Core;
+using QUADATO.Harness.Core.Appearance;
 using QUADATO.Harness.Graphics.App;
 using QUADATO.Harness.Graphics.Hoops;
 using QUADATO.Harness.Graphics.Renderables.CableDrawing;
@@ -89,8 +90,15 @@ namespace QUADATO.Harness.Graphics.Tests
                 // 10 mm thick, with 20 mm bends; its ends may be up to 20 mm high.
                 var bundle = new R2DCBundle { Obesity = 0.01f, BendingRadius = 0.02f, MaxRenderHeightStartPoint = 0.02f, MaxRenderHeightEndPoint = 0.02f };
                 var empty = new R2DCBundle { Obesity = 0.01f };
+                // A hatched segment whose pattern has an outline and its hatch lines left unset, its parts made as after a load.
+                var pattern = new Pattern();
+                pattern.Outlines.Add(new PatternOutline { Enabled = true });
+                var hatched = new R2DcHatchedControlPathSegment(pattern) { Obesity = 0.01f };
+                hatched.AfterFullLoad();
+                hatched.SetPoints(new Point2(0f, 1f), new Point2(0.2f, 1f), null);
                 path.Add(bundle);
                 path.Add(empty);
+                path.Add(hatched);
                 Show(form, path);
                 bundle.SetPoints(new Point2(0f, 0f), new Point2(0.2f, 0.08f), new[] { new Point2(0.1f, 0f) });
                 empty.SetPoints(new Point2(0.3f, 0f), new Point2(0.3f, 0f), null);
@@ -107,6 +115,10 @@ namespace QUADATO.Harness.Graphics.Tests
 
                 Assert.False(empty.ValidToRender);
                 Assert.Empty(Drawn(empty, PrimitiveKind.Line));
+
+                // Just its two sides drawn, no hatch lines.
+                RenderableTests.AssertBox(new Point3(0f, 0.995f, 0f), new Point3(0.2f, 1.005f, 0f), RenderableTests.Drawn(hatched.Children.OfType<R2DCHatchOutline>().Single()), 1e-4f);
+                Assert.All(hatched.Children.OfType<R2DCHatchLines>(), l => Assert.Empty(Drawn(l, PrimitiveKind.Line)));
             }
         }
 

@@ -14,13 +14,13 @@ namespace QUADATO.Harness.Core.Appearance
     public class Pattern : AppearanceBase, ICloneable
     {
         [Serialized("lines")]
-        private List<PatternLine> _lines = new List<PatternLine> { new PatternLine(), new PatternLine() };
+        private List<PatternLine> _lines = new List<PatternLine> { null, null };
 
         [Serialized("outlines")]
         private List<PatternOutline> _outlines = new List<PatternOutline>();
 
         /// <summary>
-        /// The two sets of hatch lines.
+        /// The two sets of hatch lines; a set that is not there is null.
         /// </summary>
         public List<PatternLine> Lines
         {
