@@ -10,6 +10,8 @@ using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Interfaces;
 using QUADATO.Harness.Core.Library;
+using QUADATO.Harness.Core.Serialization.FlexStream;
+using QUADATO.Harness.Core.Serialization.Interfaces;
 using QUADATO.Harness.Core.Serialization.Managers;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
@@ -342,10 +344,10 @@ namespace QUADATO.Harness.Graphics.Tests
         private static readonly float[] ShellVertices = { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 1f, 0f };
 
         /// <summary>
-        /// Saves an imported shell moved to (5,0,0) with <see cref="ShellVertices"/> into the part storage, as the scene manager
+        /// Saves an imported shell moved to (5,0,0) with <see cref="ShellVertices"/> by the scene manager's save call, as it
         /// saves a window (the format before the node held the data); returns the shell's ID.
         /// </summary>
-        private static string SaveImportedShell(FolderLibraryProvider provider, GUIDVer part)
+        private static string SaveImportedShell(Action<ControlSceneManager> save)
         {
             // importers use the protected constructor and fill the geometry's data
             var imported = new LoadingContextParams(new LoadingContext("import"));
@@ -357,8 +359,34 @@ namespace QUADATO.Harness.Graphics.Tests
             var root = new R3DEmpty(false, imported);
             root.Add(shell);
             shell.TranslateBy(new Vector3(5f, 0f, 0f));
-            new ControlSceneManager(root, false).Save(provider.GetStorageReadWrite().StorageOpenWrite(part), "MainStruct", false, null, null, provider);
+            save(new ControlSceneManager(root, false));
             return shell.ID;
+        }
+
+        [Fact]
+        public void ImportedGeometry_ShellOfASceneFile_IsDrawnWithItsVertices()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "shell_" + Guid.NewGuid().ToString("N") + ".flex");
+            SaveImportedShell(m =>
+            {
+                IFlexWriter w = FileManager.OpenUpdate(path, FlexStreamFileType.Instances);
+                m.Save(w, "MainStruct", true, false);
+                FileManager.FinalizeWriterStream(w);
+            });
+            using (MainForm form = SelectionTests.NewForm(false))
+            {
+                var target = new R3DEmpty(false, (IRenderableParams)form.View);
+                form.View.Scene.Add(target);
+                IFlexWriter r = FileManager.OpenUpdate(path, FlexStreamFileType.Instances, true);
+                // read in the older format, with the view's context, as the program's loaders read it
+                LoadingContext.GetLoadingContextFunc = () => form.View.LoadingContext;
+                new ControlSceneManager(target, false).LoadEntityGraphics(r, "MainStruct", false, false);
+                LoadingContext.GetLoadingContextFunc = null;
+                form.View.Render();
+                AssertDrawn(new Point3(5f, 0f, 0f), new Point3(6f, 1f, 0f), target.Children.Single());
+                FileManager.FinalizeWriterStream(r);
+            }
+            File.Delete(path);
         }
 
         /// <summary>
@@ -370,7 +398,7 @@ namespace QUADATO.Harness.Graphics.Tests
             string dir = Path.Combine(Path.GetTempPath(), "rtshell_" + Guid.NewGuid().ToString("N"));
             var part = new GUIDVer(Guid.NewGuid(), 1);
             var provider = new FolderLibraryProvider(dir);
-            string id = SaveImportedShell(provider, part);
+            string id = SaveImportedShell(m => m.Save(provider.GetStorageReadWrite().StorageOpenWrite(part), "MainStruct", false, null, null, provider));
             using (MainForm form = SelectionTests.NewForm(false))
             {
                 IStorageRead storage = provider.StorageRead;

@@ -140,7 +140,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         private ILibPool _libPool;
 
         [NonSerialized]
-        private int _loadStorageID;
+        private int _loadStorageID = -1;
 
         [NonSerialized]
         private IStorageRead _storage;
@@ -736,7 +736,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             set { _libPool = value; }
         }
 
-        /// <summary>Storage ID the renderable was loaded from.</summary>
+        /// <summary>Storage ID the renderable was loaded from; -1 when it was not loaded from a storage.</summary>
         public int LoadStorageID
         {
             get { return _loadStorageID; }
