@@ -271,6 +271,8 @@ namespace QUADATO.Harness.Graphics.Tests
                 wire.MinBendRadiusRequired = 20f;
                 Show(form, wire);
                 Assert.InRange(wire.MinBendRadiusPhysical, 0.1f, 1f);
+                // The first render highlights the bend at the corner (10, 0, 0).
+                AssertBox(wire.HighlightCyl, new Point3(9.5f, 0f, 0f), new Point3(10f, 0.5f, 0f));
             }
         }
 

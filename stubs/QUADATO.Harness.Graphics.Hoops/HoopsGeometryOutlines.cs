@@ -29,9 +29,9 @@ namespace QUADATO.Harness.Graphics.Hoops
 
         /// <summary>
         /// Builds the polycylinder geometry as the renderer's geometry visitor does, the first time and after its
-        /// properties changed: interpolates its path and raises its AfterUpdate.
+        /// properties changed: interpolates its path and raises its AfterUpdate. Returns whether it was built.
         /// </summary>
-        public static void Build(PolycylinderGeometryBase pg)
+        public static bool Build(PolycylinderGeometryBase pg)
         {
             if (!__polycylinders.TryGetValue(pg, out StrongBox<bool> changed))
             {
@@ -41,11 +41,12 @@ namespace QUADATO.Harness.Graphics.Hoops
             }
             if (!changed.Value)
             {
-                return;
+                return false;
             }
             changed.Value = false;
             PolycylinderGeometryBase.InterpolatePolycylinder(pg, PolycylinderInterpolation.GetBreakAngle(Quality.Normal));
             pg.RaiseAfterUpdate();
+            return true;
         }
 
         /// <summary>The primitive drawing the geometry; null for geometries without points.</summary>

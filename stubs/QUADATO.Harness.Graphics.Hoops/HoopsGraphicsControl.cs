@@ -525,11 +525,14 @@ namespace QUADATO.Harness.Graphics.Hoops
             {
                 root.Update(false, true, false);
             }
-            foreach (PolycylinderGeometryBase pg in RootRenderables.OfType<BaseRenderable_New>().Where(r => r.Node != null)
-                .SelectMany(r => r.Node.AllSubNodesWithThis()).SelectMany(n => n.Geometries.OfType<PolycylinderGeometryBase>()).ToList())
+            // Building a geometry raises its AfterUpdate, which may add geometries: build until nothing is left to build.
+            bool built;
+            do
             {
-                HoopsGeometryOutlines.Build(pg);
+                built = RootRenderables.OfType<BaseRenderable_New>().Where(r => r.Node != null).SelectMany(r => r.Node.AllSubNodesWithThis())
+                    .SelectMany(n => n.Geometries.OfType<PolycylinderGeometryBase>()).ToList().Count(HoopsGeometryOutlines.Build) > 0;
             }
+            while (built);
             Invalidate();
             if (IsHandleCreated)
             {
