@@ -106,6 +106,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 					}
 				}
 
+				if (mergeSpheres.Count <= 1) continue;
+
 				var s = new Sphere();
 				s.center = Point3.Zero;
 				s.radius = 0;
