@@ -392,7 +392,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric {
         public override int Count { get { return _controlPoints?.Count ?? 0; } }
 
         public override List<PolycylinderPoint> ControlPoints {
-            get { return _controlPoints.Cast<PolycylinderPoint>().ToList() ?? new List<PolycylinderPoint>(0); }
+            get { return _controlPoints?.Cast<PolycylinderPoint>().ToList() ?? new List<PolycylinderPoint>(0); }
             set {
                 _controlPoints = value.OfType<T>().ToList();
                 this.SetAllPointsDirty();
@@ -402,7 +402,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric {
 
         public virtual Vector3 StartVectorPhys {
             get {
-                if (_controlPoints.Count < 2)
+                if (Count < 2)
                     return Vector3.Invalid;
                 return new Vector3(_controlPoints[1], _controlPoints[0]).ToNormalized();
             }
@@ -410,7 +410,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric {
 
         public virtual Vector3 EndVectorPhys {
             get {
-                int count = _controlPoints.Count;
+                int count = Count;
                 if (count < 2)
                     return Vector3.Invalid;
                 return new Vector3(_controlPoints[count-2], _controlPoints[count-1]).ToNormalized();
