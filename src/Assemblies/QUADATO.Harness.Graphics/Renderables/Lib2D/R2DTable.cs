@@ -160,12 +160,18 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                     }
                     if (_tableData != null)
                     {
-                        object[] tmpData = new object[_tableData.GetLength(0)];
-                        for (int i = 0; i < _tableData.GetLength(0); i++)
+                        // the data rows follow the text rows: the last one moves to the top, or back to the bottom
+                        int last = _tableData.GetLength(0) - 1;
+                        for (int i = 0; i < _tableData.GetLength(1); i++)
                         {
-                            tmpData[i] = _tableData[i, 0];
-                            _tableData[i, 0] = _tableData[i, _tableData.GetLength(1) - 1];
-                            _tableData[i, _tableData.GetLength(1) - 1] = tmpData[i];
+                            for (int r = 0; r < last; r++)
+                            {
+                                int a = value.TSettings.HeaderOnBtm ? last - r : r;
+                                int b = value.TSettings.HeaderOnBtm ? a - 1 : a + 1;
+                                object tmpData = _tableData[a, i];
+                                _tableData[a, i] = _tableData[b, i];
+                                _tableData[b, i] = tmpData;
+                            }
                         }
                     }
                 }
@@ -677,6 +683,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
         public void RefreshContent(string[,] content, object[,] contentData, string caption)
         {
+            _tcaption = caption;
             RefreshContent(content, contentData);
         }
 
@@ -1037,7 +1044,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             if (tcfg != null && tcfg.TSettings.AutoFit == false)
                 return;
             BeforeFit(_colWidths.ToArray(), Width);
-            _rbposition.X = _ltposition.X + TableConfigurationUI.FitColWidths(GetRealColWidths());
+            TableConfiguration fitCfg = TableConfigurationUI;
+            _rbposition.X = _ltposition.X + fitCfg.FitColWidths(GetRealColWidths());
+            _colWidths = new List<float>(fitCfg.ColWidths);
             _rbposition.Y = _ltposition.Y - GetRealRowHeight(tcfg.TContent) * FIT_PADDING;
             UpdateBottomPositions();
             UpdateColumnWidths(false);
@@ -1884,7 +1893,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                 {
                     Box localbox = BoundingBoxLocal;
                     Matrix4 transform = this.GetNetTransform(false);
-                    return new Box(transform * localbox.min, transform * localbox.max);
+                    return transform * localbox;
                 }
             }
 
