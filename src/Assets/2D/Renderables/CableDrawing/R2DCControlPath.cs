@@ -192,6 +192,8 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing
         public R2DCControlPath(FlexColor color)
             : this()
         {
+            _setColor = color;
+            _Color = _setColor.CreateInvertedIfRequired(StudioSettings.Instance.BackgroundCableDrawingColor1);
         }
 
         // Initialization
