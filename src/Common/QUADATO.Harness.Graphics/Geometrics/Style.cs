@@ -52,6 +52,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
         public static Style GetStyleByFlexNamedColor(FlexNamedColor c)
         {
             Style s = null;
+            if (_stylesByFlexColor == null) GetDefaultStyles();
             _stylesByFlexColor.TryGetValue(c, out s);
             return s;
         }
