@@ -257,6 +257,7 @@ public class R2DBOMAnnotation : R2DAnnotation
     {
         Accessories = entries;
         Initialize();
+        _accessoryFrameVisible = true;
     }
 
     private void Initialize()
@@ -294,7 +295,7 @@ public class R2DBOMAnnotation : R2DAnnotation
                 AnnotationFrameType frameType = _accessoryFrameTypeSet ? _accessoryFrameType : _frameType;
                 R2DAccessoryAnnotation accRndr = new(Point3.Zero, Point3.Zero, _trot, _tfont, _textColor,
                     true, frameType, _endType, _quantityPosition, _quantityRotation, _quantityColor, _quantityFont,
-                    _frameVisible, npEntry, _Width, LPattern.Plain, _Color, _longestString, _longestQuantString)
+                    _accessoryFrameVisible, npEntry, _Width, LPattern.Plain, _Color, _longestString, _longestQuantString)
                 {
                     Visible = _drawAccessories && Visible
                 };
