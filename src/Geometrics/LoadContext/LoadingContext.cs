@@ -101,6 +101,7 @@ namespace QUADATO.Harness.Graphics.LoadContext
             ImageCache.Values.ForEach(n => otherContext.ImageCache.Register(n));
             StyleCache.Values.ForEach(n => otherContext.StyleCache.Register(n));
 
+            DisposeItems = false;
             this.Dispose();
         }
 
