@@ -262,6 +262,7 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing
 			{
 				for (int i = 0, len = (childPolys.Count - requiredCount); i < len; i++)
 				{
+					Remove(childPolys[childPolys.Count - 1]);
 					childPolys[childPolys.Count - 1].Dispose();
 					childPolys.RemoveAt(childPolys.Count - 1);
 				}
