@@ -190,6 +190,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         {
             _SceneNode.Translation = center.ToVector3();
 
+            this.SecRad_VH = new Core.Props.ValueHolder(minorRadius, this.SecRad_VH.UNIT);
             this.MainRad_VH = new Core.Props.ValueHolder(majorRadius, this.MainRad_VH.UNIT);
             this.SecRad_VH = new Core.Props.ValueHolder(minorRadius, this.SecRad_VH.UNIT);
         }
