@@ -135,7 +135,7 @@ namespace QUADATO.Harness.Graphics
                     _rootRenderable.DirtyChanged -= Root_DirtyChanged;
                 }
                 _rootRenderable = value;
-                _dirty = _rootRenderable.Dirty;
+                _dirty = _rootRenderable != null && _rootRenderable.Dirty;
                 if (_rootRenderable != null)
                 {
                     _rootRenderable.DirtyChanged += Root_DirtyChanged;
