@@ -97,7 +97,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries
         {
             double length = 0d;
             start = points.FirstOrDefault();
-            end = points.Last();
+            end = points.LastOrDefault();
             foreach (T fp in points.Skip(0, 1))
             {
                 length += GetBranchPoint(fp, branch).Length;
