@@ -658,7 +658,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 									"Geometry is null because of null deserializer. ", false);
 							else
 							{
-								LoadingContext.GeometryCache.Remove(n.ID);
+								LoadingContext?.GeometryCache.Remove(n.ID);
 								if (n != null) n.Dispose();
 							}
 						}
@@ -769,7 +769,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 		{
 			foreach (Geometry1 g in geoms)
 			{
-				g.AfterModified -= g_AfterModified;
+				if (g != null) g.AfterModified -= g_AfterModified;
 			}
 		}
 
