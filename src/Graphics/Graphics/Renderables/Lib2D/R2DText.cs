@@ -635,6 +635,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         {
             string newLength = string.Empty;
             _LengthProp.Parse(_originalText, out newLength);
+            if (Point1.IsValid() && Point2.IsValid())
+            {
+                _LengthProp.ValueHolder.NumVal = (Point2 - Point1).ToVector3().Length;
+                _LengthProp.SetUpStrVal();
+            }
 
             string valueToSet = _ShowUnits ? _LengthProp.ValuesStringProperty : _LengthProp.ValueHolder.StrVal;
             _originalText = valueToSet;
