@@ -190,7 +190,9 @@ namespace QUADATO.Harness.Graphics.GraphicsControls {
         /// <param name="e"></param>
         protected override void OnHandleCreated(EventArgs e) {
             base.OnHandleCreated(e);
-            _inputManager.JoystickChanged += new JoystickHandler(JoystickChanged);
+            if (_inputManager != null) {
+                _inputManager.JoystickChanged += new JoystickHandler(JoystickChanged);
+            }
             Singleton<EventProvider>.Instance.Register(NamedEvents.SETTINGS_CHANGED, OnSettingsChanged);
             Init(false);
         }
@@ -374,8 +376,8 @@ namespace QUADATO.Harness.Graphics.GraphicsControls {
                     _manipulatorsNode = null;
                     _sceneNode = null;
 
-                    _highlightSet.Dispose();
-                    _selectset.Dispose();
+                    _highlightSet?.Dispose();
+                    _selectset?.Dispose();
                     _highlightSet = null;
                     _selectset = null;
                 }
