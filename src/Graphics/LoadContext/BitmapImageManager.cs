@@ -28,7 +28,8 @@ namespace QUADATO.Harness.Graphics.LoadContext
             {
                 bmp.Save(strim, ImageFormat.Png); //to stream
                 bmp.Dispose(); //dispose original image
-                result = new Bitmap(strim); //create from stream
+                using (var fromStream = new Bitmap(strim)) //create from stream
+                    result = new Bitmap(fromStream); //copy, independent of the stream
             }
 
 
