@@ -104,7 +104,11 @@ namespace QUADATO.Harness.Graphics.LoadContext
         {
             lock (this)
             {
-                return _dict.Remove(key);
+                if (!_dict.TryGetValue(key, out T value)) return false;
+                _dict.Remove(key);
+                // an item registered again under its new ID stays with this manager
+                if (!(_dict.TryGetValue(value.ID, out T current) && ReferenceEquals(current, value))) OnRemove(key, value);
+                return true;
             }
         }
         public virtual T Add(T value)
