@@ -67,13 +67,13 @@ namespace QUADATO.Harness.Graphics.LoadContext
         public Style FindOrCreateStyle(Style template, StyleContent match, bool register = true)
         {
             this.LogMethodCall("FindOrCreateStyle", template.GetObjectIdentifier(), match, register);
-            Style st = FindSimilarStyle(template);
+            Style st = FindSimilarStyle(template, match);
             if (template != null && template.InternalId != 0) template.LogMethodCall("FindOrCreate with already used template (InternalID != 0)");
             if (st is null && register)
             {
                 RedPillMod.Assert(this[template.ID] is null, "dev.beta", "Find style with same GUID but different content !");
                 st = template.CopyStyle(content: match);
-                this.Register(st);
+                st = this.Register(st);
             }
 
             if (st != null && st.InternalId != 0) st.LogMethodCall("FindOrCreate returns already used style (InternalID != 0)");
@@ -84,6 +84,13 @@ namespace QUADATO.Harness.Graphics.LoadContext
         private Style FindSimilarStyle(Style s)
         {
             var cont = s.Content;
+            return __contentCache.TryGetValue(cont, out var l)
+                ? l.FirstOrDefault(exs => exs.IsSimilar(s, cont))
+                : null;
+        }
+
+        private Style FindSimilarStyle(Style s, StyleContent cont)
+        {
             return __contentCache.TryGetValue(cont, out var l)
                 ? l.FirstOrDefault(exs => exs.IsSimilar(s, cont))
                 : null;
