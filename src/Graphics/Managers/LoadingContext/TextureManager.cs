@@ -28,9 +28,15 @@ namespace QUADATO.Harness.Graphics.LoadContext
             Textures.TextureMapping mapping = Textures.TextureMapping.UV, Textures.TextureMinFilter minFilter = TextureMinFilter.None, TextureModulation modulation = TextureModulation.None)
         {
             var image = BitmapManager.GetImageByFilename(data.Name) ?? data.GetImage(BitmapManager);
-            var tex = CreateTexture(image, magFilter, wrap, mapping, minFilter);
-            tex.Modulation = modulation;
-            tex.Data = data;
+            var tex = Values.FirstOrDefault(t => t._imageId == image.ID && t.MagFilter == magFilter && t.Wrap == wrap && t.Mapping == mapping && t.MinFilter == minFilter
+                && t.Modulation == modulation && t.Data?.Name == data.Name);
+            if (tex is null)
+            {
+                tex = new Texture() { Image = image, MagFilter = magFilter, Wrap = wrap, Mapping = mapping, MinFilter = minFilter };
+                this.Register(tex);
+                tex.Modulation = modulation;
+                tex.Data = data;
+            }
             return tex;
         }
 
