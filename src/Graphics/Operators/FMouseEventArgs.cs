@@ -197,6 +197,10 @@ namespace QUADATO.Harness.Graphics.Operators
             set
             {
                 // mark computed points and set points
+                if ( !_computed )
+                {
+                    SetPoints();
+                }
                 _compWL = value;
                 _computed = true;
             }
