@@ -145,9 +145,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         private void ChangeWindow(float winW, float winH, int? unitW, int? unitH)
         {
             if (Math.Abs(winW) < 1E-05f)
-                winW = 1E-05f*Math.Sign(winW);
+                winW = 1E-05f*(winW < 0 ? -1 : 1);
             if (Math.Abs(winH) < 1E-05f)
-                winH = 1E-05f*Math.Sign(winH);
+                winH = 1E-05f*(winH < 0 ? -1 : 1);
 
             var oldW = _geom.WindowWidth;
             var oldH = _geom.WindowHeight;
