@@ -226,7 +226,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
                 else
                 {
                     ((ILibControlPoint) cp).ParentPaths.Remove(ID);
-                    ((R3DEndPointLib) cp).OrientedPaths.Remove(ID);
+                    (cp as R3DEndPointLib)?.OrientedPaths.Remove(ID);
                 }
             }
 
@@ -586,6 +586,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
                 {
                     if (hash.ContainsKey(kv.Key))
                         newcps[hash[kv.Key]] = kv.Value;
+                    else
+                        newcps[kv.Key] = kv.Value;
                 }
 
                 _controlPoints.Clear();
