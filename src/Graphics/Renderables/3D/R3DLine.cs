@@ -123,7 +123,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             get => Math3D.Distance(StartPoint, EndPoint);
             set
             {
-                var vector = AsVector();
+                var vector = _geometry.AsVector;
                 vector = vector.ToNormalized();
                 EndPoint = vector.ToPoint3() * value + StartPoint;
             }
