@@ -185,7 +185,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             int b = AutoCadRGBCode & 0xFF;
             int g = (AutoCadRGBCode >> 8) & 0xFF;
             int r = (AutoCadRGBCode >> 16) & 0xFF;
-            return new FlexColor((byte)b, (byte)g, (byte)r, (byte)255);
+            return new FlexColor((byte)r, (byte)g, (byte)b, (byte)255);
         }
 
         public virtual string ToDebugString()
