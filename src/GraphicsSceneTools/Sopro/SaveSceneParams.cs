@@ -63,7 +63,7 @@ namespace QUADATO.Harness.Graphics
 				sceneWidth = MaxSize;
 			}
 
-			_size = new System.Drawing.Size(sceneWidth, sceneHeight);
+			_size = widthToHeightRatio > 0 && !float.IsInfinity(widthToHeightRatio) ? new System.Drawing.Size(sceneWidth, sceneHeight) : System.Drawing.Size.Empty;
 
 			_cam = camera;
 			_renderMode = renderMode;
