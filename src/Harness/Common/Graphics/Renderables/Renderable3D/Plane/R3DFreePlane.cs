@@ -131,8 +131,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
                 c_.z = 0;
 
                 Plane.C = c_;
-                Plane.B = new Point3(c_.x, 0, 0);
-                Plane.D = new Point3(0, c_.y, 0);
+                Plane.B = new Point3(c_.x, Plane.B.y, 0);
+                Plane.D = new Point3(Plane.D.x, c_.y, 0);
             }
         }
 
