@@ -48,7 +48,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
 
         protected bool Equals(MetaCircle other)
         {
-            return this.Center.Equals(other.Center) && this.Radius.Equals(other.Radius);
+            return this.Center.Equals(other.Center) && this.Normal.Equals(other.Normal) && this.Radius.Equals(other.Radius);
         }
 
         public override bool Equals(object obj)
