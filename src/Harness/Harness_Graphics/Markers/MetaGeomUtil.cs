@@ -79,7 +79,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
                     angleOfCurrentPoint += FullRotation;
                 isInWedge = trigonAni
                     ? angleOfCurrentPoint >= startAngle && angleOfCurrentPoint <= endAngle
-                    : !(angleOfCurrentPoint >= startAngle && angleOfCurrentPoint <= endAngle);
+                    : angleOfCurrentPoint >= startAngle && angleOfCurrentPoint <= endAngle;
                 if (!isInWedge)
                     return vCMouse.Length;
                 // find intersection point
