@@ -247,6 +247,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard {
 			_innerText    = "";
 			_noteRatio    = float.NaN;
 			_innerRatio   = 0.5f;
+			_wtSymbolRatio = float.NaN;
 			_alignText    = false;
 			_ownSer       = false;
 			_valign       = VAlignEnum.Center;
@@ -301,7 +302,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard {
 			base.Create();
 
 			float scale = _pTransform.Matrix.Scale.X;
-			if (Math.Abs(scale - 1) < Math.E && _fScale > 0) {
+			if (RealExtension.EqualsWithEps(scale, 1f) && _fScale > 0) {
 				scale = _fScale;
 			}
 
@@ -531,7 +532,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard {
 		/// Propagate new pin possition
 		/// </summary>
 		public void PropagatePinPositions(Point3 center, float noteRatio, float innerNoteRatio) {
-			_center     = _pTransform.Matrix * center;
+			_center     = _pTransform.Matrix.Inverse() * center;
 			_noteRatio  = noteRatio;
 			_innerRatio = innerNoteRatio;
 			_TryUpdate(RenderableUpdateType.Geometry);
