@@ -256,6 +256,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                         return;
 
                     _radius = Radius;
+                    RecomputeToPoints();
                     break;
                 }
             }
