@@ -189,8 +189,8 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing.Symbols
                     return GetMaxForRend( spline, refPoint );
                 case R2DRectangle rectangle:
                     return GetMaxForRend( rectangle, refPoint );
-                case R2DPolygon _:
-                    return GetMaxForRend( child as R2DRectangle, refPoint );
+                case R2DPolygon polygon:
+                    return GetMaxPoint( polygon.Points, refPoint );
                 default:
                     return child.BoundingBox.max;
             };
