@@ -207,7 +207,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 
                     if (isAggregated && _quantityTextRenderable != null)
                     {
-                        Vector3 quantityTextRelativePosition = grandparentTranslation + RepositionQuantityText(parentAnn.AnnotationFrame.BoundingBox);
+                        Vector3 quantityTextRelativePosition = grandparentTranslation + RepositionQuantityText(AnnotationFrame.BoundingBox);
                         _quantityTextRenderable.Position.Translation = quantityTextRelativePosition;
                     }
                 }
