@@ -160,6 +160,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
                 h = 1e-05f;
             }
 
+            _origW = w;
+            _origH = h;
             Node.SetData(new VectorSymbolNodeData(w, h), SceneNodeDataType.VectorSymbol);
         }
 
