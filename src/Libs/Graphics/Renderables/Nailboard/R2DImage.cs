@@ -151,7 +151,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 var img = GetImage();
                 if(img != null)
                 {
-                    img.LeftTop = value;
+                    img.LeftTop = _leftTop;
                 }
 
                 _TryUpdate(RenderableUpdateType.Geometry);
@@ -171,7 +171,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 var img = GetImage();
                 if (img != null)
                 {
-                    img.RightTop = value;
+                    img.RightTop = _rightTop;
                 }
 
                 _TryUpdate(RenderableUpdateType.Geometry);
@@ -191,7 +191,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 var img = GetImage();
                 if (img != null)
                 {
-                    img.RightBottom = value;
+                    img.RightBottom = _rightBottom;
                 }
 
                 _TryUpdate(RenderableUpdateType.Geometry);
@@ -211,7 +211,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 var img = GetImage();
                 if (img != null)
                 {
-                    img.LeftBottom = value;
+                    img.LeftBottom = _leftBottom;
                 }
 
                 _TryUpdate(RenderableUpdateType.Geometry);
