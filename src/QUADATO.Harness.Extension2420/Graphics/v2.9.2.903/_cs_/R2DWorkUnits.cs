@@ -83,6 +83,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
             set
             {
                 _flatInfos = value;
+                AddMissingRenderables();
                 _TryUpdate(RenderableUpdateType.Geometry);
             }
         }
@@ -215,6 +216,28 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 _segHRndrs.Add(hRndr);
                 Add(hRndr);
 
+                var pRndr = new R2DPatternFill(_fillPattern);
+                _pfHRndrs.Add(pRndr);
+                Add(pRndr);
+            }
+        }
+
+        private void AddMissingRenderables()
+        {
+            if (_flatInfos == null || _segHRndrs == null || _pfHRndrs == null)
+            {
+                return;
+            }
+
+            for (int i = _segHRndrs.Count; i < _flatInfos.Count - 1; ++i)
+            {
+                var hRndr = new R2DSegmentHatch(_segHCfg);
+                _segHRndrs.Add(hRndr);
+                Add(hRndr);
+            }
+
+            for (int i = _pfHRndrs.Count; i < _flatInfos.Count - 1; ++i)
+            {
                 var pRndr = new R2DPatternFill(_fillPattern);
                 _pfHRndrs.Add(pRndr);
                 Add(pRndr);
