@@ -1266,7 +1266,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                     //łączenie lini wyrobu o szerokości 1.5 z linią wyrobu o szerokości 2.5
                     if (Math3D.IsPointOnRayBeyondPoint(new Ray(Corners[0].MasterInnerCorner, Corners[0].SlaveInnerCorner), Corners[0].SlaveInnerCorner, Corner.GetLineEndPt()))
                     {
-                        if (AngleToRotate < QuarterOfCircle)
+                        if (AngleToRotate > -QuarterOfCircle)
                         {
                             Corner.CrossPt = Math2D.GetLineLineIntersection(Corners[0].MasterInnerCorner, Corners[0].SlaveInnerCorner, Corners[1].MasterInnerCorner, Corners[1].MasterOutsideCorner);
                             return Corner;
@@ -1306,7 +1306,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
             {
                 if (((IsAPoint && Math3D.IsPointOnRayBeyondPoint(new Ray(Corners[0].MasterOutsideCorner, Corners[0].SlaveOutsideCorner), Corners[0].SlaveOutsideCorner, Corner.GetLineEndPt()))
                      || (IsAPoint == false && Math3D.IsPointOnRayBeyondPoint(new Ray(Corners[1].MasterInnerCorner, Corners[1].SlaveInnerCorner), Corners[1].SlaveInnerCorner, Corner.GetLineEndPt())))
-                    && AngleToRotate < QuarterOfCircle)
+                    && AngleToRotate > -QuarterOfCircle)
                 {
                     if (IsAPoint)
                         Corner.CrossPt = Corners[0].MasterOutsideCorner;
