@@ -36,7 +36,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 		}
 
 		public R3DBox(Point3 a, Point3 b, IRenderableParams param)
-				: this(a, b, Vector3.UnitZ, param)
+				: this(a, b, Vector3.Zero, param)
 		{
 		}
 
