@@ -86,6 +86,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             _SceneNode.Flags &= ~SceneNodeFlags.ForceShowText;
 
             _handleType = handleType;
+            _createdByUser = createdByUser;
             Color = color;
             SetName(createdByUser);
 
