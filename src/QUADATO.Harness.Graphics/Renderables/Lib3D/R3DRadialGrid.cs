@@ -266,7 +266,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             else
             {
                 float radius = _geom.CircleCount * CircleDistance;
-                int circleInd = (int)(distFromCenter / (float)CircleDistance);
+                int circleInd = (int)(distFromCenter / (float)CircleDistance) - 1;
                 if (distFromCenter > radius) circleInd -= 1;
 
                 circleInd = circleInd * RayCount + 1;
