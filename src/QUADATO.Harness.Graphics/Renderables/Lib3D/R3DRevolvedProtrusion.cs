@@ -181,7 +181,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             List<float> relevantAngles = new List<float>(6);
             relevantAngles.Add(minAngle);
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 9; i++)
             {
                 float currentAngle = i * 0.5f * MathUtils2D.PI;
 
