@@ -257,7 +257,9 @@ namespace QUADATO.Harness.MathLib.Interpolation.Flat
                 }
                 FlatControlPoint bp;
                 if (_branchPoints.TryGetValue(branch, out bp) && bp.Width == bi.Width
-                    && bp.Coordinates == OffsetCenter(bi.Offset))
+                    && bp.Coordinates == OffsetCenter(bi.Offset)
+                    && bp.Height == _owner.Height && bp.TauIn == _owner.TauIn && bp.TauOut == _owner.TauOut
+                    && bp.OrientationIn.Equals(_owner.OrientationIn) && bp.OrientationOut.Equals(_owner.OrientationOut))
                 {
                     return bp;
                 }
