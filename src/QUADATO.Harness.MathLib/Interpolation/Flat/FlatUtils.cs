@@ -24,7 +24,7 @@ namespace QUADATO.Harness.MathLib.Interpolation.Flat
 
             if (singleFold || doubleFold)
             {
-                Vector3 normal = parallel ? OrientedPoint.Orthogonalize(oldNormal, dIn) : cross.ToNormalized();
+                Vector3 normal = parallel ? OrientedPoint.Orthogonalize(oldNormal.IsValid() ? oldNormal : Vector3.UnitZ, dIn) : cross.ToNormalized();
                 if (oldNormal.IsValid() && normal.DotProduct(oldNormal) < 0)
                 {
                     normal = -normal;
