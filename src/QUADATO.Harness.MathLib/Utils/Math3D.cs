@@ -150,7 +150,7 @@ namespace QUADATO.Harness.MathLib.Utils
             }
             float s = (float)Math.Sqrt(disc);
             float t1 = (-qb - s) / (2f * qa), t2 = (-qb + s) / (2f * qa);
-            return new[] { a + d * t1, a + d * t2 };
+            return Math.Abs(t1) <= Math.Abs(t2) ? new[] { a + d * t1, a + d * t2 } : new[] { a + d * t2, a + d * t1 };
         }
 
         /// <summary>
