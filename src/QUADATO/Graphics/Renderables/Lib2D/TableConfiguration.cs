@@ -110,12 +110,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 		{
 			float num = 0f;
 			float num2 = 0f;
-			ColWidths = new float[TContent.GetLength(0)];
-			if (realWidths.Count != ColWidths.GetLength(0))
+			if (realWidths.Count != TContent.GetLength(0))
 			{
 				CorrectColWidths();
 				return 1f;
 			}
+			ColWidths = new float[TContent.GetLength(0)];
 			foreach (float item in realWidths)
 			{
 				num += item;
