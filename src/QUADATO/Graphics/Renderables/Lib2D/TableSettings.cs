@@ -129,6 +129,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 				HeaderOnBtm = HeaderOnBtm,
 				SortColumn = SortColumn,
 				SortOrder = SortOrder,
+				DrawBorderLines = DrawBorderLines,
+				DrawInnerLines = DrawInnerLines,
 				BorderLines = BorderLines.Clone(),
 				InnerLines = InnerLines.Clone(),
 				HeaderText = HeaderText.Clone(),
