@@ -33,11 +33,12 @@ namespace QUADATO.Harness.Graphics.Serializers
 
         public SceneLoaderStd(IStorage storage, string dataPrefix, bool releaseOnDispose, bool openForWrite, GUIDVer? part = new GUIDVer?()) : this((IStorageRead) storage, dataPrefix, releaseOnDispose, null)
         {
-            if (openForWrite)
+            this._part = part;
+            if (part.HasValue && openForWrite)
             {
                 this.FID = storage.StorageOpenWrite(part.Value);
             }
-            else
+            else if (part.HasValue)
             {
                 this.FID = this._std.StorageOpenRead(part.Value);
             }
