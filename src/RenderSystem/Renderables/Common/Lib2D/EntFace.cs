@@ -19,6 +19,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _type = EntityType.Face;
         }
         public EntFace(IEnumerable<Point3> vertices)
+            : this()
         {
             _vertices = vertices.ToPoint3List();
         }
