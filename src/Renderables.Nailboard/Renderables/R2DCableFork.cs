@@ -133,14 +133,17 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
     private List<HSegmentInfo> GetSegmentInfos(List<HSegmentInfo> segmentInfos)
     {
       List<HSegmentInfo> ret = new List<HSegmentInfo>();
-      foreach (HSegmentInfo hsi in segmentInfos)
-        ret.Add(hsi.Recompute(_pTransform.Matrix));
+      if (segmentInfos != null)
+      {
+        foreach (HSegmentInfo hsi in segmentInfos)
+          ret.Add(hsi.Recompute(_pTransform.Matrix));
+      }
 
       return ret;
     }
     private void SetSegmentInfos<T>(List<HSegmentInfo> segmentInfos, List<T> segments, List<HSegmentInfo> value) where T : R2DHSegment
     {
-      if (value.Count == segmentInfos.Count && value.Count == segments.Count)
+      if (segmentInfos != null && segments != null && value.Count == segmentInfos.Count && value.Count == segments.Count)
       {
         for (int i = 0; i < value.Count; i++)
         {
