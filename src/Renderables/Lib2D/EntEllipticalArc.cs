@@ -165,7 +165,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                 }
                 else
                 {
-                    middleOfArc = beginningOfArc + lengthOfArc;
+                    middleOfArc = beginningOfArc + (lengthOfArc + 2 * (float)Math.PI - beginningOfArc) * 0.5f;
                 }
 
                 Vector3 firstPointOffset = _arc.MajorOffset.Rotate2D(beginningOfArc);
