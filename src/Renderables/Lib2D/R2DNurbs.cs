@@ -122,7 +122,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             {
                 var transformMatrix = this.GetNetTransform(false);
                 var box = BoundingBoxLocal;
-                return new(transformMatrix * box.min, transformMatrix * box.max);
+                return transformMatrix * box;
             }
         }
 
