@@ -304,7 +304,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             /* angle between ray and projected ray is operating plane. This provides the Z-rotation angle
              * (and is independent of current model rotation) */
             var m = Matrix4.FromRotation(normal, Vector3.UnitZ);
-            return Math2D.GetAngleFromXAxis(Point3.Zero, v.ToPoint3()) + MathUtils.ATan(1 / w2hRatio);
+            return Math2D.GetAngleFromXAxis(Point3.Zero, (m * v).ToPoint3()) + MathUtils.ATan(1 / w2hRatio);
         }
 
         #region Renderable Interface
