@@ -87,13 +87,13 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             R3DManipulatorTorus ni, no, di, dot, orient;
             SortChildren(out ni, out no, out di, out dot, out orient);
 
-            if ((ni != null) && opts.Contains(Manipulator3DOptions.RotateX))
+            if ((ni != null) && opts.Contains(Manipulator3DOptions.RotateY))
                 SetUsability(ni, value);
-            if ((no != null) && opts.Contains(Manipulator3DOptions.RotateX))
+            if ((no != null) && opts.Contains(Manipulator3DOptions.RotateY))
                 SetUsability(no, value);
-            if ((di != null) && opts.Contains(Manipulator3DOptions.RotateY))
+            if ((di != null) && opts.Contains(Manipulator3DOptions.RotateX))
                 SetUsability(di, value);
-            if ((dot != null) && opts.Contains(Manipulator3DOptions.RotateY))
+            if ((dot != null) && opts.Contains(Manipulator3DOptions.RotateX))
                 SetUsability(dot, value);
             if ((orient != null) && opts.Contains(Manipulator3DOptions.RotateZ))
                 SetUsability(orient, value);
