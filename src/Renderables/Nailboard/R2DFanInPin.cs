@@ -280,7 +280,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
         private float CalculateMatrixScale()
         {
             float mscale = _pTransform.Matrix.Scale.X;
-            if (Math.Abs(mscale - 1) < Math.E && _fScale > 0)
+            if (Math.Abs(mscale - 1) < 1E-5f && _fScale > 0)
             {
                 mscale = _fScale;
             }
@@ -551,7 +551,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 
         public void PropagatePinPositions(Point3 center, float noteRatio, float innerNoteRatio)
         {
-            _center = _pTransform.Matrix * center;
+            _center = _pTransform.Matrix.Inverse() * center;
             _noteRatio = noteRatio;
             _innerRatio = innerNoteRatio;
 
