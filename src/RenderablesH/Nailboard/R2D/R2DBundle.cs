@@ -31,7 +31,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
         }
 
         public R2DBundle(List<HSegmentInfo> segmentInfos, SegHatchConfig segHatchCfg, Core.Appearance.Pattern fillPattern, float width, LPattern pattern, FlexColor color, bool register)
-            : base(segmentInfos, segHatchCfg, null, width, pattern, color, register)
+            : base(segmentInfos, segHatchCfg, fillPattern, width, pattern, color, register)
         {
         }
 
