@@ -113,6 +113,7 @@ namespace QUADATO.Harness.Graphics.Serializers.Implementation
 
         protected override void Dispose(bool disposing)
         {
+            if (this._m == null) return;
             if (this._m == null || this._m.Length == 0)
             {
                 _w.Write(_chunk, null, false);
@@ -163,6 +164,14 @@ namespace QUADATO.Harness.Graphics.Serializers.Implementation
             }
             this._bytesRead += readed;
             return readed; 
+        }
+
+        public override long Length
+        {
+            get
+            {
+                return this._len;
+            }
         }
 
         protected override void InnerDispose()
