@@ -175,7 +175,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
 
             if (renumberDictionary != null)
             {
-                renumberDictionary[oldValue] = copy.ID;
+                renumberDictionary[copy.ID] = oldValue;
             }
             copy._id = oldValue;
             
