@@ -118,7 +118,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
                 if (HasGeometry())
                 {
                     SceneNode currnode = node;
-                    while (!(currnode.Parent is RootSceneNode)) { currnode = currnode.Parent; }
+                    while (currnode != null && !(currnode.Parent is RootSceneNode)) { currnode = currnode.Parent; }
 
                     if (currnode != null && currnode.Parent != null)
                     {
