@@ -1164,8 +1164,8 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing
                 {
                     GraphicsLibrary.Instance.InsertLine((Point3)point1.Side1RoundedPoint2, (Point3)point2.Side1RoundedPoint1);
                     GraphicsLibrary.Instance.InsertLine((Point3)point1.Side2RoundedPoint2, (Point3)point2.Side2RoundedPoint1);
-                    GraphicsLibrary.Instance.InsertCircularArc((Point3)point2.Side1RoundedPoint1, (Point3)point1.Side1RoundedMiddlePoint, (Point3)point2.Side1RoundedPoint2);
-                    GraphicsLibrary.Instance.InsertCircularArc((Point3)point2.Side2RoundedPoint1, (Point3)point1.Side2RoundedMiddlePoint, (Point3)point2.Side2RoundedPoint2);
+                    GraphicsLibrary.Instance.InsertCircularArc((Point3)point2.Side1RoundedPoint1, (Point3)point2.Side1RoundedMiddlePoint, (Point3)point2.Side1RoundedPoint2);
+                    GraphicsLibrary.Instance.InsertCircularArc((Point3)point2.Side2RoundedPoint1, (Point3)point2.Side2RoundedMiddlePoint, (Point3)point2.Side2RoundedPoint2);
                 }
 
                 point1 = point2;
