@@ -179,7 +179,10 @@ namespace QUADATO.Harness.Graphics.Serializers
             using (var stream = this.GetSharedReadStream(this.GetImageBinId(img.ID)))
             {
                 if (stream != null)
-                    img.Bitmap = new Bitmap(stream);
+                {
+                    using (var loaded = new Bitmap(stream))
+                        img.Bitmap = new Bitmap(loaded);
+                }
             }
         }
 
