@@ -77,6 +77,11 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries
             {
                 branch = GetBranch(oldEdge);
             }
+            if (branch == null)
+            {
+                NT near = GetNode(precedingPt ?? succesivePt ?? point2insert);
+                branch = near == null ? string.Empty : GetPrecedingEdges(near).Concat(GetSuccessiveEdges(near)).Select(GetBranch).FirstOrDefault() ?? string.Empty;
+            }
 
             if (oldEdge != null)
             {
@@ -455,10 +460,11 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries
 
         private ET GetFirstEdgeOnBranch(ET e)
         {
+            ET start = e;
             while (e != null && e.From != null)
             {
                 List<ET> preds = GetPrecedingEdges(e.From).ToList();
-                if (preds.Count != 1 || !GetSuccessiveEdges(e.From).CountIs(1))
+                if (preds.Count != 1 || !GetSuccessiveEdges(e.From).CountIs(1) || preds[0] == start)
                 {
                     break;
                 }
@@ -632,6 +638,10 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries
                 {
                     _edge2branch.Add(currentEdge, branch);
                     this._branch2edge[branch].Add(currentEdge);
+                }
+                else
+                {
+                    break;
                 }
             } while (currentEdge != null);
         }
