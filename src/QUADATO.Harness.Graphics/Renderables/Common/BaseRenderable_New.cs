@@ -940,7 +940,6 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
                 _KeyPoints = new List<Point3>();
             else
                 _KeyPoints.Clear();
-            _KeyPoints.Add(Point3.Zero);
         }
 
         /// <summary>Transform from key point coordinates to world coordinates: the net matrix of the node.</summary>
