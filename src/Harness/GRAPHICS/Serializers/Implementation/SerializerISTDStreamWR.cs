@@ -24,6 +24,7 @@ namespace QUADATO.Harness.Graphics.Serializers.Implementation
 
         protected override void Dispose(bool disposing)
         {
+            if (_m == null) return;
             if (_m == null || _m.Length == 0)
             {
                 _w?.StorageSaveImmediately(_fid, _chunk, null, false);
