@@ -166,9 +166,10 @@ namespace QUADATO.Harness.Graphics.Tests
             {
                 using (var form = new MainForm(true, null))
                 {
-                    var table = new R2DSurfProtTable(new Point3(0f, 1f, 0f), new Point3(1f, 0f, 0f), new string[1, 2] { { "Pattern", "" } },
+                    var table = new R2DSurfProtTable(new Point3(0f, 1f, 0f), new Point3(1f, 0f, 0f), new string[1, 3] { { "Pattern", "", "" } },
                         "Caption", "Note", new SurfProtTableCols(true), new[] { 1f }, new TableSettings(), false);
-                    table.SetTableData(new object[1, 1] { { new Pattern() } });
+                    var second = new Pattern();
+                    table.SetTableData(new object[2, 1] { { new Pattern() }, { second } });
                     form.View.Scene.Add(table);
                     table.RefreshContent();
                     table.Update();
@@ -178,6 +179,13 @@ namespace QUADATO.Harness.Graphics.Tests
                     Assert.NotNull(fill);
                     Assert.True(fill.Attached);
                     Assert.Equal(2, fill.Children.OfType<R2DPatternHatch>().Count());
+
+                    // the header moves to the bottom: the last text row comes to the top, and its data with it
+                    TableConfiguration config = table.TableConfigurationUI;
+                    config.TSettings = config.TSettings.Clone();
+                    config.TSettings.HeaderOnBtm = true;
+                    table.TableConfigurationUI = config;
+                    Assert.Same(second, table.TableConfigurationUI.TContentData[0, 0]);
                 }
             }
             finally

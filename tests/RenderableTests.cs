@@ -108,6 +108,11 @@ namespace QUADATO.Harness.Graphics.Tests
                 AssertBox(new Point3(11f, 2f, 3f), new Point3(13f, 6f, 9f), Drawn(back));
             }
             Directory.Delete(dir, true);
+
+            // a box from two corners, with no rotation given
+            var fromCorners = new R3DBox(Point3.Zero, new Point3(2f, 4f, 6f), gc);
+            gc.Scene.Add(fromCorners);
+            AssertBox(Point3.Zero, new Point3(2f, 4f, 6f), Drawn(fromCorners));
         }
 
         [Fact]

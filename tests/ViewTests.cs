@@ -11,6 +11,7 @@ using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using QUADATO.Harness.Graphics.GraphicsControls;
 using QUADATO.Harness.Graphics.Hoops;
+using QUADATO.Harness.Graphics.Operators;
 using QUADATO.Harness.Graphics.Renderables;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
@@ -185,7 +186,12 @@ namespace QUADATO.Harness.Graphics.Tests
                 var p = (IRenderableParams)form.View;
                 AssertBox(Show(form, new R3DFreePlane(Point3.Zero, new Point3(4f, 0f, 0f), new Point3(4f, 3f, 0f), new Point3(0f, 3f, 0f), p)),
                     Point3.Zero, new Point3(4f, 3f, 0f));
-                AssertBox(Show(form, new R3DRadialGrid(Point3.Zero, Vector3.Zero, 2.5f, 1f, 8, p)), new Point3(-3f, -3f, 0f), new Point3(3f, 3f, 0f));
+                var radial = Show(form, new R3DRadialGrid(Point3.Zero, Vector3.Zero, 2.5f, 1f, 8, p));
+                AssertBox(radial, new Point3(-3f, -3f, 0f), new Point3(3f, 3f, 0f));
+                // the mouse between the first and the second circle snaps to the nearest grid point
+                Point3 pixel = form.View.WorldToPixel(new Point3(1.5f, 1.4f, 0f));
+                Point3 snapped = radial.PrepareKeyPoints(new FMouseEventArgs(new MouseEventArgs(MouseButtons.None, 0, (int)pixel.x, (int)pixel.y, 0), form.View)).Single();
+                Assert.True(snapped.Distance(new Point3(1.4142f, 1.4142f, 0f)) < 1e-3f, snapped.ToString());
                 AssertBox(Show(form, new R3DSupportPlane(new Point3(1f, 1f, 0f), 2f, 2f, Vector3.Zero, p)), Point3.Zero, new Point3(2f, 2f, 0f));
             }
         }
