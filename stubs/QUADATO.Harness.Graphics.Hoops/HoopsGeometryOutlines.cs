@@ -50,13 +50,13 @@ namespace QUADATO.Harness.Graphics.Hoops
         }
 
         /// <summary>The primitive drawing the geometry; null for geometries without points.</summary>
-        public static HoopsPrimitive FromGeometry(Geometry1 g)
+        public static HoopsPrimitive FromGeometry(Geometry g)
         {
             return FromGeometry(g, null);
         }
 
         /// <summary>The primitive drawing the geometry of the node; null for geometries without points.</summary>
-        public static HoopsPrimitive FromGeometry(Geometry1 g, SceneNode node)
+        public static HoopsPrimitive FromGeometry(Geometry g, SceneNode node)
         {
             switch (g)
             {

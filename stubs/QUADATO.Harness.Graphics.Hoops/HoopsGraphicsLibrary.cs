@@ -205,7 +205,7 @@ namespace QUADATO.Harness.Graphics.Hoops
             }
             if (ir is BaseRenderable_New brn && brn.Node != null)
             {
-                foreach (Geometry1 g in brn.Node.Geometries)
+                foreach (Geometry g in brn.Node.Geometries)
                 {
                     HoopsPrimitive p = HoopsGeometryOutlines.FromGeometry(g, brn.Node);
                     if (p != null)
@@ -651,7 +651,7 @@ namespace QUADATO.Harness.Graphics.Hoops
             // Geometries of the type leave the renderable's scene node.
             if (id is BaseRenderable_New brn && brn.Node != null)
             {
-                foreach (Geometry1 g in brn.Node.Geometries.Where(type.IsInstanceOfType).ToList())
+                foreach (Geometry g in brn.Node.Geometries.Where(type.IsInstanceOfType).ToList())
                 {
                     brn.Node.Remove(g);
                 }
@@ -1195,7 +1195,7 @@ namespace QUADATO.Harness.Graphics.Hoops
         }
 
         /// <summary>The points of the geometry's primitive and its face list; null when it draws nothing.</summary>
-        public void GetShellVertices(Geometry1 g, out Point3List vertices, out List<int> indices)
+        public void GetShellVertices(Geometry g, out Point3List vertices, out List<int> indices)
         {
             HoopsPrimitive p = HoopsGeometryOutlines.FromGeometry(g);
             vertices = p != null ? new Point3List(p.Points) : null;
@@ -1206,7 +1206,7 @@ namespace QUADATO.Harness.Graphics.Hoops
         /// Nodes of the control's scene whose geometries' box overlaps the box of the geometry placed at the node;
         /// no collision paths are computed.
         /// </summary>
-        public IEnumerable<SceneNode> GetCollidingGeometries(IGraphicsControl grControl, SceneNode node, Geometry1 g, out Dictionary<SceneNode, Point3ListList> collisionPaths)
+        public IEnumerable<SceneNode> GetCollidingGeometries(IGraphicsControl grControl, SceneNode node, Geometry g, out Dictionary<SceneNode, Point3ListList> collisionPaths)
         {
             collisionPaths = new Dictionary<SceneNode, Point3ListList>();
             Box own = GeometryBox(new[] { g }, node.NetMatrix);
@@ -1216,7 +1216,7 @@ namespace QUADATO.Harness.Graphics.Hoops
         }
 
         /// <summary>Box around the drawn points of the geometries, transformed by the matrix.</summary>
-        private static Box GeometryBox(IEnumerable<Geometry1> geometries, Matrix4 m)
+        private static Box GeometryBox(IEnumerable<Geometry> geometries, Matrix4 m)
         {
             return BoxOf(geometries.Select(HoopsGeometryOutlines.FromGeometry).Where(p => p != null).SelectMany(p => p.DrawnPoints).Select(q => m * q));
         }

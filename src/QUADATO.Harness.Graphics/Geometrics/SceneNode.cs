@@ -87,7 +87,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 		[Serialized("geoms")]
 		protected GuidList _geometryIds;
 
-		private ObservableClearableCollection<Geometry1> _geometries;
+		private ObservableClearableCollection<Geometry> _geometries;
 		/// <summary>
 		/// Matrix Operation order is translation after orientation
 		/// </summary>
@@ -133,7 +133,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 			set { _renderableType = value; }
 		}
 
-		public ObservableClearableCollection<Geometry1> Geometries
+		public ObservableClearableCollection<Geometry> Geometries
 		{
 			get
 			{
@@ -651,7 +651,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 					if (_geometries != null)
 					{
 						_geometries.CollectionChanged -= _geometries_CollectionChanged;
-						foreach (Geometry1 n in _geometries)
+						foreach (Geometry n in _geometries)
 						{
 							if (n == null)
 								RedPillMod.Fail("dev.user",
@@ -743,20 +743,20 @@ namespace QUADATO.Harness.Graphics.Geometrics
 			if (_geometries != null) return;
 			if (_geometryIds != null && _geometryIds.Count > 0)
 			{				
-				_geometries = new ObservableClearableCollection<Geometry1>();
+				_geometries = new ObservableClearableCollection<Geometry>();
 				_geometries.CollectionChanged += _geometries_CollectionChanged;
 				_geometries.AddRange(LoadingContext.GeometryCache.Find(_geometryIds, GetSerializerFromLoader));
 			}
 			else
 			{
-				_geometries = new ObservableClearableCollection<Geometry1>();
+				_geometries = new ObservableClearableCollection<Geometry>();
 				_geometries.CollectionChanged += _geometries_CollectionChanged;
 			}
 		}
 
-		private void AddGeomHandlers(IEnumerable<Geometry1> geoms)
+		private void AddGeomHandlers(IEnumerable<Geometry> geoms)
 		{
-			foreach (Geometry1 g in geoms)
+			foreach (Geometry g in geoms)
 			{
 				if (g == null)
 					RedPillMod.Fail("dev.user", "Geometry is null because of invalid part, has null deserializer. ", false);
@@ -765,9 +765,9 @@ namespace QUADATO.Harness.Graphics.Geometrics
 			}
 		}
 
-		private void RemoveGeomHandlers(IEnumerable<Geometry1> geoms)
+		private void RemoveGeomHandlers(IEnumerable<Geometry> geoms)
 		{
-			foreach (Geometry1 g in geoms)
+			foreach (Geometry g in geoms)
 			{
 				if (g != null) g.AfterModified -= g_AfterModified;
 			}
@@ -855,21 +855,21 @@ namespace QUADATO.Harness.Graphics.Geometrics
 			switch (e.Action)
 			{
 				case NotifyCollectionChangedAction.Add:
-					AddGeomHandlers(e.NewItems.Cast<Geometry1>());
+					AddGeomHandlers(e.NewItems.Cast<Geometry>());
 					if (_deletedGeometries != null)
-						e.NewItems.Cast<Geometry1>().Where(g => _deletedGeometries.Contains(g)).ToArray().ForEach(g => _deletedGeometries.Remove(g));
+						e.NewItems.Cast<Geometry>().Where(g => _deletedGeometries.Contains(g)).ToArray().ForEach(g => _deletedGeometries.Remove(g));
 					break;
 				case NotifyCollectionChangedAction.Remove:
 				case NotifyCollectionChangedAction.Reset:
-					IEnumerable<Geometry1> old = e.Action == NotifyCollectionChangedAction.Reset
+					IEnumerable<Geometry> old = e.Action == NotifyCollectionChangedAction.Reset
 						? _geometries.ClearedItems
-						: e.OldItems == null ? null : e.OldItems.Cast<Geometry1>();
+						: e.OldItems == null ? null : e.OldItems.Cast<Geometry>();
 					if (old != null)
 					{
 						RemoveGeomHandlers(old);
 						if (_deletedGeometries == null)
 						{
-							_deletedGeometries = new List<Geometry1>(old);
+							_deletedGeometries = new List<Geometry>(old);
 						}
 						else
 						{
@@ -941,7 +941,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 
 		#region Click callbacks
 
-		private List<Geometry1> _deletedGeometries;
+		private List<Geometry> _deletedGeometries;
 
 		private List<SceneNode> _deletedNodes;
 
@@ -985,7 +985,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 			get { return _deletedNodes != null && _deletedNodes.Count > 0; }
 		}
 
-		public IEnumerable<Geometry1> DeletedGeometries
+		public IEnumerable<Geometry> DeletedGeometries
 		{
 			get { return _deletedGeometries; }
 		}
@@ -1431,18 +1431,18 @@ namespace QUADATO.Harness.Graphics.Geometrics
 			return SubNodes.Remove(n);
 		}
 
-		public void Add(Geometry1 g)
+		public void Add(Geometry g)
 		{
 			if (!Geometries.Contains(g)) Geometries.Add(g);
 		}
 
-		public bool Remove(Geometry1 g)
+		public bool Remove(Geometry g)
 		{
 			return Geometries.Remove(g);
 		}
 
 		// specialized (optimized) methods
-		public static void MoveGeometry(Geometry1 g, SceneNode from, SceneNode to)
+		public static void MoveGeometry(Geometry g, SceneNode from, SceneNode to)
 		{
 			from.Remove(g);
 			from._deletedGeometries.Remove(g);

@@ -17,9 +17,9 @@ namespace QUADATO.Harness.Graphics.Interfaces
         Box GetBoundingBox(SceneNode n);
         Sphere GetBoundingSphere(SceneNode n);
 
-        void GetShellVertices(Geometry1 g, out Point3List vertices, out List<int> indices);
+        void GetShellVertices(Geometry g, out Point3List vertices, out List<int> indices);
 
-        IEnumerable<SceneNode> GetCollidingGeometries(IGraphicsControl grControl, SceneNode node, Geometry1 g, out Dictionary<SceneNode, Point3ListList> collisionPaths);
+        IEnumerable<SceneNode> GetCollidingGeometries(IGraphicsControl grControl, SceneNode node, Geometry g, out Dictionary<SceneNode, Point3ListList> collisionPaths);
 
         void Print(IRenderable rnd, System.Drawing.Graphics graphics, IGraphicsControl graphicsControl, QUADATO.Harness.Core.Graphicals.CameraBase cam, QUADATO.Harness.Common.Structures.MarginsF margins, SizeF paperSize, bool print3d);
     }

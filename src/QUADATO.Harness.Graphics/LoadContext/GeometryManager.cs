@@ -5,20 +5,20 @@ using QUADATO.Harness.Graphics.Serializers;
 
 namespace QUADATO.Harness.Graphics.LoadContext
 {
-    public class GeometryManager : Manager<Geometry1>
+    public class GeometryManager : Manager<Geometry>
     {
-        internal GeometryManager(LoadingContext ctx, Func<ISceneNodeDeSerializer, Func<Guid, Geometry1>> getSharedDeserMethod)
+        internal GeometryManager(LoadingContext ctx, Func<ISceneNodeDeSerializer, Func<Guid, Geometry>> getSharedDeserMethod)
             : base(ctx, getSharedDeserMethod)
         {
         }
 
-        protected override void OnAdd(Geometry1 value)
+        protected override void OnAdd(Geometry value)
         {
             value.LoadingContext = LoadingContext;
             base.OnAdd(value);
         }
 
-        protected override void OnRemove(Guid key, Geometry1 value)
+        protected override void OnRemove(Guid key, Geometry value)
         {
             if (value == null) value = this[key];
             if (value != null && value.LoadingContext == LoadingContext)

@@ -10,7 +10,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries
 {
     public static class GeometryTesselator
     {
-        public static bool Tesselate(Base.Geometry1 g, Quality quality, out Point3[] vertices, out int[] faceIndices,
+        public static bool Tesselate(Base.Geometry g, Quality quality, out Point3[] vertices, out int[] faceIndices,
             out Vector3[] normals, out TCoord[] textureCoords)
         {
             vertices = null;

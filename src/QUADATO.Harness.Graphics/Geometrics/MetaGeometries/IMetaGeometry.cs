@@ -9,6 +9,6 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
         MetaGeometryType MetaType { get; }
         void Save(BinaryWriter w);
         void Load(BinaryReader r);
-        Geometry1 ToGeometry();
+        Geometry ToGeometry();
     }
 }

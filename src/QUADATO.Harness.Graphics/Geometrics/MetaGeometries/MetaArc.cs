@@ -62,7 +62,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
             this.End = r.ReadSingle();
         }
 
-        protected override Geometry1 CreateGeometryOnce()
+        protected override Geometry CreateGeometryOnce()
         {
             return new ArcFlatGeometryFixed(this.Center, this.Major, this.Minor, this.Start / FullRotation, this.End / FullRotation, 2);
         }

@@ -39,7 +39,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
             this.Radius = r.ReadSingle();
         }
 
-        protected override Geometry1 CreateGeometryOnce()
+        protected override Geometry CreateGeometryOnce()
         {
             return new CircleFlatGeometryFixed(this.Center, this.Normal, this.Radius, 2);
         }

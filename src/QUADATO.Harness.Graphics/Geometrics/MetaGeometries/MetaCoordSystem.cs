@@ -20,7 +20,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
         {
         }
 
-        protected override Geometry1 CreateGeometryOnce()
+        protected override Geometry CreateGeometryOnce()
         {
             return new MarkerFlatGeometryFixed((Point3)Vector3.Zero, 2);
         }

@@ -4,11 +4,11 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
 
     public abstract class MetaGeometryBase
     {
-        protected abstract Geometry1 CreateGeometryOnce();
+        protected abstract Geometry CreateGeometryOnce();
 
-        private Geometry1 _geom;
+        private Geometry _geom;
 
-        public Geometry1 ToGeometry()
+        public Geometry ToGeometry()
         {
             return _geom ?? (_geom = CreateGeometryOnce());
         }

@@ -43,7 +43,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
         }
 
         /// <summary>The line drawn with a fixed width.</summary>
-        protected override Geometry1 CreateGeometryOnce()
+        protected override Geometry CreateGeometryOnce()
         {
             return new LineFlatGeomeryFixed(this.A, this.B, 2);
         }

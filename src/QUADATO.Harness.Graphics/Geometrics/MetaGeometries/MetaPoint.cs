@@ -27,7 +27,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
             this.Point = Point3.FromBinary(r);
         }
 
-        protected override Geometry1 CreateGeometryOnce()
+        protected override Geometry CreateGeometryOnce()
         {
             return new MarkerFlatGeometryFixed(this.Point, 2);
         }

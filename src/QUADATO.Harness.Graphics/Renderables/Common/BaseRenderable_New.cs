@@ -83,7 +83,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         private bool _ignoreNode;
 
         [NonSerialized]
-        private List<Geometry1> _hookedGeometries;
+        private List<Geometry> _hookedGeometries;
 
         [NonSerialized]
         private FlexNamedColor _colorNamed = FlexNamedColor.Empty;
@@ -167,7 +167,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             GeometryUpdated_Unhook();
             _SceneNode.Geometries.Clear();
-            foreach (Geometry1 g in CreateGeometries())
+            foreach (Geometry g in CreateGeometries())
             {
                 if (g != null)
                     _SceneNode.Geometries.Add(g);
@@ -177,7 +177,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         }
 
         /// <summary>The geometries of a new renderable.</summary>
-        protected virtual IEnumerable<Geometry1> CreateGeometries()
+        protected virtual IEnumerable<Geometry> CreateGeometries()
         {
             yield break;
         }
@@ -199,7 +199,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             if (_SceneNode == null)
                 return;
             _hookedGeometries = _SceneNode.Geometries.Where(g => g != null).ToList();
-            foreach (Geometry1 g in _hookedGeometries)
+            foreach (Geometry g in _hookedGeometries)
                 g.AfterUpdate += Geometry_AfterUpdate;
         }
 
@@ -208,18 +208,18 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         {
             if (_hookedGeometries == null)
                 return;
-            foreach (Geometry1 g in _hookedGeometries)
+            foreach (Geometry g in _hookedGeometries)
                 g.AfterUpdate -= Geometry_AfterUpdate;
             _hookedGeometries = null;
         }
 
         private void Geometry_AfterUpdate(object sender, EventArgs e)
         {
-            GeometryUpdated(sender as Geometry1);
+            GeometryUpdated(sender as Geometry);
         }
 
         /// <summary>Called after a geometry of the node changed.</summary>
-        protected virtual void GeometryUpdated(Geometry1 geometry)
+        protected virtual void GeometryUpdated(Geometry geometry)
         {
             MakeDirty();
         }

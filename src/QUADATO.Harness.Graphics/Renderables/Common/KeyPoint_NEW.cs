@@ -44,7 +44,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
             }
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             yield return new MarkerGeometry();
         }

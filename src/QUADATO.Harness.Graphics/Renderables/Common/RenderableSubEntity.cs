@@ -26,7 +26,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
 		public List<int> Offsets;
 
 		///<summary>The geometry</summary>
-		public Geometry1 Geometry;
+		public Geometry Geometry;
 
 		///<summary>Constructor</summary>
 		///<param name="plane">Plane</param>

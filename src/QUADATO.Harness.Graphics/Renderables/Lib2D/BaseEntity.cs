@@ -68,7 +68,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         public virtual void FlipPoints(FlipMethod flip, Point3 center)
         { }
 
-        public virtual Geometry1 ToGeometry(IImportedVectorSubSymbol rnd) => null;
+        public virtual Geometry ToGeometry(IImportedVectorSubSymbol rnd) => null;
 
         public virtual IRenderable ToRenderable() => null;
 
@@ -193,7 +193,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             return GetType().Name;
         }
 
-        public virtual IEnumerable<Geometry1> ToGeometries(IImportedVectorSubSymbol rnd)
+        public virtual IEnumerable<Geometry> ToGeometries(IImportedVectorSubSymbol rnd)
         {
             return ToGeometry(rnd).Enumerate();
         }

@@ -58,7 +58,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         {
             base.TransformBy(m);
         }
-        public override Geometrics.Geometries.Base.Geometry1 ToGeometry(IImportedVectorSubSymbol rnd)
+        public override Geometrics.Geometries.Base.Geometry ToGeometry(IImportedVectorSubSymbol rnd)
         {
             var width = GetLineWeight(rnd);
             return new Geometrics.Geometries.Flat.DimensionLinearZoomable(_p1, _p2, _value, _tpos, _orient, width);

@@ -97,7 +97,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         }
 
 
-        public override Geometry1 ToGeometry(Common.IImportedVectorSubSymbol r)
+        public override Geometry ToGeometry(Common.IImportedVectorSubSymbol r)
         {
             FlatGeometry fg = null;
             Renderables.Workdesk.R3DImportedVectorSubSymbolGraphics rnd = r as Renderables.Workdesk.R3DImportedVectorSubSymbolGraphics;

@@ -133,7 +133,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _polygons = _polygons.Transform(m);
         }
 
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol rnd) => null;
+        public override Geometry ToGeometry(IImportedVectorSubSymbol rnd) => null;
 
         public override string ToDebugString()
         {
@@ -166,7 +166,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             }
             return grp;
         }
-        public override IEnumerable<Geometry1> ToGeometries(IImportedVectorSubSymbol rnd)
+        public override IEnumerable<Geometry> ToGeometries(IImportedVectorSubSymbol rnd)
         {
             float lw = GetLineWeight(rnd);
             foreach (var ptList in _polygons)

@@ -47,7 +47,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
         public override Point3List CreateKeyPoints() => new Point3List(_points);
         public override void TransformBy(Matrix4 m) => _points = _points.ToTransformed(m);
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol rnd)
+        public override Geometry ToGeometry(IImportedVectorSubSymbol rnd)
         {
             float lw = GetLineWeight(rnd);
             return new PolylineFlatGeometryZoomable(_points, lw);

@@ -50,7 +50,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _start = m * _start;
             _end = m * _end;
         }
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol r)
+        public override Geometry ToGeometry(IImportedVectorSubSymbol r)
         {
             FlatGeometry geo = null;
             if (r is R3DImportedVectorSubSymbolGraphics sr)

@@ -31,7 +31,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         public override Point3List CreateKeyPoints() => new Point3List(new Point3[] { _pos });
         public override void TransformBy(Matrix4 m) => _pos = m * _pos;
 
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol rnd)
+        public override Geometry ToGeometry(IImportedVectorSubSymbol rnd)
         {
             FlatGeometry geo = null;
             if (rnd is R3DImportedVectorSubSymbolGraphics sr)

@@ -96,7 +96,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         public override Point3List CreateKeyPoints() => new Point3List(_cpoints);
 
         public override void TransformBy(Matrix4 m) => _cpoints = _cpoints.ToTransformed(m);
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol rnd)
+        public override Geometry ToGeometry(IImportedVectorSubSymbol rnd)
         {
             float lw = GetLineWeight(rnd);
             return new NurbsCurveGeometryZoomable(_degree, _cpoints, _weights, _knots, _startA, _endA, lw);

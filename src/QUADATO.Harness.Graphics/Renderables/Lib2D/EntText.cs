@@ -253,7 +253,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             return e;
         }
 
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol rnd)
+        public override Geometry ToGeometry(IImportedVectorSubSymbol rnd)
             => new TextGeometryZoomable(_text, _position, _dir);
 
         public override string ToDebugString()
@@ -319,7 +319,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _points = _points.ToTransformed(m);
         }
 
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol rnd)
+        public override Geometry ToGeometry(IImportedVectorSubSymbol rnd)
         {
             FlatGeometry result = null;
             if (rnd is Renderables.Workdesk.R3DImportedVectorSubSymbolGraphics r3Dgraphics)
@@ -471,7 +471,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             _plines = _plines.Transform(m);
         }
 
-        public override Geometry1 ToGeometry(IImportedVectorSubSymbol rnd)
+        public override Geometry ToGeometry(IImportedVectorSubSymbol rnd)
         {
             FlatGeometry result = null;
             if (rnd is Renderables.Workdesk.R3DImportedVectorSubSymbolGraphics r3Dgraphics )

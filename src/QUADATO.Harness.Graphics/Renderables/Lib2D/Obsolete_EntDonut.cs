@@ -129,7 +129,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
         }
 
 
-        public override Geometry1 ToGeometry(Common.IImportedVectorSubSymbol rnd)
+        public override Geometry ToGeometry(Common.IImportedVectorSubSymbol rnd)
         {
             Point3ListList ptl = new Point3ListList();
             ArcValList arc = new ArcValList();

@@ -311,7 +311,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r_imagebgnd3;
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geom == null)
             {

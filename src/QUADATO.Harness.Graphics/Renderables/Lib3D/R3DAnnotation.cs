@@ -72,7 +72,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_label;
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
             {

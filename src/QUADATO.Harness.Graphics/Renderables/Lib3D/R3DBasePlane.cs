@@ -33,7 +33,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 		[Serialized("dorotace")]
 		protected float _dorotace;
 
-		protected abstract Geometry1 CreatePlaneGeometry();
+		protected abstract Geometry CreatePlaneGeometry();
 
 		#region constructor
 
@@ -107,7 +107,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 		/// Override metody <see cref="R3DRenderable.CreateGeometries" /> vracejici
 		/// geometrii roviny
 		/// </summary>
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			yield return CreatePlaneGeometry();
 		}

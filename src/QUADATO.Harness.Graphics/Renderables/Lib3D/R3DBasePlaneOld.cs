@@ -16,7 +16,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 			this.AddRemovedField("optimize", typeof(bool), null, null);
 		}
 
-		protected override Geometry1 CreatePlaneGeometry()
+		protected override Geometry CreatePlaneGeometry()
 		{
 			return new PlaneGeometry();
 		}

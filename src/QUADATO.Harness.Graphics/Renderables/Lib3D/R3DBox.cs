@@ -76,7 +76,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
 		protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_box;
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			yield return new BoxGeometry();
 		}

@@ -43,13 +43,13 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 			Translation = center;
 		}
 
-		static IEnumerable<Geometry1> CreateLineGeometries(IEnumerable<IEnumerable<Point3>> intersect, Point3 center, double radius)
+		static IEnumerable<Geometry> CreateLineGeometries(IEnumerable<IEnumerable<Point3>> intersect, Point3 center, double radius)
 		{
 			var m = Matrix4.FromScale(1f / (float) radius * Vector3.Ones) * Matrix4.FromTranslation(-1f * center);
 			return intersect.Select(pl => new PolylineFlatGeometryFixed(m * pl.ToPoint3List(), LSIZE));
 		}
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			yield return new SphereGeometry();
 		}

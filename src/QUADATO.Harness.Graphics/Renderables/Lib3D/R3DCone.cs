@@ -56,7 +56,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
 		protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_cone;
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			yield return new ConeGeometry();
 		}

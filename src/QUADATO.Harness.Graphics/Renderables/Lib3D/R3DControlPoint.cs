@@ -49,7 +49,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 				Radius = (float)_radius.NumVal;
 		}
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			yield return new SphereGeometry();
 		}

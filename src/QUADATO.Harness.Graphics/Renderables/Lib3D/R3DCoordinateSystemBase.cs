@@ -133,7 +133,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D {
       this.AddRemovedField("axisfactor", typeof(float));
     }
 
-    protected override IEnumerable<Geometry1> CreateGeometries() {
+    protected override IEnumerable<Geometry> CreateGeometries() {
       yield break;
     }
 

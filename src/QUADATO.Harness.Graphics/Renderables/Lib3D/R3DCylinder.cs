@@ -29,7 +29,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             get { return RENDERABLE_TYPE.r3_cylinder; }
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             yield return new CylinderGeometry();
         }

@@ -23,7 +23,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 			Rotation = rotation;
 		}
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             yield return new HemisphereGeometry();
         }

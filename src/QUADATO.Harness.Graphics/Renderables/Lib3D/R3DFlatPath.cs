@@ -392,7 +392,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D {
       get { return RENDERABLE_TYPE.r3_fpath; }
     }
 
-    protected override IEnumerable<Geometry1> CreateGeometries()
+    protected override IEnumerable<Geometry> CreateGeometries()
     {
       if (_geometry == null)
       {
@@ -1033,7 +1033,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D {
 
     public override bool ExportMeAsShell { get { return true; } }
     protected override void CreateShell(float quality) { ;}
-    protected override void GeometryUpdated(Geometry1 geometry)
+    protected override void GeometryUpdated(Geometry geometry)
     {
       UpdateBendHighlight();
       base.GeometryUpdated(geometry);

@@ -32,7 +32,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         }
         protected override RENDERABLE_TYPE RenderableType { get { return RENDERABLE_TYPE.r3_fpathHL; } }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
             {

@@ -44,7 +44,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 				SetSize(_w, h * _h, DEPTH_HEIGHT_FACTOR * h * _h);
 			}
 		}
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			yield return new BoxCenteredGeometry();
 		}

@@ -52,7 +52,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             this.AddRemovedField("pts", typeof(Point3List));
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
             {

@@ -28,7 +28,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             Radius = radius;
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
             {

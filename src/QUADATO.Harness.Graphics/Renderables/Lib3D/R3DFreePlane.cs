@@ -37,7 +37,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             this.ChangeParameters(a, b, c, d);
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_planeGeometry == null)
             {

@@ -86,7 +86,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             get { return RENDERABLE_TYPE.r3_grid; }
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geom == null)
             {

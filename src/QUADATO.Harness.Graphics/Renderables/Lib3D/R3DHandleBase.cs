@@ -132,7 +132,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             return System.Linq.Enumerable.Empty<IRenderable>();
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             yield return new BoxCenteredGeometry();
         }

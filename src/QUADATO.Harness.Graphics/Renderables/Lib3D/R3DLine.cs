@@ -77,7 +77,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_line;
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
                 _geometry = new Line3DGeometry(Point3.Zero, Point3.Zero);

@@ -42,7 +42,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             base.Dispose();
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
                 _geometry = new MeasureLinearGeometry(Point3.Zero, Point3.Zero);

@@ -27,7 +27,7 @@ public abstract class R3DPinBase: R3DOrientedControlPoint
 
     public event EventHandler PinNameChanged;
 
-    protected override IEnumerable<Geometry1> CreateGeometries()
+    protected override IEnumerable<Geometry> CreateGeometries()
     {
         yield return new HemisphereGeometry() ;
     }

@@ -125,7 +125,7 @@ public class R3DPolycylinderBendChecking: R3DPolycylinderInterpolated, IBendChec
         return;
     }
 
-    protected override void GeometryUpdated(Geometry1 geometry)
+    protected override void GeometryUpdated(Geometry geometry)
     {
         UpdateBendHighlight();
         base.GeometryUpdated(geometry);

@@ -62,7 +62,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 		#region R3DBaseTransformRenderable Implementation
 		protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_pcLines;
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			if (_geometries == null)
 				_geometries = new List<LineFlatGeomeryFixed>();

@@ -63,7 +63,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
 		protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_pcm;
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			return Enumerable.Empty<PolycylinderGeometry>();
 		}

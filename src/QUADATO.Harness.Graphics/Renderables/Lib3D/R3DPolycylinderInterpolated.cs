@@ -87,7 +87,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             base.AfterCreateGeometries();
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
             {
@@ -278,7 +278,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             return _geometry[index].Intersect;
         }
 
-        protected override void GeometryUpdated(Geometry1 geometry)
+        protected override void GeometryUpdated(Geometry geometry)
         {
             UpdateCPLines();
             base.GeometryUpdated(geometry);

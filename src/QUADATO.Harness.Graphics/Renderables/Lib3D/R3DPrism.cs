@@ -43,7 +43,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             _geometry = _SceneNode.Geometries.ExactType<PrismGeometry>().FirstOrDefault();
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
                 _geometry = new PrismGeometry();

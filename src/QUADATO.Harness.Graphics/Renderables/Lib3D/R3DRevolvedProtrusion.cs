@@ -89,7 +89,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             }
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
             {

@@ -32,7 +32,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             _geometry = _SceneNode.Geometries.ExactType<Line3DGeometry>().FirstOrDefault();
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
                 _geometry = new Line3DGeometry(Point3.Zero, Point3.Zero) { Width = 2.5f };

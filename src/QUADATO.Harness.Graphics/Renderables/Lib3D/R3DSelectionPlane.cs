@@ -40,7 +40,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             return null;
         }
 
-        protected override Geometry1 CreatePlaneGeometry()
+        protected override Geometry CreatePlaneGeometry()
         {
             return new Geometrics.Geometries.Base.PlaneEdgeGeometry();
         } 

@@ -129,7 +129,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 			Translation = _pTransform.Translation;
 		}	
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{			
 			if (_geom == null)
 			{

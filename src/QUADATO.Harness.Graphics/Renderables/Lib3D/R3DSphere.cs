@@ -64,7 +64,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             }
 		}
 
-		protected override IEnumerable<Geometry1> CreateGeometries()
+		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			yield return new SphereGeometry();
 		}

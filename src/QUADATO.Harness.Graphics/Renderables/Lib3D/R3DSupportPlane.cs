@@ -63,7 +63,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         protected override RENDERABLE_TYPE RenderableType { get { return RENDERABLE_TYPE.r3_suppplane; } }
 
-        protected override Geometry1 CreatePlaneGeometry()
+        protected override Geometry CreatePlaneGeometry()
         {
             return new PlaneEdgeGeometry();
         }

@@ -90,7 +90,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         }
 
         /// <inheritdoc />
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if(_geometry == null)
             {

@@ -56,7 +56,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             get { return RENDERABLE_TYPE.r3_wedge; }
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             _geometry = new CircularWedgeGeometry(0, 0);
             yield return _geometry;

@@ -23,7 +23,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             Style.ChangeBumpTexture(null, false);
         }
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
                 _geometry = new WindowAnnotationGeometry();

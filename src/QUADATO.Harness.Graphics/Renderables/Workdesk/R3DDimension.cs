@@ -58,7 +58,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.None;
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_gArc == null) _gArc = new Arc3DGeometry(0, 0, 1);
             if (_gHorizontal == null) _gHorizontal = new MeasureLinearGeometry(Point3.Zero, Point3.UnitX);
@@ -252,7 +252,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_ActDim;
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null)
             {

@@ -92,7 +92,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_radGrid;
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null) _geometry = new RadialGridGeometry(0, 0, 0, 1);
             yield return _geometry;
@@ -166,7 +166,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
 
         protected override RENDERABLE_TYPE RenderableType => RENDERABLE_TYPE.r3_rectGrid;
 
-        protected override IEnumerable<Geometry1> CreateGeometries()
+        protected override IEnumerable<Geometry> CreateGeometries()
         {
             if (_geometry == null) _geometry = new RectangularGridGeometry(0, 0, 0, 0, 1);
             yield return _geometry;

@@ -39,7 +39,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Workdesk
         /// <summary>Adds the geometry of an entity of the symbol.</summary>
         public void Add(BaseEntity be)
         {
-            Geometry1 g = be?.ToGeometry(this);
+            Geometry g = be?.ToGeometry(this);
             if (g != null)
                 _SceneNode.Geometries.Add(g);
         }

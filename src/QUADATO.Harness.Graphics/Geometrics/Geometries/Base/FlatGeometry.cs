@@ -7,7 +7,7 @@ using QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric;
 using System.Drawing;
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
 {
-  public abstract class FlatGeometry : Geometry1
+  public abstract class FlatGeometry : Geometry
   {
     [Serialized((string)"origin")]
     protected Point3 _origin;

@@ -9,7 +9,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Collect the geometries belonging ro one node
     /// </summary>
     [SerializedClass("geometries")]
-    public class GeometryCollection : List<Geometry1>
+    public class GeometryCollection : List<Geometry>
     {
         private GeometryCollection()
         {
@@ -20,7 +20,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
         /// Create a new instance of the collection of geometries
         /// </summary>
         /// <param name="data">Mesh data</param>
-        public GeometryCollection(IEnumerable<Geometry1> data) : base(data)
+        public GeometryCollection(IEnumerable<Geometry> data) : base(data)
         {
         }
     }

@@ -9,7 +9,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// <summary>
     /// A base class for the geometry reference classes
     /// </summary>
-    public abstract class GeometryReference<T> : Geometry1, IGeometryReference where T: SharedGeometryBase
+    public abstract class GeometryReference<T> : Geometry, IGeometryReference where T: SharedGeometryBase
     {
 
         /// <summary>

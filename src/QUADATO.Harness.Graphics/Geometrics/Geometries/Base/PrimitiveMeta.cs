@@ -12,7 +12,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Geometric sphere definition
     /// </summary>
     [SerializedClass("g_sphere")]
-    public class SphereGeometry : Geometry1, IMetaCustomPlaneData, IMetaGeometryData
+    public class SphereGeometry : Geometry, IMetaCustomPlaneData, IMetaGeometryData
     {
         public virtual Dictionary<Plane, List<IMetaGeometry>> Geometries => SimpleIoCContainer.GetInstance<IMetaGeometryData>(Graphics.Geometrics.GeometryType.Sphere.ToString()).Geometries;
 
@@ -45,7 +45,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Geometric flat pin definition
     /// </summary>
     [SerializedClass("g_fpin")]
-    public class FlatPinGeometry : Geometry1
+    public class FlatPinGeometry : Geometry
     {
 
     }
@@ -54,7 +54,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Geometric box definition
     /// </summary>
     [SerializedClass("g_box")]
-    public class BoxGeometry : Geometry1, IMetaGeometryData
+    public class BoxGeometry : Geometry, IMetaGeometryData
     {
         /// <summary>
         /// Gets the meta geometries of the box
@@ -74,7 +74,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Geometric cone definition
     /// </summary>
     [SerializedClass("g_cone")]
-    public class ConeGeometry : Geometry1, IMetaGeometryData
+    public class ConeGeometry : Geometry, IMetaGeometryData
     {
         public virtual Dictionary<Plane, List<IMetaGeometry>> Geometries => SimpleIoCContainer.GetInstance<IMetaGeometryData>(Graphics.Geometrics.GeometryType.Cone.ToString()).Geometries;
     }
@@ -92,7 +92,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Geometric plane definition
     /// </summary>
     [SerializedClass("g_plane")]
-    public class PlaneGeometry : Geometry1, IMetaGeometryData
+    public class PlaneGeometry : Geometry, IMetaGeometryData
     {
         /// <summary>
         /// Gets the meta geometries of the plane
@@ -110,7 +110,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Geometric Marker Definition
     /// </summary>
     [SerializedClass("g_marker")]
-    public class MarkerGeometry : Geometry1, IMetaGeometryData
+    public class MarkerGeometry : Geometry, IMetaGeometryData
     {
         public Dictionary<Plane, List<IMetaGeometry>> Geometries => SimpleIoCContainer.GetInstance<IMetaGeometryData>(Graphics.Geometrics.GeometryType.Point.ToString()).Geometries;
     }
@@ -119,7 +119,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// Geometric Barrel Definition
     /// </summary>
     [SerializedClass("g_barrel")]
-    public class BarrelGeometry : Geometry1, IMetaGeometryData
+    public class BarrelGeometry : Geometry, IMetaGeometryData
     {
         public Dictionary<Plane, List<IMetaGeometry>> Geometries => SimpleIoCContainer.GetInstance<IMetaGeometryData>(Graphics.Geometrics.GeometryType.Barrel.ToString()).Geometries;
     }

@@ -11,7 +11,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// <summary>
     /// The shared geometry base class
     /// </summary>
-    public abstract class SharedGeometryBase : Geometry1, IDisposeImplementation
+    public abstract class SharedGeometryBase : Geometry, IDisposeImplementation
     {
         public readonly bool CreatedInImporter;
 

@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
-    public abstract class FlatPathBase : Geometry1
+    public abstract class FlatPathBase : Geometry
     {
         protected FlatPathBase() : base(true)
         {

@@ -8,7 +8,7 @@ using System;
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
     [Serializable]
-    public abstract class GridBaseGeometry : Geometry1, IWindowFixedLineGeometry, IWindowFixedEdgeGeometry
+    public abstract class GridBaseGeometry : Geometry, IWindowFixedLineGeometry, IWindowFixedEdgeGeometry
     {
         [SerializedAttribute("lw")]
         protected int _weightPx; // line weight in px (fixed)

@@ -7,7 +7,7 @@ using System;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
-    public abstract class MeasureBaseGeometry : Geometry1, IWindowFixedLineGeometry, IWindowFixedTextGeometry, ITextGeometry
+    public abstract class MeasureBaseGeometry : Geometry, IWindowFixedLineGeometry, IWindowFixedTextGeometry, ITextGeometry
     {
         bool _showText;
 

@@ -15,7 +15,7 @@ using System.Linq;
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric {
     /// <summary>Base for control points (<seealso cref="MathLib.Interpolation.PolycylinderPoint"/> linked list.</summary>
     [Serializable]
-    public abstract class PolycylinderGeometryBase : Geometry1 {
+    public abstract class PolycylinderGeometryBase : Geometry {
         /// <summary>Array with polycylinder points cumulated after interpolation occurs</summary>
         [NonSerialized]
         public Point3[] PolycylinderPoints = null;

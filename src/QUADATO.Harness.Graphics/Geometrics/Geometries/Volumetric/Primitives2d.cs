@@ -9,7 +9,7 @@ using QUADATO.Harness.MathLib.Geometries;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
-    public abstract class AnnotationGeometryBase : Geometry1, ITextGeometry, IWindowFixedLineGeometry, IWindowFixedEdgeGeometry
+    public abstract class AnnotationGeometryBase : Geometry, ITextGeometry, IWindowFixedLineGeometry, IWindowFixedEdgeGeometry
     {
         public AnnotationGeometryBase() : base() { }
         public AnnotationGeometryBase(string text, Point3 target) : base(true)
@@ -73,7 +73,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
     /// A circular arc
     /// </summary>
     [Serializable]
-    public abstract class Arc3DBaseGeometry : Geometry1
+    public abstract class Arc3DBaseGeometry : Geometry
     {
 
         /// <summary>

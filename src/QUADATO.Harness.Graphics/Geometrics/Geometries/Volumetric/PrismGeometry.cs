@@ -8,7 +8,7 @@ using QUADATO.Harness.Common.Extensions;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
-    public class PrismGeometry : Geometry1
+    public class PrismGeometry : Geometry
     {
         private Point3List _Points;
         private Plane _Plane;

@@ -18,7 +18,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
    /// </summary>
    [Serializable]
    [SerializedClass("g_prot")]
-   public class ProtrusionGeometry : Geometry1, IMetaGeometryData
+   public class ProtrusionGeometry : Geometry, IMetaGeometryData
    {
 
       #region fields

@@ -19,7 +19,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
    /// </summary>
    [Serializable]
    [SerializedClass("g_revProt")]
-   public class RevProtrusionGeometry : Geometry1, IMetaGeometryData
+   public class RevProtrusionGeometry : Geometry, IMetaGeometryData
    {
       #region Fields
 

@@ -4,7 +4,7 @@ using QUADATO.Harness.MathLib;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
-    public class TesselatedGeometry : Geometry1
+    public class TesselatedGeometry : Geometry
     {
         public TesselatedGeometry() : base()
         {

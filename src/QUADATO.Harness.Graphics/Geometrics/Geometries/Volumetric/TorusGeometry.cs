@@ -11,7 +11,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
     [SerializedClass("g_torus")]
     [Serializable]
-    public class TorusGeometry : Geometry1, IMetaCustomPlaneData, IMetaGeometryData
+    public class TorusGeometry : Geometry, IMetaCustomPlaneData, IMetaGeometryData
     {
         protected TorusGeometry()
         {

@@ -9,7 +9,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
     [Serializable]
     [SerializedClass("g_tStrip")]
-    public class TriangleStripGeometry : Geometry1
+    public class TriangleStripGeometry : Geometry
     {
         Point3[] _vertices;
 

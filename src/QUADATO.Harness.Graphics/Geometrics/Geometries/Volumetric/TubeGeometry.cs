@@ -11,7 +11,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
 {
     [SerializedClass("g_tube")]
     [System.Serializable]
-    public class TubeGeometry : Geometry1, IMetaGeometryData
+    public class TubeGeometry : Geometry, IMetaGeometryData
     {
         protected TubeGeometry()
         {

@@ -20,12 +20,12 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
     /// A base class for the geometric data containers
     /// </summary>
     [DebuggerDisplay("{DebuggerDisplay}")]
-    public abstract class Geometry1 : DisposableIdentifiable, IWithRemovedFields, ICustomSerializable, IDebuggerDisplayable
+    public abstract class Geometry : DisposableIdentifiable, IWithRemovedFields, ICustomSerializable, IDebuggerDisplayable
     {
         /// <summary>
         /// Protected constructor for the serialization purposes
         /// </summary>
-        protected Geometry1() : base()
+        protected Geometry() : base()
         {
             _id = Guid.NewGuid();
             this.LogConstructor();
@@ -35,7 +35,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
         /// <summary>
         /// Protected constructor for the guid initialization
         /// </summary>
-        protected Geometry1(bool init)
+        protected Geometry(bool init)
         {
             if (init) { _id = Guid.NewGuid(); }
             this.LogConstructor();
@@ -168,9 +168,9 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
         /// <param name="manager">The destination manager</param>
         /// <param name="renumberDictionary">The renumber dictionary</param>
         /// <returns>The copy of the geometry</returns>
-        public Geometry1 Copy(GeometryManager manager, Dictionary<Guid, Guid> renumberDictionary)
+        public Geometry Copy(GeometryManager manager, Dictionary<Guid, Guid> renumberDictionary)
         {
-            Geometry1 copy = QUADATO.Harness.Core.Utils.Utils.MemoryClone(this, SerializeFormat.Binary);
+            Geometry copy = QUADATO.Harness.Core.Utils.Utils.MemoryClone(this, SerializeFormat.Binary);
             Guid oldValue = Guid.NewGuid();
 
             if (renumberDictionary != null)
