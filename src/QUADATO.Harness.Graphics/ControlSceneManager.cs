@@ -205,7 +205,7 @@ namespace QUADATO.Harness.Graphics
 
             EntityTreeTraverser.ForEach(RootRenderable, B =>
             {
-                if (B is IRenumerable r)
+                if (B is IRenumberable r)
                 {
                     r.Renumber(ids);
                 }

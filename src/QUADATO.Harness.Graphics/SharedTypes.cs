@@ -17,7 +17,7 @@ using QUADATO.Harness.MathLib.Styling;
 namespace QUADATO.Harness.Graphics.Serializers
 {
     #region Interfaces
-    public interface ICompatabilitySerializer
+    public interface ICompatibilitySerializer
     {
         void LoadSceneNodeHSF(Geometrics.SceneNode n, byte[] data);
         System.Drawing.Image GetImageFromData(byte[] data);
@@ -205,7 +205,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Common
         Point3 Origin { get; }
     }
 
-    public interface IRenumerable
+    public interface IRenumberable
     {
         void Renumber(Dictionary<string, string> hash);
     }

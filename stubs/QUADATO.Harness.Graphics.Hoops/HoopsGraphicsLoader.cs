@@ -18,7 +18,7 @@ namespace QUADATO.Harness.Graphics.Hoops
             SimpleIoCContainer.Register<IGraphicsLibrary>(LifeDefinition.PerResolve, () => (IGraphicsLibrary)GraphicsLibrary.Instance);
             SimpleIoCContainer.Register<IGraphicsControlForImport3DPreview>(LifeDefinition.PerResolve,
                 () => new HoopsGraphicsControl(GRAPHIC_CONTROL_TYPE.Type_3D_Lib));
-            SimpleIoCContainer.Register<ICompatabilitySerializer>(LifeDefinition.Singleton, () => new HoopsCompatabilitySerializer());
+            SimpleIoCContainer.Register<ICompatibilitySerializer>(LifeDefinition.Singleton, () => new HoopsCompatibilitySerializer());
         }
 
         /// <inheritdoc/>

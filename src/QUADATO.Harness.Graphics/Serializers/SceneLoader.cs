@@ -84,7 +84,7 @@ namespace QUADATO.Harness.Graphics.Serializers
                 IRenderable[] result = this.GetAllRenderables(this.Nodes).ToArray();
                 if (this.ForceRenumber)
                 {
-                    result.OfType<IRenumerable>().ForEach(delegate (IRenumerable r) {
+                    result.OfType<IRenumberable>().ForEach(delegate (IRenumberable r) {
                         r.Renumber(this.RndRenumberDict);
                     });
                 }

@@ -45,7 +45,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
         /// <summary>The line drawn with a fixed width.</summary>
         protected override Geometry CreateGeometryOnce()
         {
-            return new LineFlatGeomeryFixed(this.A, this.B, 2);
+            return new LineFlatGeometryFixed(this.A, this.B, 2);
         }
 
         /// <summary>Kind of meta geometry.</summary>

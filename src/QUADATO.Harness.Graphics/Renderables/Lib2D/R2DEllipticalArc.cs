@@ -203,7 +203,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                 }
                 else
                 {
-                    var dxfCurve = new R2DElllipticalArcToDxf(this);
+                    var dxfCurve = new R2DEllipticalArcToDxf(this);
                     dxfCurve.Calculate();
                     GraphicsLibrary.Instance.InsertEllipticalArc(dxfCurve.ResultCenter, dxfCurve.ResultMajor, dxfCurve.ResultMinor, dxfCurve.ResultStartAngleNormalized, dxfCurve.ResultEndAngleNormalized);
                 }

@@ -16,7 +16,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 {
     [Serializable]
     [SerializedClass("r3_label")]
-    public class R3DAnnotation : R3DBaseTransformRenderable, IRenumerable
+    public class R3DAnnotation : R3DBaseTransformRenderable, IRenumberable
     {
         private static readonly FlexColor DEF_COLOR_TEXT = FlexColor.Black;
         private static readonly FlexColor DEF_COLOR_BACK = FlexColor.White;

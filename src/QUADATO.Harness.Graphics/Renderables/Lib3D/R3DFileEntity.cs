@@ -170,7 +170,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         private void _SceneNode_Created(object sender, EventArgs e)
         {
-            SimpleIoCContainer.GetInstance<ICompatabilitySerializer>().LoadSceneNodeHSF(_SceneNode, GetBinaryData(this));
+            SimpleIoCContainer.GetInstance<ICompatibilitySerializer>().LoadSceneNodeHSF(_SceneNode, GetBinaryData(this));
         }
     }
 }

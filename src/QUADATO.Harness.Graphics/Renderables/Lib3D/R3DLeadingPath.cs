@@ -22,7 +22,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 {
     [Serializable]
     [SerializedClass("r3_leadingpath")]
-    public class R3DLeadingPath : R3DPolycylinderBendChecking, IRenumerable
+    public class R3DLeadingPath : R3DPolycylinderBendChecking, IRenumberable
     {
         [NonSerialized] private IRenderable _parentNode;
         
@@ -498,7 +498,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         }
 
         [SerializedClass("r3_leadingpath_nd")]
-        public class LeadingpathND : PCylinderBCdata, IRenumerable
+        public class LeadingpathND : PCylinderBCdata, IRenumberable
         {
             //base diameter defines the size of the cross sectional area of a leadingpath
             [Serialized("mindiam")] protected ValueHolder _minDiameter;

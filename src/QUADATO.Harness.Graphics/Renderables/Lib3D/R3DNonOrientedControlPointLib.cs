@@ -30,7 +30,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         [Serializable]
         [SerializedClass("r3_epl_nd")]
-        public class ControlPointND : IRenumerable
+        public class ControlPointND : IRenumberable
         {
             [Serialized("orientedPaths")]
             protected Dictionary<string, R3DLeadingPath.ControlPathInfo> _orientedPaths;

@@ -20,7 +20,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 	{
 		#region Fields
 		[NonSerialized]
-		private List<LineFlatGeomeryFixed> _geometries;
+		private List<LineFlatGeometryFixed> _geometries;
 		#endregion
 
 		#region Constructors
@@ -65,7 +65,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 		protected override IEnumerable<Geometry> CreateGeometries()
 		{
 			if (_geometries == null)
-				_geometries = new List<LineFlatGeomeryFixed>();
+				_geometries = new List<LineFlatGeometryFixed>();
 
 			return _geometries;
 		}
@@ -73,7 +73,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 		protected override void SetUpGeometries()
 		{
 			if (_geometries == null)
-				_geometries = Node.Geometries.OfType<LineFlatGeomeryFixed>().ToList();
+				_geometries = Node.Geometries.OfType<LineFlatGeometryFixed>().ToList();
 		}
 
 		protected override string GetGeneratedName(string defaultName = null)
@@ -101,7 +101,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 			{
 				for (; i < cnt1; ++i)
 				{
-					var g = new LineFlatGeomeryFixed(blist[i].Item1, blist[i].Item2, 1);
+					var g = new LineFlatGeometryFixed(blist[i].Item1, blist[i].Item2, 1);
 					_geometries.Add(g);
 					Node.Geometries.Add(g);
 				}

@@ -54,7 +54,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
 
     [SerializedClass("g_flatlinefixed")]
     [System.Serializable]
-    public class LineFlatGeomeryFixed : LineFlatGeometry, IWindowFixedLineGeometry
+    public class LineFlatGeometryFixed : LineFlatGeometry, IWindowFixedLineGeometry
     {
         public int LineWidth
         {
@@ -66,18 +66,18 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
             }
         }
         
-        public LineFlatGeomeryFixed()
+        public LineFlatGeometryFixed()
         {
         }
         
         /// <summary>
         /// Line between two points with the width of one pixel.
         /// </summary>
-        public LineFlatGeomeryFixed(Point3 start, Point3 end) : this(start, end, 1)
+        public LineFlatGeometryFixed(Point3 start, Point3 end) : this(start, end, 1)
         {
         }
 
-        public LineFlatGeomeryFixed(Point3 start, Point3 end, int width) : 
+        public LineFlatGeometryFixed(Point3 start, Point3 end, int width) : 
             base(start, end, System.Convert.ToSingle(width))
         {
             

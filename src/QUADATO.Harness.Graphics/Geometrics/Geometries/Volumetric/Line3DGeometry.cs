@@ -15,7 +15,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric {
     /// <summary>Simple line in 3D space, displayed as line between A point and B point</summary>
     [Serializable]
     [SerializedClass("g_line3")]
-    public class Line3DGeometry : LineFlatGeomeryFixed, IValueHolderSupport, IMetaCustomPlaneData, IMetaGeometryData {
+    public class Line3DGeometry : LineFlatGeometryFixed, IValueHolderSupport, IMetaCustomPlaneData, IMetaGeometryData {
         [Serialized("a")]
         protected ValueHolderLightVector _A = null;
 

@@ -11,7 +11,7 @@ namespace QUADATO.Harness.Graphics.Hoops
     /// The renderer's reader of older data: images from their bytes; scene nodes in the renderer's own stream format
     /// keep what they hold, as that format is not rebuilt.
     /// </summary>
-    public class HoopsCompatabilitySerializer : ICompatabilitySerializer
+    public class HoopsCompatibilitySerializer : ICompatibilitySerializer
     {
         /// <summary>Leaves the node as it is: the renderer's own stream format is not read.</summary>
         public void LoadSceneNodeHSF(SceneNode n, byte[] data)

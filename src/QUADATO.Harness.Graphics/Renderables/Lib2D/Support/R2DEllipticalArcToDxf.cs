@@ -4,7 +4,7 @@ using QUADATO.Harness.MathLib.Utils;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib2D.Support
 {
-    public class R2DElllipticalArcToDxf
+    public class R2DEllipticalArcToDxf
     {
         private R2DEllipticalArc _elArc;
 
@@ -27,7 +27,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D.Support
                 _resultStartAngle,
                 _resultEndAngle;
 
-        public R2DElllipticalArcToDxf(R2DEllipticalArc arc)
+        public R2DEllipticalArcToDxf(R2DEllipticalArc arc)
         {
             _elArc = arc;
 
