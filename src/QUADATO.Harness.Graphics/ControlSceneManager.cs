@@ -421,16 +421,16 @@ namespace QUADATO.Harness.Graphics
             return new List<LT>();
         }
 
-        public void Save(IFlexWriter fu, string structName, bool forceDirty, bool SaveRelations)
+        public void Save(IFlexWriter writer, string structName, bool forceDirty, bool SaveRelations)
         {
-            Save(fu, structName, forceDirty, SaveRelations, null);
+            Save(writer, structName, forceDirty, SaveRelations, null);
         }
 
-        public void Save(IFlexWriter fu, string structName, bool forceDirty, bool SaveRelations, List<string> deletedRends)
+        public void Save(IFlexWriter writer, string structName, bool forceDirty, bool SaveRelations, List<string> deletedRends)
         {
             byte[] buffer = new byte[bufferSize];
 
-            fu.Write("version", ApplicationInfo.CompatibilityRndrVersion, true);
+            writer.Write("version", ApplicationInfo.CompatibilityRndrVersion, true);
 
             ID_flag_TreeNode g = new ID_flag_TreeNode("ROOT", -1);
 
@@ -440,21 +440,21 @@ namespace QUADATO.Harness.Graphics
             {
                 foreach (string r in deletedRends)
                 {
-                    fu.Write(r, null, false);
-                    fu.Write(r + ControlSceneManager.RENDERABLE_DATA_SUFFIX, null, false);
-                    fu.Write(r + ControlSceneManager.RENDERABLE_STEP_SUFFIX, null, false);
+                    writer.Write(r, null, false);
+                    writer.Write(r + ControlSceneManager.RENDERABLE_DATA_SUFFIX, null, false);
+                    writer.Write(r + ControlSceneManager.RENDERABLE_STEP_SUFFIX, null, false);
                 }
             }
             renderableCnt = 0;
             FillGUIDStructure(_rootRenderable.Children, g, ref renderableCnt);
             byte[] b = FileManager.SerializeObject(g);
 
-            fu.Write(structName, b, false);
+            writer.Write(structName, b, false);
 
             if (SaveRelations)
             {
                 b = FileManager.SerializeObject(_relations);
-                fu.Write(structName + "Relations", b, false);
+                writer.Write(structName + "Relations", b, false);
             }
 
             if (_graphicControl != null)
@@ -465,7 +465,7 @@ namespace QUADATO.Harness.Graphics
             if (_customSettings.Count > 0)
             {
                 b = SerCustomData(_customSettings);
-                fu.Write(structName + "Custom", b, false);
+                writer.Write(structName + "Custom", b, false);
             }
 
             _rootRenderable.ForEach(delegate (IRenderable B)
@@ -477,31 +477,31 @@ namespace QUADATO.Harness.Graphics
                         // store STEP data under the renderable id
                         B.StepGUID = B.ID;
                         string stepName = B.ID + RENDERABLE_STEP_SUFFIX;
-                        fu.Write(stepName, FileManager.SerializeObject(B.StepList), false);
+                        writer.Write(stepName, FileManager.SerializeObject(B.StepList), false);
                         B.StepList = null;
                     }
 
                     b = FileManager.SerializeObject(B);
-                    fu.Write(B.ID, b, false);
+                    writer.Write(B.ID, b, false);
 
                     if (B.GenerateSafetyData)
                     {
                         int rbc = B.BeginFillSafetyData();
                         string fid = B.ID + RENDERABLE_DATA_SUFFIX;
-                        fu.BeginUpdateChunk(fid, rbc);
+                        writer.BeginUpdateChunk(fid, rbc);
                         bool ok;
                         do
                         {
                             ok = B.FillSafetyData(buffer, out rbc);
                             if (ok)
                             {
-                                fu.UpdateChunk(fid, buffer, rbc);
+                                writer.UpdateChunk(fid, buffer, rbc);
                             }
 
                         } while (ok);
 
                         B.EndFillSafetyData();
-                        fu.EndUpdateChunk(fid);
+                        writer.EndUpdateChunk(fid);
                     }
                     if (!forceDirty)
                     {
@@ -512,9 +512,9 @@ namespace QUADATO.Harness.Graphics
             AfterSceneSave();
         }
 
-        public void Save(IFlexWriter fu, string structName, bool forceDirty, List<string> deletedRends, ProgressHandler progressHandler)
+        public void Save(IFlexWriter writer, string structName, bool forceDirty, List<string> deletedRends, ProgressHandler progressHandler)
         {
-            fu.Write("version", ApplicationInfo.CompatibilityRndrVersion, true);
+            writer.Write("version", ApplicationInfo.CompatibilityRndrVersion, true);
 
             ID_flag_TreeNode g = new ID_flag_TreeNode("ROOT", -1);
 
@@ -524,7 +524,7 @@ namespace QUADATO.Harness.Graphics
             {
                 foreach (string r in deletedRends)
                 {
-                    fu.Write(r, null, false);
+                    writer.Write(r, null, false);
                 }
             }
             renderableCnt = 0;
@@ -535,7 +535,7 @@ namespace QUADATO.Harness.Graphics
 
             byte[] b = FileManager.SerializeObject(g);
 
-            fu.Write(structName, b, false);
+            writer.Write(structName, b, false);
 
             if (_graphicControl != null)
             {
@@ -545,7 +545,7 @@ namespace QUADATO.Harness.Graphics
             if (_customSettings.Count > 0)
             {
                 b = SerCustomData(_customSettings);
-                fu.Write(structName + "Custom", b, false);
+                writer.Write(structName + "Custom", b, false);
             }
 
             _rootRenderable.ForEach(delegate (IRenderable B)
@@ -555,7 +555,7 @@ namespace QUADATO.Harness.Graphics
                 if (B.Dirty || forceDirty)
                 {
                     b = FileManager.SerializeObject(B);
-                    fu.Write(B.ID, b, false);
+                    writer.Write(B.ID, b, false);
                 }
             });
             AfterSceneSave();
@@ -812,7 +812,7 @@ namespace QUADATO.Harness.Graphics
             b = fr.ReadChunk(structName + "Custom");
             if ((b != null) && (b.Length > 0))
             {
-                GetCustomSettings(_graphicControl, b);
+                ApplyCustomSettings(_graphicControl, b);
             }
 
             RenderableConfig.Generate_names = orgGG;
@@ -875,7 +875,7 @@ namespace QUADATO.Harness.Graphics
             byte[] gsettings = fr.ReadChunk(structName + "Custom");
             if ((gsettings != null) && (gsettings.Length > 0))
             {
-                GetCustomSettings(ctr, gsettings);
+                ApplyCustomSettings(ctr, gsettings);
             }
         }
 
@@ -960,7 +960,7 @@ namespace QUADATO.Harness.Graphics
             byte[] gsettings = storage.StorageGetDataBuffer(fid, structName + "Custom");
             if ((gsettings != null) && (gsettings.Length > 0))
             {
-                GetCustomSettings(ctr, gsettings);
+                ApplyCustomSettings(ctr, gsettings);
             }
         }
 
@@ -1122,7 +1122,7 @@ namespace QUADATO.Harness.Graphics
             return FileManager.SerializeObject(opl);
         }
 
-        private void GetCustomSettings(IGraphicsControl grc, byte[] b)
+        private void ApplyCustomSettings(IGraphicsControl grc, byte[] b)
         {
             try
             {

@@ -58,7 +58,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
             return a.Replace(" ", "") == b.Replace(" ", "");
         }
 
-        public static void Simplify1(SceneNode node, Style defaultStyle, bool import = false)
+        public static void Simplify(SceneNode node, Style defaultStyle, bool import = false)
         {
             var nodes = node.AllSubNodes().ToList();
 

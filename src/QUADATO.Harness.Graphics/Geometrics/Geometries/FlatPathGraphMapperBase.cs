@@ -627,13 +627,13 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries
 
             do
             {
-                List<ET> successvies = GetSuccessiveEdges(currentEdge.To).ToList();
-                if (successvies.Count != 1)
+                List<ET> successorEdges = GetSuccessiveEdges(currentEdge.To).ToList();
+                if (successorEdges.Count != 1)
                 {
                     break;
                 }
 
-                currentEdge = successvies[0];
+                currentEdge = successorEdges[0];
                 if (!_edge2branch.ContainsKey(currentEdge))
                 {
                     _edge2branch.Add(currentEdge, branch);
