@@ -14,8 +14,6 @@ namespace QUADATO.Harness.Graphics.Tests
 {
     public class MathLibTests
     {
-        private const float HalfPi = (float)(Math.PI / 2);
-
         private static void Near(Point3 expected, Point3 actual)
         {
             Assert.True(expected.EqualsWithEps(actual, 1e-4f), "expected " + expected + ", got " + actual);
@@ -25,7 +23,7 @@ namespace QUADATO.Harness.Graphics.Tests
         public void SegPointRel_Recompute_TransformsByTheMatrix_RightFactorFirst()
         {
             // turn a quarter about Z, then move by (10, 0, 0)
-            Matrix4 m = Matrix4.FromTranslation(new Vector3(10f, 0f, 0f)) * Matrix4.FromRotation(HalfPi, Vector3.UnitZ);
+            Matrix4 m = Matrix4.FromTranslation(new Vector3(10f, 0f, 0f)) * Matrix4.FromRotation(MathUtils.HalfPI, Vector3.UnitZ);
 
             SegPointRel moved = new SegPointRel(new Point3(1f, 0f, 0f), 0.5f).Recompute(m);
 
@@ -36,10 +34,10 @@ namespace QUADATO.Harness.Graphics.Tests
         [Fact]
         public void Lib2DUtils_ReadsRotationAndScaleOutOfTheMatrix()
         {
-            Matrix4 m = Matrix4.FromTransform(new Vector3(3f, 4f, 0f), new Vector3(0f, 0f, HalfPi), new Vector3(2f, 2f, 2f));
+            Matrix4 m = Matrix4.FromTransform(new Vector3(3f, 4f, 0f), new Vector3(0f, 0f, MathUtils.HalfPI), new Vector3(2f, 2f, 2f));
 
             Assert.Equal(2f, Lib2DUtils.GetScale(m), 4);
-            Assert.Equal(HalfPi, Lib2DUtils.Get2DRotation(m), 4);
+            Assert.Equal(MathUtils.HalfPI, Lib2DUtils.Get2DRotation(m), 4);
             Assert.Equal(0.5f, Lib2DUtils.TransformArcAngle(0.25f, m), 4);
             // Angles turned into a matrix (about Z first, X last) read back as the same angles.
             Vector3 angles = new Vector3(0.3f, -0.7f, 1.1f);

@@ -25,7 +25,7 @@ namespace QUADATO.Harness.MathLib.Utils
         public static float AngleWrapToPi(float angle)
         {
             float a = AngleWrapTo2Pi(angle);
-            return a > (float)Math.PI ? a - (float)TwoPi : a;
+            return a > MathUtils.PI ? a - (float)TwoPi : a;
         }
 
         /// <summary>Counter-clockwise angle in [0, 2π) of the sector from direction <paramref name="from"/> to direction <paramref name="to"/>.</summary>

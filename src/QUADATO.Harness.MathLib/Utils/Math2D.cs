@@ -71,7 +71,7 @@ namespace QUADATO.Harness.MathLib.Utils
             if (Math.Abs(x) < Eps && Math.Abs(y) < Eps)
             {
                 // opposite directions: the bisector is perpendicular to both
-                return Wrap(angle1 + (float)Math.PI / 2);
+                return Wrap(angle1 + MathUtils.HalfPI);
             }
             return Wrap((float)Math.Atan2(y, x));
         }
@@ -85,7 +85,7 @@ namespace QUADATO.Harness.MathLib.Utils
         /// <summary>Unit normal (turned 90° counter-clockwise) of the direction <paramref name="angle"/>.</summary>
         public static Vector3 GetNormalVector(float angle)
         {
-            return GetVectorFromAngle(angle + (float)Math.PI / 2);
+            return GetVectorFromAngle(angle + MathUtils.HalfPI);
         }
 
         /// <summary>Unit normal of <paramref name="v"/> (turned 90° counter-clockwise in XY).</summary>
@@ -275,8 +275,7 @@ namespace QUADATO.Harness.MathLib.Utils
             {
                 return Point3.Invalid;
             }
-            const float tol = 1e-6f;
-            if (t < -tol || t > 1f + tol || u < -tol || u > 1f + tol)
+            if (t < -Eps || t > 1f + Eps || u < -Eps || u > 1f + Eps)
             {
                 return Point3.Invalid;
             }
@@ -292,7 +291,7 @@ namespace QUADATO.Harness.MathLib.Utils
             Vector3 va = new Vector3(a1, a2);
             Vector3 n = new Vector3(-v.y, v.x, 0f);
             float t;
-            if (!LineParam(a1, va, p, n, out t) || t < -1e-6f || t > 1f + 1e-6f)
+            if (!LineParam(a1, va, p, n, out t) || t < -Eps || t > 1f + Eps)
             {
                 return Point3.Invalid;
             }

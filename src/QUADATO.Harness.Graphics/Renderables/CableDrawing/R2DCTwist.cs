@@ -97,8 +97,8 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing
             Vector2 axisVactor = side == Side.Side1 ? new Vector2(point1.Side1Point, point2.Side1Point) : new Vector2(point1.Side2Point, point2.Side2Point);
             Vector2 bendVector = side == Side.Side1 ? new Vector2(point1.Side1Point, point1.AxisPoint) : new Vector2(point1.Side2Point, point1.AxisPoint);
 
-            Vector2 rotatedVectorPlus = axisVactor.GetRotated(1.5707964f);
-            Vector2 rotatedVectorMinus = axisVactor.GetRotated(-1.5707964f);
+            Vector2 rotatedVectorPlus = axisVactor.GetRotated(MathUtils.HalfPI);
+            Vector2 rotatedVectorMinus = axisVactor.GetRotated(-MathUtils.HalfPI);
 
             if (System.Math.Abs(rotatedVectorPlus.GetMinimalAngleTo(bendVector)) < System.Math.Abs(rotatedVectorMinus.GetMinimalAngleTo(bendVector)))
             {
@@ -116,8 +116,8 @@ namespace QUADATO.Harness.Graphics.Renderables.CableDrawing
             Vector2 axisVactor = side == Side.Side1 ? new Vector2(point1.Side1Point, point2.Side1Point) : new Vector2(point1.Side2Point, point2.Side2Point);
             Vector2 bendVector = side == Side.Side1 ? new Vector2(point1.AxisPoint, point1.Side1Point) : new Vector2(point1.AxisPoint, point1.Side2Point);
 
-            Vector2 rotatedVectorPlus = axisVactor.GetRotated(1.5707964f);
-            Vector2 rotatedVectorMinus = axisVactor.GetRotated(-1.5707964f);
+            Vector2 rotatedVectorPlus = axisVactor.GetRotated(MathUtils.HalfPI);
+            Vector2 rotatedVectorMinus = axisVactor.GetRotated(-MathUtils.HalfPI);
 
             if (System.Math.Abs(rotatedVectorPlus.GetMinimalAngleTo(bendVector)) < System.Math.Abs(rotatedVectorMinus.GetMinimalAngleTo(bendVector)))
             {

@@ -332,7 +332,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
         private Box EllipseBoundingBox(Point3 position, float majorRadius, float minorRadius, float rotAngle)
         {
-            float angle = rotAngle * 3.1415927f / 180f;
+            float angle = rotAngle * MathUtils.PI / 180f;
             float majorCos = majorRadius * MathUtils.Cos(angle);
             float minorSin = minorRadius * MathUtils.Sin(angle);
             float majorSin = majorRadius * MathUtils.Sin(angle);

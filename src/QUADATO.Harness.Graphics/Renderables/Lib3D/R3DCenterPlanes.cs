@@ -4,6 +4,7 @@ using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Utils;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 {
@@ -22,8 +23,8 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             _size = size;
             Style = Style.CenterPlanes;
             AddPlane(Vector3.Zero);
-            AddPlane(Vector3.UnitY * (float)(-Math.PI / 2));
-            AddPlane(Vector3.UnitX * (float)(Math.PI / 2));
+            AddPlane(Vector3.UnitY * -MathUtils.HalfPI);
+            AddPlane(Vector3.UnitX * MathUtils.HalfPI);
             TreeNodeVisible = false;
         }
 

@@ -5,6 +5,7 @@ using QUADATO.Harness.Graphics.Geometrics;
 using QUADATO.Harness.Graphics.Geometrics.MetaGeometries;
 using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Utils;
 using QUADATO.Harness.MathLib.Styling;
 
 namespace QUADATO.Harness.Graphics.Renderables.Lib3D
@@ -66,7 +67,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         public class CSWedge : R3DWedge
         {
             public CSWedge(Vector3 rotation, IRenderableParams param)
-                : base(WedgeRad, 1.5707964f, rotation, false, param)
+                : base(WedgeRad, MathUtils.HalfPI, rotation, false, param)
             {
                 TreeNodeVisible = false;
                 TransferSelection = true;
@@ -103,9 +104,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         protected override IEnumerable<IRenderable> GenerateChildrenGeometry()
         {
-            var xZEnd = new Vector3(0, 1.5707964f, 0);
-            var yZEnd = new Vector3(-1.5707964f, 0, 0);
-            var zPlus = new Vector3(0, 0, 1.5707964f);
+            var xZEnd = new Vector3(0, MathUtils.HalfPI, 0);
+            var yZEnd = new Vector3(-MathUtils.HalfPI, 0, 0);
+            var zPlus = new Vector3(0, 0, MathUtils.HalfPI);
             _SceneNode.MetaGeometry = new CustomPlaneMetaGeometryData()
                                       {
                                           Geometries = { { Plane.PlaneXY, new List<IMetaGeometry>() { new MetaCoordSystem() } } },

@@ -76,7 +76,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
         public Point3 GetRimPt(Point3 centerPt, Point3 dirPt, float rimHeight)
         {
             var angle = Math2D.GetAngleFrom3Points(CrossPt, dirPt, centerPt);
-            if ((angle > 0.00001f && angle <= 1.5707964f) || angle >= 4.712389f && angle < 6.2831755f)
+            if ((angle > 0.00001f && angle <= MathUtils.HalfPI) || angle >= 4.712389f && angle < 6.2831755f)
             {
                 var dist = MathUtils.Abs(rimHeight/MathUtils.Tan(angle));
                 if (dist >= (GetLineEndPt() - CrossPt).ToVector3().Length)

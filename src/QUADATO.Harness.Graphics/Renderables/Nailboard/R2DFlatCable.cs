@@ -361,7 +361,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 float el = (e > 0.01f) ? 0.01f : e / 2;
 
                 float r = MathUtils.Sqrt((_flatInfos[iEnd].PrevObesity / 2f) * (_flatInfos[iEnd].PrevObesity / 2f) + el * el);
-                float gamma = Math2D.GetAngleFromXAxis(_flatInfos[iStart].Center, _flatInfos[iEnd].Center) + 1.5707964f
+                float gamma = Math2D.GetAngleFromXAxis(_flatInfos[iStart].Center, _flatInfos[iEnd].Center) + MathUtils.HalfPI
                             - ((_flatInfos[iEnd].PrevObesity > 0) ? MathUtils.ATan((2 * el) / _flatInfos[iEnd].PrevObesity) : 0);
 
                 var lp = Math2D.GetRelativePoint(_flatInfos[iStart].Center, r, gamma);
@@ -424,7 +424,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                         var ltN = Math2D.GetRelativePoint(nextCPt, -vecN.Y, vecN.X, _flatInfos[nextInd].PrevObesity / 2);
                         var rtN = Math2D.GetRelativePoint(nextCPt, vecN.Y, -vecN.X, _flatInfos[nextInd].PrevObesity / 2);
 
-                        if ((angleN > 0.001f) && (MathUtils.Abs(3.14159265f - angleN) > 0.001f) && (6.28318530f - angleN > 0.001f))
+                        if ((angleN > 0.001f) && (MathUtils.Abs(MathUtils.PI - angleN) > 0.001f) && (MathUtils2D.TwoPI - angleN > 0.001f))
                         {
                             /* add
                              * 

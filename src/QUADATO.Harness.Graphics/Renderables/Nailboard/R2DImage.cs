@@ -652,10 +652,10 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 float offset = Math2D.GetAngleFromXAxis(_leftTop, _rightTop);
                 float radius = MathUtils.Sqrt((height / 2) * (height / 2) + (width / 2) * (width / 2));
 
-                _leftTop = Math2D.GetRelativePoint(Origin, radius, 3.1415927f - alpha + offset);
+                _leftTop = Math2D.GetRelativePoint(Origin, radius, MathUtils.PI - alpha + offset);
                 _rightTop = Math2D.GetRelativePoint(Origin, radius, alpha + offset);
                 _rightBottom = Math2D.GetRelativePoint(Origin, radius, -alpha + offset);
-                _leftBottom = Math2D.GetRelativePoint(Origin, radius, 3.1415927f + alpha + offset);
+                _leftBottom = Math2D.GetRelativePoint(Origin, radius, MathUtils.PI + alpha + offset);
             }
         }
 
@@ -670,11 +670,11 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
             posibles.Add(new Tuple<float, Vector3>(
                 AngleUtils.AngleWrapTo2Pi(Math2D.GetAngleFromXAxis(clkwise, aclkwise)), normToFix2ClkApex));
             posibles.Add(new Tuple<float, Vector3>(
-                AngleUtils.AngleWrapTo2Pi(posibles[0].Item1 + 3.1415927f), normToFix2AclkApex));
+                AngleUtils.AngleWrapTo2Pi(posibles[0].Item1 + MathUtils.PI), normToFix2AclkApex));
             posibles.Add(new Tuple<float, Vector3>(
-                AngleUtils.AngleWrapTo2Pi(posibles[1].Item1 + 3.1415927f), normToFix2ClkApex));
+                AngleUtils.AngleWrapTo2Pi(posibles[1].Item1 + MathUtils.PI), normToFix2ClkApex));
 
-            float minAngle = 6.2831855f;
+            float minAngle = MathUtils2D.TwoPI;
             Tuple<float, Vector3> minElem = null;
             float curMeAngle = AngleUtils.AngleWrapTo2Pi(Math2D.GetAngleFromXAxis(fix, current));
             foreach (var elem in posibles)

@@ -339,7 +339,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
         {
             get
             {
-                return 6.2831855f / _spacing;
+                return MathUtils2D.TwoPI / _spacing;
             }
             set
             {

@@ -192,7 +192,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 
             if (_segHCfg.Cross)
             {
-                lineList.AddRange(Hatching.GenerateLinePoints(pts, BendC, BendR, _segHCfg.Angle + 1.5707964f, _segHCfg.LinesDistance, realSCreated, realECreated, samebs, samebe, 0));
+                lineList.AddRange(Hatching.GenerateLinePoints(pts, BendC, BendR, _segHCfg.Angle + MathUtils.HalfPI, _segHCfg.LinesDistance, realSCreated, realECreated, samebs, samebe, 0));
             }
 
             GraphicsLibrary.Instance.SetLinePattern(_segHCfg.LinePattern, LCap.Flat, LCap.Flat);

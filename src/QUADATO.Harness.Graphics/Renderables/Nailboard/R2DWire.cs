@@ -279,7 +279,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 				float dl = length > 0.01f ? 0.01f : length / 2;
 				float hookupDistance = MathUtils.Sqrt( obesity * obesity / 4 + dl * dl );
 				float angle = (float)( Math2D.GetAngleFromXAxis( initPoint, endPoint ) +
-									   ( obesity > 0 ? MathUtils.ATan( 2 * dl / obesity ) + 1.5707964f : 0 ) );
+									   ( obesity > 0 ? MathUtils.ATan( 2 * dl / obesity ) + MathUtils.HalfPI : 0 ) );
 				return _pTransform.Matrix * Math2D.GetRelativePoint( endPoint, hookupDistance, angle );
 			}
 
@@ -442,14 +442,14 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 					Point3 p0 = Math2D.GetCenterPoint( thisSegmentInfo.StartPoint, thisSegmentInfo.EndPoint );
 					Vector3 fv = new Vector3( ( thisSegmentInfo.StartPoint.Y - thisSegmentInfo.EndPoint.Y ) * _orient,
 						( thisSegmentInfo.EndPoint.X - thisSegmentInfo.StartPoint.X ) * _orient, 0 );
-					if ( thisSegmentInfo.Length > ( fl * 1.5707964f ) )
+					if ( thisSegmentInfo.Length > ( fl * MathUtils.HalfPI ) )
 					{
-						float dl = ( thisSegmentInfo.Length - fl * 1.5707964f ) / 2;
+						float dl = ( thisSegmentInfo.Length - fl * MathUtils.HalfPI ) / 2;
 						Point3 p2 = Math2D.GetRelativePoint( thisSegmentInfo.StartPoint, fv.x, fv.y, dl );
 						Point3 cp = Math2D.GetRelativePoint( p0, fv.x, fv.y, dl );
 						Point3 p4 = Math2D.GetRelativePoint( thisSegmentInfo.EndPoint, fv.x, fv.y, dl );
 						Point3 p3 = Math2D.GetRelativePoint( cp, fl / 2, 0 );
-						Point3 p5 = Math2D.GetRelativePoint( cp, fl / 2, 1.5707964f );
+						Point3 p5 = Math2D.GetRelativePoint( cp, fl / 2, MathUtils.HalfPI );
 						if ( cp.IsValid() )
 						{
 							float a0, a1;
@@ -463,7 +463,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 								a0 = Math2D.GetAngleFromXAxis( cp, p2 );
 								a1 = Math2D.GetAngleFromXAxis( cp, p4 );
 							}
-							if ( a0 > a1 ) { a1 += 6.2831855f; }
+							if ( a0 > a1 ) { a1 += MathUtils2D.TwoPI; }
 							List<Point3> arcPoints = new List<Point3>();
 							arcPoints.AddRange(
 								Math2D.GenerateArcPoints( cp, Math3D.Distance( cp, p3 ), a0, a1, ArcNumPoints ) );
@@ -518,7 +518,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 
 						}
 						float d = Math.Abs( a1 - a0 );
-						if ( d > 6.2831855f - d )
+						if ( d > MathUtils2D.TwoPI - d )
 						{
 							float a = a0;
 							a0 = a1;
@@ -576,7 +576,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 		private float GetRadius( Point3 point1, Point3 point2, float l )
 		{
 			float L = ( point2 - point1 ).ToVector3().Length;
-			if ( l / L > 1.5707964f ) { return -1; }
+			if ( l / L > MathUtils.HalfPI ) { return -1; }
 			float r = L;
 			float r0;
 			do

@@ -1,6 +1,7 @@
 using QUADATO.Harness.Common.Persistence;
 using QUADATO.Harness.Graphics.Geometrics.Geometries.Base;
 using QUADATO.Harness.MathLib;
+using QUADATO.Harness.MathLib.Utils;
 
 namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
 {
@@ -32,8 +33,8 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
 
         public float StartAngleRadians
         {
-            get => StartAngle * 6.2831855f;
-            set => StartAngle = value / 6.2831855f;
+            get => StartAngle * MathUtils2D.TwoPI;
+            set => StartAngle = value / MathUtils2D.TwoPI;
         }
 
         public float EndAngle
@@ -44,8 +45,8 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Flat
 
         public float EndAngleRadians
         {
-            get => EndAngle * 6.2831855f;
-            set => EndAngle = value / 6.2831855f;
+            get => EndAngle * MathUtils2D.TwoPI;
+            set => EndAngle = value / MathUtils2D.TwoPI;
         }
 
         public Vector3 Major

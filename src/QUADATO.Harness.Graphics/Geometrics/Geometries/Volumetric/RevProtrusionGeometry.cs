@@ -129,7 +129,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Volumetric
       }
 
 
-      public bool IsCyclic => ((EndAngle - StartAngle) % 6.2831855f).IsCloseToZero(1e-5f);
+      public bool IsCyclic => ((EndAngle - StartAngle) % MathUtils2D.TwoPI).IsCloseToZero(1e-5f);
       
       public bool IsDrilled => !_xsec[0].x.IsCloseToZero(1e-5f)
                                || !_xsec[1].x.IsCloseToZero(1e-5f) 
