@@ -350,7 +350,7 @@ namespace QUADATO.Harness.Graphics.Geometrics
 		{
 			bool old = RenderableConfig.Generate_names;
 			RenderableConfig.Generate_names = false;
-			_rnd = Singleton<RenderableFactory>.Instance.CreateRenderable((RENDERABLE_TYPE) RenderableType);
+			_rnd = Singleton<RenderableFactory>.Instance.CreateRenderable(RenderableType);
             _rnd.SetID(ID.ToString("N"));// for debugging
 			_rnd.Node = this;
 			_rnd.SyncFlagsToNode();

@@ -24,7 +24,7 @@ namespace QUADATO.Harness.Graphics.Importers
             using (var ctx = new LoadingContext("ForceSaveLibEntity"))
             {
                 ctx.InstanceMaterialResolver = new StdSystemMaterialStyleResolver();
-                var sceneCollection = (SceneNodeCollectionLight)serializer.Deserialize(ctx);
+                var sceneCollection = serializer.Deserialize(ctx);
                 var sceneLoader = new SceneLoaderStd(provider.StorageRead, "MainStruct", false) { FID = fid };
                 sceneCollection.ForEach(n => n.Loader = sceneLoader);
 

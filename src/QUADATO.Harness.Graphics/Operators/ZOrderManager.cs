@@ -101,8 +101,8 @@ namespace QUADATO.Harness.Graphics.Operators
       targetRndr.RenderPriority = sourceRndr.RenderPriority;
       if (targetRndr.ChildCount != sourceRndr.ChildCount)
         return;
-      List<IRenderable> sourceChildren = new List<IRenderable>((IEnumerable<IRenderable>) sourceRndr.Children);
-      List<IRenderable> targetChildren = new List<IRenderable>((IEnumerable<IRenderable>) targetRndr.Children);
+      List<IRenderable> sourceChildren = new List<IRenderable>(sourceRndr.Children);
+      List<IRenderable> targetChildren = new List<IRenderable>(targetRndr.Children);
       for (int index = 0; index < sourceChildren.Count; ++index)
       {
         BaseTransform2DLayerRenderable sourceChild = sourceChildren[index] as BaseTransform2DLayerRenderable;
@@ -149,7 +149,7 @@ namespace QUADATO.Harness.Graphics.Operators
       SortedList<int, BaseTransform2DLayerRenderable> srndrs)
     {
       int duplicateKey = ZOrderManager.UNREAL_MAX_PRIORITY;
-      foreach (IRenderable child in (IEnumerable<IRenderable>) ((IParentOf<IRenderable>) sourceArea).Children)
+      foreach (IRenderable child in ((IParentOf<IRenderable>) sourceArea).Children)
       {
         if (child is BaseTransform2DLayerRenderable layerRenderable && layerRenderable.Layer == layer)
         {
@@ -217,7 +217,7 @@ namespace QUADATO.Harness.Graphics.Operators
         return;
       int prevDistance = -200000;
       int nextDistance = ZOrderManager.BACKGROUND_PRIORITY;
-      foreach (IRenderable child in (IEnumerable<IRenderable>) ((IParentOf<IRenderable>) this._grphControl.Scene).Children)
+      foreach (IRenderable child in ((IParentOf<IRenderable>) this._grphControl.Scene).Children)
       {
         if (child is BaseTransform2DLayerRenderable layerRenderable && layerRenderable.Layer == thisRndr.Layer)
         {
@@ -254,7 +254,7 @@ namespace QUADATO.Harness.Graphics.Operators
 
     public void SynchronizeMinMaxSceneValues()
     {
-      foreach (IRenderable child in (IEnumerable<IRenderable>) ((IParentOf<IRenderable>) this._grphControl.Scene).Children)
+      foreach (IRenderable child in ((IParentOf<IRenderable>) this._grphControl.Scene).Children)
       {
         if (child is BaseTransform2DLayerRenderable layerRenderable)
         {

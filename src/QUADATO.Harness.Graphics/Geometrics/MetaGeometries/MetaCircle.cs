@@ -35,7 +35,7 @@ namespace QUADATO.Harness.Graphics.Geometrics.MetaGeometries
         public void Load(BinaryReader r)
         {
             this.Center = Point3.FromBinary(r);
-            this.Normal = (Vector3)Vector3.FromBinary(r);
+            this.Normal = Vector3.FromBinary(r);
             this.Radius = r.ReadSingle();
         }
 

@@ -190,7 +190,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
             const float half = 0.5f;
 
-            Point3 hsize = (float)half * tsize.ToPoint3();
+            Point3 hsize = half * tsize.ToPoint3();
 
             Point3 curPos = Point3.Zero;
 

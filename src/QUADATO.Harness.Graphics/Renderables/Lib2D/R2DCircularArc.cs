@@ -156,7 +156,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D {
                 return list;
             }
             set {
-                var cAr = (Point3List)value;
+                var cAr = value;
                 if(cAr != null && cAr.Count == 6) {
                     base.ControlPoints = value;
                     _center = cAr[3];

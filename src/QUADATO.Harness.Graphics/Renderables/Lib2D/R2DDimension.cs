@@ -483,7 +483,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D {
         }
 
         public override void ModifyPoint( R2DGripPoint RGrip, Point3 WLocation ) {
-            switch( (Grip2DOption)RGrip.Options ) {
+            switch( RGrip.Options ) {
                 case Grip2DOption.DIMENSION_POINT1:
                     this._point1 = WLocation;
                     this.ComputeText();

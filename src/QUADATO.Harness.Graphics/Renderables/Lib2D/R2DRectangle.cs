@@ -185,7 +185,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 		{
 			get
 			{
-				return _pTransform.Matrix * (Point3)_apexpoint1;
+				return _pTransform.Matrix * _apexpoint1;
 			}
 			set
 			{
@@ -198,7 +198,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 		{
 			get
 			{
-				return _pTransform.Matrix * (Point3)_apexpoint2;
+				return _pTransform.Matrix * _apexpoint2;
 			}
 			set
 			{
@@ -211,7 +211,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 		{
 			get
 			{
-				return _pTransform.Matrix * (Point3)_apexpoint3;
+				return _pTransform.Matrix * _apexpoint3;
 			}
 			set
 			{
@@ -224,7 +224,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 		{
 			get
 			{
-				return _pTransform.Matrix * (Point3)_apexpoint4;
+				return _pTransform.Matrix * _apexpoint4;
 			}
 			set
 			{
@@ -329,10 +329,10 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
 		public override void RepositionPoints()
 		{
-			_apexpoint1 = _pTransform.Matrix * (Point3)_apexpoint1;
-			_apexpoint2 = _pTransform.Matrix * (Point3)_apexpoint2;
-			_apexpoint3 = _pTransform.Matrix * (Point3)_apexpoint3;
-			_apexpoint4 = _pTransform.Matrix * (Point3)_apexpoint4;
+			_apexpoint1 = _pTransform.Matrix * _apexpoint1;
+			_apexpoint2 = _pTransform.Matrix * _apexpoint2;
+			_apexpoint3 = _pTransform.Matrix * _apexpoint3;
+			_apexpoint4 = _pTransform.Matrix * _apexpoint4;
 
 			base.RepositionPoints();
 		}

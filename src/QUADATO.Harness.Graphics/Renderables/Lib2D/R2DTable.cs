@@ -241,7 +241,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
             set
             {
                 base.ScaleAroundCenter = value;
-                _scale = (float)value.Scale.X;
+                _scale = value.Scale.X;
             }
         }
         #endregion
@@ -771,7 +771,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
 
         private float ComputeTextSize(TextStyle style, int numberOfLines)
         {
-            return style.TextFont.Size * (numberOfLines * (float)style.Spacing.Spacing - (float)style.Spacing.Spacing + 1.0f);
+            return style.TextFont.Size * (numberOfLines * style.Spacing.Spacing - style.Spacing.Spacing + 1.0f);
         }
 
         private (int, int) GetMaxNumberOfLines(string[,] strArray)

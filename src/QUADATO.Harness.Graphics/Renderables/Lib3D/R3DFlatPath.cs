@@ -554,7 +554,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D {
 
       o.Direction.z = 0;
       o.Direction.Normalize();
-      o.Normal = (float)MathUtils.Sgn(o.Normal.z) * Vector3.UnitZ;
+      o.Normal = MathUtils.Sgn(o.Normal.z) * Vector3.UnitZ;
       return o;
     }
 

@@ -80,7 +80,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         {
             get
             {
-                return new Point3[] { Plane.A, Plane.B, Plane.C, Plane.D }.Select(p => _SceneNode.Matrix * (Point3)p).ToArray();
+                return new Point3[] { Plane.A, Plane.B, Plane.C, Plane.D }.Select(p => _SceneNode.Matrix * p).ToArray();
             }
         }
 

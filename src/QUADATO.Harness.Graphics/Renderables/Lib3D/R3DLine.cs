@@ -108,7 +108,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
 
         public int WidthPx
         {
-            get => (int) (float) _geometry.Width;
+            get => (int) _geometry.Width;
             set => _geometry.Width = value;
         }
 

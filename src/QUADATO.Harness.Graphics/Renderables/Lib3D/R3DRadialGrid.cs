@@ -190,7 +190,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
         {
             get
             {
-                return (float)_geom.CircleDistance;
+                return _geom.CircleDistance;
             }
             set
             {
@@ -266,7 +266,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib3D
             else
             {
                 float radius = _geom.CircleCount * CircleDistance;
-                int circleInd = (int)(distFromCenter / (float)CircleDistance) - 1;
+                int circleInd = (int)(distFromCenter / CircleDistance) - 1;
                 if (distFromCenter > radius) circleInd -= 1;
 
                 circleInd = circleInd * RayCount + 1;

@@ -418,7 +418,7 @@ public class BOMAccessoryRenderableEntry : ICloneable
 
     public object Clone()
     {
-        return new BOMAccessoryRenderableEntry(_iDW, _libKey, (string) _text, _quantity);
+        return new BOMAccessoryRenderableEntry(_iDW, _libKey, _text, _quantity);
     }
 
     private bool Equals(BOMAccessoryRenderableEntry other)

@@ -85,9 +85,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 
                     _center = value[3];
                     _fanCenter = value[4];
-                    _size = (float)value[5].X;
-                    _noteRatio = (float)value[5].Y;
-                    _innerRatio = (float)value[5].Z;
+                    _size = value[5].X;
+                    _noteRatio = value[5].Y;
+                    _innerRatio = value[5].Z;
 
                     _TryUpdate( RenderableUpdateType.Geometry);
                     UpdateGripPoints();
@@ -526,7 +526,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                     _fScale = 1;
                 }
 
-                _fScale *= (float)value.Scale.X;
+                _fScale *= value.Scale.X;
                 base.ScaleAroundCenter = value;
             }
         }

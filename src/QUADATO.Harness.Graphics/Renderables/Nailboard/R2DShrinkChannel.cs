@@ -183,7 +183,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                 string str = string.Empty;
                 Point3 center = Math2D.GetCenterPoint(_startPt, _endPt);
                 int num = _endPt.X > _startPt.X ? 1 : -1;
-                Point3 pt = Math2D.GetRelativePoint(center, (-num * vector3.Y), num * vector3.X, _obesity * MARGIN / 2f + (float)_font.Size * 0.0254000005f / 72f);
+                Point3 pt = Math2D.GetRelativePoint(center, (-num * vector3.Y), num * vector3.X, _obesity * MARGIN / 2f + _font.Size * 0.0254000005f / 72f);
                 double length2 = Math3D.Distance(_startPt, _endPt);
                 switch (_lblType)
                 {
@@ -196,7 +196,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
                         str = string.Format("/ {0} /", property2.ValueString());
                         break;
                     case ShrinkLabelType.Ratio:
-                        str = MathUtils.Round((_endPt - _startPt).ToVector3().Length / (float)_realLength * 100f, 0).ToString() + " %";
+                        str = MathUtils.Round((_endPt - _startPt).ToVector3().Length / _realLength * 100f, 0).ToString() + " %";
                         break;
                 }
                 _trot = Math2D.GetAngleFromXAxis(Point3.Zero, (Point3)((float)num * vector3));

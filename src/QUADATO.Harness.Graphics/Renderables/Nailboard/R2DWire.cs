@@ -555,10 +555,10 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
 					if ( thisSegmentInfo.StartPointAngle.IsValid() )
 					{ angles.Add( 0, thisSegmentInfo.StartPointAngle ); }
 					if ( thisSegmentInfo.EndPointAngle.IsValid() ) { angles.Add( 1, thisSegmentInfo.EndPointAngle ); }
-					if ( ( float )thisSegmentInfo.StartPointObesity > 0 )
-					{ obesities.Add( 0, ( float )thisSegmentInfo.StartPointObesity ); }
-					if ( ( float )thisSegmentInfo.EndPointObesity > 0 )
-					{ obesities.Add( 1, ( float )thisSegmentInfo.EndPointObesity ); }
+					if ( thisSegmentInfo.StartPointObesity > 0 )
+					{ obesities.Add( 0, thisSegmentInfo.StartPointObesity ); }
+					if ( thisSegmentInfo.EndPointObesity > 0 )
+					{ obesities.Add( 1, thisSegmentInfo.EndPointObesity ); }
 					WirePolygonSegment wirePolygonSegment =
 					   new WirePolygonSegment( pts, angles, obesities );
 					_polygonSegments.Add( wirePolygonSegment );

@@ -25,7 +25,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
             SpecialComponentsTableCols clone = new SpecialComponentsTableCols(false);
             ForEach((tcs) =>
             {
-                clone.Add((TableColumnSetting)tcs.Clone());
+                clone.Add(tcs.Clone());
             });
 
             return clone;

@@ -22,7 +22,7 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard
             SpliceSpiderCols clone = new SpliceSpiderCols(false);
             ForEach((tcs) =>
             {
-                clone.Add((TableColumnSetting)tcs.Clone());
+                clone.Add(tcs.Clone());
             });
             return clone;
         }

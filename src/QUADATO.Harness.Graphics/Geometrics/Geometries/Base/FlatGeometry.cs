@@ -9,13 +9,13 @@ namespace QUADATO.Harness.Graphics.Geometrics.Geometries.Base
 {
   public abstract class FlatGeometry : Geometry
   {
-    [Serialized((string)"origin")]
+    [Serialized("origin")]
     protected Point3 _origin;
     public Point3 Origin { get { return this._origin; } set { this._origin = value; this.RaisePropertyChanged("Origin"); } }
-    [Serialized((string)"rotation")]
+    [Serialized("rotation")]
     protected float _rotation;
     public float Rotation { get { return this._rotation; } set { this._rotation = value; this.RaisePropertyChanged("Rotation"); } }
-    [Serialized((string)"width")]
+    [Serialized("width")]
     protected float _width;
 
     public FlatGeometry()
