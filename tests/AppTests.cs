@@ -17,7 +17,7 @@ using Xunit;
 namespace QUADATO.Harness.Graphics.Tests
 {
     /// <summary>
-    /// The program (app/): its window saves a scene of first-commit renderables to a scene file, opens that file
+    /// The program (app/): its window saves a scene of the library's renderables to a scene file, opens that file
     /// in a 3D workspace view and in a 2D nail-board view, and selects and zooms with the mouse.
     /// Runs under Xvfb (.ci/run uses xvfb-run), in the collection of the other Windows Forms tests: one at a time.
     /// </summary>

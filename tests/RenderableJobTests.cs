@@ -19,7 +19,7 @@ using Xunit;
 namespace QUADATO.Harness.Graphics.Tests
 {
     /// <summary>
-    /// Jobs of first-commit renderables run in a view of the program: bend highlights, imported vector symbols in 3D, key points of a connector symbol on a cable drawing.
+    /// Renderables of the library at work in a view of the program: bend highlights, imported vector symbols in 3D, key points of a connector symbol on a cable drawing.
     /// </summary>
     [Collection("WinForms")]
     public class RenderableJobTests

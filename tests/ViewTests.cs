@@ -27,7 +27,7 @@ using Xunit;
 namespace QUADATO.Harness.Graphics.Tests
 {
     /// <summary>
-    /// What a view of the program shows: first-commit renderables added to a view's roots, read back from the
+    /// What a view of the program shows: the library's renderables added to a view's roots, read back from the
     /// renderer stand-in. Runs under Xvfb, in the collection of the other Windows Forms tests.
     /// </summary>
     [Collection("WinForms")]

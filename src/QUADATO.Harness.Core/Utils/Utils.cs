@@ -58,8 +58,7 @@ namespace QUADATO.Harness.Core.Utils
         {
             if (obj == null)
                 return default(T);
-            byte[] data = Serializer.Serialize(obj, format);
-            return (T)Serializer.Deserialize(data, format);
+            return (T)Serializer.Deserialize(Serializer.Serialize(obj, format), format);
         }
 
         /// <summary>

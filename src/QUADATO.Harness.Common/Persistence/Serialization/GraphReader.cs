@@ -125,8 +125,7 @@ namespace QUADATO.Harness.Common.Persistence.Serialization
                 return Unknown(node.TypeName, null);
             }
             ClassSerializationInfo info = ClassSerializationInfoCollection.Instance.GetByType(type);
-            object obj = info.CreateInstance();
-            return FillObject(node, info, obj);
+            return FillObject(node, info, info.CreateInstance());
         }
 
         private object FillObject(SerialNode node, ClassSerializationInfo info, object obj)

@@ -267,9 +267,7 @@ namespace QUADATO.Harness.Common.Persistence.Serialization
             {
                 text = reader.ReadToEnd();
             }
-            var parser = new JsonParser(text);
-            object json = parser.ParseValue();
-            return ToNode(json);
+            return ToNode(new JsonParser(text).ParseValue());
         }
 
         private static SerialNode ToNode(object json)
