@@ -83,10 +83,7 @@ namespace QUADATO.Harness.Graphics.LoadContext
 
         private Style FindSimilarStyle(Style s)
         {
-            var cont = s.Content;
-            return __contentCache.TryGetValue(cont, out var l)
-                ? l.FirstOrDefault(exs => exs.IsSimilar(s, cont))
-                : null;
+            return FindSimilarStyle(s, s.Content);
         }
 
         private Style FindSimilarStyle(Style s, StyleContent cont)
