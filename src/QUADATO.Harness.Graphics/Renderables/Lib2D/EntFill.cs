@@ -79,9 +79,9 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D
                     var p = _polygons[i];
                     lpts.Add(p.Count * (_negativePolygons.Contains(i) ? -1 : 1));
                     for (int j = pts.Count; j < p.Count + pts.Count; j++) lpts.Add(j);
-                    GraphicsLibrary.Instance.InsertPolygon(p.ToArray());
                     pts.AddRange(p);
                 }
+                GraphicsLibrary.Instance.InsertShell(pts.ToArray(), lpts.ToArray());
             }
             if (_ells != null)
                 foreach (var el in _ells)
