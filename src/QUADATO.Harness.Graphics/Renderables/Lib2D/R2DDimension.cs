@@ -71,6 +71,13 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D {
         [Serialized( "textsize" )]
         private Vector3 _tsize;
 
+        /// <summary>The text and font that <see cref="_tsize"/> was measured for.</summary>
+        [NonSerialized]
+        private string _tsizeText;
+
+        [NonSerialized]
+        private FlexFont _tsizeFont;
+
         [Serialized( "scaleratio" )]
         private Vector3 _scaleRatio;
 
@@ -433,10 +440,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Lib2D {
 
             this.TransformText( textToShow, this._tpos, this._tfont, hloc, vloc, true );
 
-            // Calculate dimension text size only once.
-            // If it's scaled, the size is already in UCS.
-            if( this._tsize.IsZero() ) {
+            // Calculate dimension text size only once for a text and font.
+            // A scale changes the font, so the size is measured again in UCS.
+            if( this._tsize.IsZero() || textToShow != this._tsizeText || !this._tfont.Equals( this._tsizeFont ) ) {
                 this._tsize = GraphicsLibrary.Instance.GetTextSize( this, textToShow );
+                this._tsizeText = textToShow;
+                this._tsizeFont = this._tfont;
             }
             textSize = this._tsize;
 
