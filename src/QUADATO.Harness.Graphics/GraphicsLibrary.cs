@@ -2120,15 +2120,15 @@ namespace QUADATO.Harness.Graphics
         /// <param name="pinlist">Collects the pins found; may be null.</param>
         protected void FitModelToStructure(IRenderable ir, StructureInfo sss, List<R3DPinBase> pinlist)
         {
-            foreach (StructureInfo child in sss.Children)
+            foreach (IRenderable rend in ((IParentOf<IRenderable>)ir).Children)
             {
-                foreach (IRenderable rend in ((IParentOf<IRenderable>)ir).Children)
+                if (rend is R3DPinBase && pinlist != null)
                 {
-                    if (rend is R3DPinBase && pinlist != null)
-                    {
-                        pinlist.Add((R3DPinBase)rend);
-                    }
+                    pinlist.Add((R3DPinBase)rend);
+                }
 
+                foreach (StructureInfo child in sss.Children)
+                {
                     if (((IIDentifiable)rend).ID == child.Description)
                     {
                         this._Register(rend, child.Key);
