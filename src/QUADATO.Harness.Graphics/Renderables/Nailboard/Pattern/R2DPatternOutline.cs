@@ -66,12 +66,12 @@ namespace QUADATO.Harness.Graphics.Renderables.Nailboard.Pattern
 			List<ComputesPts> cpts2 = ModifyPointWithOffset( _cptsE1, _cptsE2, outlineOffset );
 			List<Point3> pts1 = CreateOutline( cpts[0], cpts2[0], segLen );
 			List<Point3> pts2 = CreateOutline( cpts[1], cpts2[1], segLen );
+			GraphicsLibrary.Instance.SetLineWidth( outlineThickness, true );
 
 			if ( segLen > 0 ) {
 				GetOrientationOfHatch( pts1, pts2, out var normalSide1, out var normalSide2 );
 				List<Point3> pntsH = CreateOutlineType( pts1, normalSide1 );
 				List<Point3> pntsH2 = CreateOutlineType( pts2, normalSide2 );
-				GraphicsLibrary.Instance.SetLineWidth( outlineThickness, true );
 
 				if ( outlineBaseline && Visible ) {
 					DrawOutline( pts1 );
