@@ -123,25 +123,23 @@ namespace QUADATO.Harness.Common.Persistence.Reflection
 
         private void ScanAssembly(Assembly assembly)
         {
+            // the assembly counts as scanned only for the thread that scans it, until its tags and parsers are registered
             lock (_lock)
             {
                 if (!_scanned.Add(assembly) || assembly.IsDynamic || IsFrameworkAssembly(assembly))
                 {
                     return;
                 }
-            }
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException ex)
-            {
-                types = ex.Types.Where(t => t != null).ToArray();
-            }
-            var initializers = new List<Type>();
-            lock (_lock)
-            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException ex)
+                {
+                    types = ex.Types.Where(t => t != null).ToArray();
+                }
+                var initializers = new List<Type>();
                 foreach (Type t in types)
                 {
                     if (t.GetCustomAttributes(typeof(SerializedClassAttribute), false).Length > 0)
@@ -157,14 +155,14 @@ namespace QUADATO.Harness.Common.Persistence.Reflection
                         initializers.Add(t);
                     }
                 }
-            }
-            foreach (Type t in initializers)
-            {
-                MethodInfo register = t.GetMethod("RegisterParsers", new[] { typeof(ClassSerializationInfoCollection) });
-                ConstructorInfo ctor = t.GetConstructor(Type.EmptyTypes);
-                if (register != null && ctor != null)
+                foreach (Type t in initializers)
                 {
-                    register.Invoke(ctor.Invoke(null), new object[] { this });
+                    MethodInfo register = t.GetMethod("RegisterParsers", new[] { typeof(ClassSerializationInfoCollection) });
+                    ConstructorInfo ctor = t.GetConstructor(Type.EmptyTypes);
+                    if (register != null && ctor != null)
+                    {
+                        register.Invoke(ctor.Invoke(null), new object[] { this });
+                    }
                 }
             }
         }
