@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using QUADATO.Harness.Core;
+using QUADATO.Harness.Common;
 using QUADATO.Harness.Core.Appearance;
+using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Graphics.App;
 using QUADATO.Harness.Graphics.Hoops;
 using QUADATO.Harness.Graphics.Renderables.CableDrawing;
@@ -10,9 +12,11 @@ using QUADATO.Harness.Graphics.Renderables.Common;
 using QUADATO.Harness.Graphics.Renderables.Lib2D;
 using QUADATO.Harness.Graphics.Renderables.Lib2D.Support;
 using QUADATO.Harness.Graphics.Renderables.Nailboard;
+using QUADATO.Harness.Graphics.Renderables.Nailboard.Pattern;
 using QUADATO.Harness.MathLib;
 using QUADATO.Harness.MathLib.DataHolders;
 using QUADATO.Harness.MathLib.Geometries;
+using QUADATO.Harness.MathLib.Lists;
 using QUADATO.Harness.MathLib.Styling;
 using QUADATO.Harness.MathLib.Utils;
 using Xunit;
@@ -167,6 +171,49 @@ namespace QUADATO.Harness.Graphics.Tests
                 R2DDimension d = group.Children.OfType<R2DDimension>().Single();
                 Assert.Equal(FlexColor.Green, lib.SegmentOf(d).GetColor(GRAPH_TYPE.LINE));
                 Assert.Contains("10", Assert.Single(Drawn(d, PrimitiveKind.Text)).Text);
+
+                // A fill with a hole: one shell, the hole's loop counted negative.
+                var filled = new ImportedVectorSubSymbolGraphics(Point3.Zero, 0.0005f, LPattern.Solid, FlexColor.Red);
+                var square = new Point3List(new[] { new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), new Point3(10f, 10f, 0f), new Point3(0f, 10f, 0f) });
+                var hole = new Point3List(new[] { new Point3(4f, 4f, 0f), new Point3(6f, 4f, 0f), new Point3(6f, 6f, 0f) });
+                filled.Add(new EntFill(new Point3ListList { square, hole }, new List<int> { 1 }, new ArcValList(), new FlexFill(true)) { Visible = true });
+                Show(form, filled);
+                Assert.Equal(new[] { 4, 0, 1, 2, 3, -3, 4, 5, 6 }, Assert.Single(Drawn(filled, PrimitiveKind.Shell)).Faces);
+            }
+        }
+
+        [Fact]
+        public void PatternFill_OutlineWithoutShapes_IsDrawnWithItsThickness()
+        {
+            using (MainForm form = SelectionTests.NewForm(true))
+            {
+                var pattern = new Pattern();
+                pattern.Outlines.Add(new PatternOutline { Enabled = true, Thickness = new ValueHolderLight(0.002f, (int)UNIT.M) });
+                var fill = new R2DPatternFill(pattern);
+                fill.SetComputedPts(new ComputesPts(new Point3(0f, 0.01f, 0f)), new ComputesPts(new Point3(0f, -0.01f, 0f)),
+                    new ComputesPts(new Point3(1f, 0.01f, 0f)), new ComputesPts(new Point3(1f, -0.01f, 0f)), Point3.Zero, new Point3(1f, 0f, 0f));
+                Show(form, fill);
+
+                R2DPatternOutline outline = fill.Children.OfType<R2DPatternOutline>().Single();
+                Assert.Equal(2, Drawn(outline, PrimitiveKind.Polyline).Count);
+                Assert.Equal(0.002f, ((HoopsGraphicsLibrary)GraphicsLibrary.Instance).SegmentOf(outline).LineWidth);
+            }
+        }
+
+        [Fact]
+        public void Dimension_PointMovedFurther_PlacesItsLinesByItsLongerText()
+        {
+            using (MainForm form = SelectionTests.NewForm(true))
+            {
+                var moved = new R2DDimension(Point3.Zero, new Point3(0.01f, 0f, 0f), new Point3(0.005f, 0.01f, 0f), DimOrientation.INVALID, false, "1 cm", TextBrackets.None, FlexFont.Default, true);
+                var made = new R2DDimension(Point3.Zero, new Point3(1.2345f, 0f, 0f), new Point3(0.005f, 0.01f, 0f), DimOrientation.INVALID, false, "1 cm", TextBrackets.None, FlexFont.Default, true);
+                Show(form, moved);
+                moved.LeaderPoint2 = new Point3(1.2345f, 0f, 0f);
+                Show(form, made);
+
+                // "123.45 cm" now: its lines are those of a dimension made at that length
+                Assert.Equal(made.Text, moved.Text);
+                Assert.Equal(Drawn(made, PrimitiveKind.Line).SelectMany(l => l.Points), Drawn(moved, PrimitiveKind.Line).SelectMany(l => l.Points));
             }
         }
     }

@@ -9,6 +9,7 @@ using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Common;
 using QUADATO.Harness.Core.Graphicals;
 using QUADATO.Harness.Core.Interfaces;
+using QUADATO.Harness.Core.LibEntities.Enums;
 using QUADATO.Harness.Core.Library;
 using QUADATO.Harness.Core.Serialization.FlexStream;
 using QUADATO.Harness.Core.Serialization.Interfaces;
@@ -225,6 +226,26 @@ namespace QUADATO.Harness.Graphics.Tests
                 group.Add(line);
                 form.View.Scene.Add(group);
                 AssertDrawn(new Point3(0f, 0f, 0f), new Point3(10f, 0f, 0f), line);
+            }
+        }
+
+        [Fact]
+        public void FitModelToStructure_CollectsEachPinOfTheModelOnce()
+        {
+            using (MainForm form = SelectionTests.NewForm(false))
+            {
+                var gc = (IRenderableParams)form.View;
+                var model = new R3DEmpty(false, gc);
+                var pin = new R3DPin(new Point3(1f, 1f, 1f), 0.1f, Vector3.Zero, gc, PinType.Pin);
+                model.Add(new R3DBox(Point3.Zero, new Vector3(2f, 2f, 2f), Vector3.Zero, false, gc));
+                model.Add(pin);
+                form.View.Scene.Add(model);
+                form.View.Scene.Update();
+
+                // its structure has no sub-structures: the pin is found all the same
+                var pins = new List<R3DPinBase>();
+                GraphicsLibrary.Instance.FitModelToStructure(model, pins);
+                Assert.Same(pin, Assert.Single(pins));
             }
         }
 
