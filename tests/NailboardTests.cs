@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using QUADATO.Harness.Core;
 using QUADATO.Harness.Common;
+using QUADATO.Harness.Core;
 using QUADATO.Harness.Core.Appearance;
 using QUADATO.Harness.Core.Props;
 using QUADATO.Harness.Graphics.App;
